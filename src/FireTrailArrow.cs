@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class FireTrailArrow : MonoBehaviour {
+    public ParticleSystem myPS;
+    public BoxMove boxMovecs;
+    GameState gameStateTmp;
+    void Start () {
+	    
+	}
+	void Update () {
+        if (gameStateTmp != GameManager.gameState)
+        {
+            gameStateTmp = GameManager.gameState;
+        }
+        if (GameManager.gameState == GameState.playing)
+        {            
+            if (boxMovecs.xSpeed != 0)
+            {
+                // Converts the ball's velocity direction to degrees for the particle rotation.
+                float angle = 57.29578f * Mathf.Atan2(boxMovecs.ySpeed, boxMovecs.xSpeed);
+                myPS.startRotation3D = new Vector3(0, 0, angle);
+            }
+        }
+	}
+}
