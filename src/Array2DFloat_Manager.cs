@@ -107,7 +107,7 @@ public class Array2DFloat_Manager {
     }
 
     //读取文件中的数据给中间变量
-    public bool ArrayLoad(string path, bool Append, int FirstColumn)
+    public bool ArrayLoad(string path, bool Append, int FirstColumn = 0)
     {
         //取得文件
         string strFullPath = GlobalSetting.strSettingPath + path;
@@ -187,7 +187,7 @@ public class Array2DFloat_Manager {
     }
 
     //保存数据到文件
-    public int ArraySave(string path, int FirstColumn, int NumberOfColumn, bool Append)
+    public int ArraySave(string path, int FirstColumn = 0, int NumberOfColumn = 0, bool Append = false)
     {
         // 创建写入流
         StreamWriter streamWriter = new StreamWriter(GlobalSetting.strSettingPath + path);

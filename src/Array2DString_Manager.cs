@@ -125,7 +125,7 @@ public class Array2DString_Manager
     }
 
     //读取文件中的数据给中间变量
-    public bool ArrayLoad(string path, bool Append, int FirstColumn = 0)
+    public bool ArrayLoad(string path, bool Append = false, int FirstColumn = 0)
     {
         //取得文件
         string strFullPath = GlobalSetting.strSettingPath + path;
@@ -258,7 +258,7 @@ public class Array2DString_Manager
     }
 
     //保存数据到文件
-    public int ArraySave(string path, int FirstColumn, int NumberOfColumn, bool Append)
+    public int ArraySave(string path, int FirstColumn = 0, int NumberOfColumn = 0, bool Append = false)
     {
         // 创建写入流
         StreamWriter streamWriter = new StreamWriter(GlobalSetting.strSettingPath + path);

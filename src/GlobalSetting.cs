@@ -72,6 +72,13 @@ public class GlobalSetting : MonoBehaviour
 
     public static bool IsTicketOut;
 
+    //DRAVALIX_Coins的栏位: Ticket待出票数, RestTickets剩余票数
+    public enum E2PROM
+    {
+        Ticket = 1,
+        RestTickets = 5
+    }
+
     //設定資料存放路徑
     public static string GetSettingPath()
     {

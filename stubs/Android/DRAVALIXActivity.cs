@@ -1,0 +1,32 @@
+// Stand-in for the framework's Java activity (com.DRAVALIX.Framework.DRAVALIXActivity): the
+// restart broadcast. The I/O board behind its USB calls comes with the board's stand-in.
+using System;
+using UnityEngine;
+
+namespace AndroidSide
+{
+    [JavaClass("com.DRAVALIX.Framework.DRAVALIXActivity")]
+    public class DRAVALIXActivity
+    {
+        /// <summary>How long the restart receiver waits before it starts the app again.</summary>
+        public const int RestartDelayMs = 1000;
+
+        public void OnInit(object unityActivity) { }
+
+        public void onDestroy() { }
+
+        /// <summary>"RestartAPK" asks the restart receiver to start the app again; the app goes on until it quits.</summary>
+        public void BroadcastMessage(string message)
+        {
+            Engine.Print("[android] broadcast " + message);
+            if (message == "RestartAPK")
+            {
+                AndroidSystem.Relaunch(RestartDelayMs);
+            }
+        }
+
+        public int USB_Write(byte[] buffer, int offset, int count) => throw new NotImplementedException();
+        public byte[] USB_Read() => throw new NotImplementedException();
+        public static int Get_miUSBReadRear() => throw new NotImplementedException();
+    }
+}

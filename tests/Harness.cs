@@ -1,0 +1,99 @@
+// Test helper: one in-process run of the program at a time, with its own package (so its own
+// setting folder), the statics of the project's code as a new process has them, the program's
+// output captured and frames stepped with the fixed delta.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using AndroidSide;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class Harness : IDisposable
+{
+    public readonly List<string> Output = new List<string>();
+    public readonly List<int> Relaunches = new List<int>();
+    public readonly string Package;
+
+    public Harness(bool copySettings = true, string package = null)
+    {
+        Player.Game.Setup();
+        Package = package ?? "test." + Guid.NewGuid().ToString("N").Substring(0, 8);
+        Environment.SetEnvironmentVariable("DRAVALIX_PACKAGE", Package);
+        if (Directory.Exists(AppFolder)) Directory.Delete(AppFolder, true);
+        if (copySettings) CopySettings();
+        Engine.Output = line => { lock (Output) Output.Add(line); };
+        AndroidSystem.Relaunch = ms => Relaunches.Add(ms);
+        ResetStatics();
+    }
+
+    public string AppFolder => "/mnt/sdcard/DRAVALIX_GameData/" + Package + "/";
+    public string SettingFolder => AppFolder + "Setting/";
+    public static string Shipped => Path.Combine(Application.streamingAssetsPath, "Setting") + "/";
+
+    /// <summary>The setting folder as the first start leaves it.</summary>
+    public void CopySettings()
+    {
+        foreach (string name in File.ReadAllText(Shipped + "DRAVALIX_SettingFileList.ini").Split(';'))
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(SettingFolder + name));
+            File.Copy(Shipped + name, SettingFolder + name, true);
+        }
+    }
+
+    /// <summary>The project's static fields as a new process has them.</summary>
+    public static void ResetStatics()
+    {
+        var own = new[] { null, "AnimationOrTween", "GarreDor", "Com_Communication", "ZLB" };
+        var stubs = new[] { "Loom", "UILabel", "NGUITools", "MiniJSON", "ZLBCOM" };
+        foreach (Type t in typeof(GlobalSetting).Assembly.GetTypes())
+        {
+            if (!own.Contains(t.Namespace) || stubs.Contains(t.Name) || t.Name.Contains("<") || t.IsGenericTypeDefinition) continue;
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (!f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            t.TypeInitializer?.Invoke(null, null);
+        }
+    }
+
+    public void Boot(string scene = "InitSetting")
+    {
+        Engine.Boot(Engine.SceneIndex(scene));
+    }
+
+    /// <summary>A new run, as a restart makes one: the statics as new, from scene 0.</summary>
+    public void Restart(string scene = "InitSetting")
+    {
+        if (Engine.Running) Engine.End();
+        ResetStatics();
+        Boot(scene);
+    }
+
+    public void Step(int frames = 1) => Engine.Step(frames);
+    public void Seconds(float s) => Engine.StepSeconds(s);
+
+    /// <summary>A console command, applied at the next frame, which is stepped.</summary>
+    public void Console(string line, int frames = 1)
+    {
+        ConsoleInput.Enqueue(line);
+        Step(frames);
+    }
+
+    public string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
+    public string[] Lines(string prefix)
+    {
+        lock (Output) return Output.Where(l => l.StartsWith(prefix)).ToArray();
+    }
+
+    public void Dispose()
+    {
+        if (Engine.Running) Engine.End();
+        Engine.Output = Console_Out;
+        try { Directory.Delete(AppFolder, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+    }
+
+    static readonly Action<string> Console_Out = Engine.Output;
+}
