@@ -14,6 +14,10 @@ namespace Player
         {
             if (s_Done) return;
             s_Done = true;
+            AndroidSide.IOBoard.Install();
+            AndroidSide.DevNodeManager.Install();
+            ZLB.ZLBCOM.Install();
+            Framework.Register();
             Engine.RegisterScene("InitSetting", InitSetting);
             Engine.RegisterScene("Start", Start);
             Engine.RegisterScene("Main", MainScene);
@@ -42,7 +46,31 @@ namespace Player
         /// <summary>Scene 2: the framework and the game.</summary>
         static void MainScene()
         {
-            Camera("Main Camera");
+            GameObject manager = Obj("GameManager");
+            GameManager game = manager.AddComponent<GameManager>();
+            game.backState = Framework.Root;
+            game.myCamera = new[] { Camera("Camera0").gameObject, Camera("Camera1", null, "Untagged").gameObject };
+            BufButton left0 = Button("Left0", manager, KeyCode.A), right0 = Button("Right0", manager, KeyCode.D);
+            BufButton left1 = Button("Left1", manager, KeyCode.Keypad4), right1 = Button("Right1", manager, KeyCode.Keypad6);
+            left0.otherButton = right0;
+            right0.otherButton = left0;
+            left1.otherButton = right1;
+            right1.otherButton = left1;
+            Set(game, "left0", left0);
+            Set(game, "right0", right0);
+            Set(game, "left1", left1);
+            Set(game, "right1", right1);
+            game.stringText = Text("StringText", manager, "", -6, 4);
+            game.boolText = Text("BoolText", manager, "", -6, 3.5f);
+            game.tipChargeAll = Obj("TipChargeAll", manager);
+            game.tipChargeAll.SetActive(false);
+        }
+
+        static BufButton Button(string name, GameObject parent, KeyCode key)
+        {
+            BufButton b = Obj(name, parent).AddComponent<BufButton>();
+            Set(b, "eKey0", key);
+            return b;
         }
     }
 }

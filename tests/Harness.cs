@@ -25,9 +25,14 @@ public sealed class Harness : IDisposable
         Environment.SetEnvironmentVariable("DRAVALIX_PACKAGE", Package);
         if (Directory.Exists(AppFolder)) Directory.Delete(AppFolder, true);
         if (copySettings) CopySettings();
+        Hook();
+    }
+
+    void Hook()
+    {
+        ResetStatics();
         Engine.Output = line => { lock (Output) Output.Add(line); };
         AndroidSystem.Relaunch = ms => Relaunches.Add(ms);
-        ResetStatics();
     }
 
     public string AppFolder => "/mnt/sdcard/DRAVALIX_GameData/" + Package + "/";
@@ -47,7 +52,7 @@ public sealed class Harness : IDisposable
     /// <summary>The project's static fields as a new process has them.</summary>
     public static void ResetStatics()
     {
-        var own = new[] { null, "AnimationOrTween", "GarreDor", "Com_Communication", "ZLB" };
+        var own = new[] { null, "AnimationOrTween", "GarreDor", "Com_Communication", "ZLB", "AndroidSide" };
         var stubs = new[] { "Loom", "UILabel", "NGUITools", "MiniJSON", "ZLBCOM" };
         foreach (Type t in typeof(GlobalSetting).Assembly.GetTypes())
         {
@@ -67,7 +72,7 @@ public sealed class Harness : IDisposable
     public void Restart(string scene = "InitSetting")
     {
         if (Engine.Running) Engine.End();
-        ResetStatics();
+        Hook();
         Boot(scene);
     }
 
@@ -96,4 +101,20 @@ public sealed class Harness : IDisposable
     }
 
     static readonly Action<string> Console_Out = Engine.Output;
+}
+
+public static class Wait
+{
+    /// <summary>Steps frames, sleeping between them, until the condition holds (for the program's own threads).</summary>
+    public static bool Until(Func<bool> condition, float seconds = 3f)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            if (Engine.Running) Engine.Step();
+            System.Threading.Thread.Sleep(20);
+        }
+        return true;
+    }
 }

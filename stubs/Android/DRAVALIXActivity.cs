@@ -1,5 +1,5 @@
 // Stand-in for the framework's Java activity (com.DRAVALIX.Framework.DRAVALIXActivity): the
-// restart broadcast. The I/O board behind its USB calls comes with the board's stand-in.
+// restart broadcast and the USB link to the I/O board (IOBoard.cs).
 using System;
 using UnityEngine;
 
@@ -25,8 +25,11 @@ namespace AndroidSide
             }
         }
 
-        public int USB_Write(byte[] buffer, int offset, int count) => throw new NotImplementedException();
-        public byte[] USB_Read() => throw new NotImplementedException();
-        public static int Get_miUSBReadRear() => throw new NotImplementedException();
+        public int USB_Write(byte[] buffer, int offset, int count) => IOBoard.Write(buffer, offset, count);
+
+        /// <summary>The whole ring that the board fills; Get_miUSBReadRear says how far.</summary>
+        public byte[] USB_Read() => IOBoard.Ring;
+
+        public static int Get_miUSBReadRear() => IOBoard.Rear;
     }
 }

@@ -616,7 +616,7 @@ namespace UnityEngine
                 {
                     if (!(c is IShownText t) || c.m_Destroyed) continue;
                     string text = t.ShownText ?? "";
-                    if (s_Shown.TryGetValue(c, out string last) && last == text) continue;
+                    if (s_Shown.TryGetValue(c, out string last) ? last == text : text.Length == 0) continue;
                     s_Shown[c] = text;
                     Print("[text] " + PathOf(go) + " = " + text.Replace("\r", "").Replace("\n", "\\n"));
                 }

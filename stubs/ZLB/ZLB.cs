@@ -73,11 +73,10 @@ namespace ZLB
         readonly object m_Gate = new object();
         ZLBDataFormat m_Current = new ZLBDataFormat(0, 0, 0, 0, new List<byte>());
 
-        ZLBCOM()
-        {
-            ConsoleInput.Commands["zlb"] = w => Receive(
+        /// <summary>Registers the box's console command.</summary>
+        public static void Install() =>
+            ConsoleInput.Commands["zlb"] = w => instance.Receive(
                 Hex(w[1]), w.Length > 2 ? Hex(w[2]) : (byte)0, w.Skip(3).Select(Hex).ToList());
-        }
 
         static byte Hex(string s) => byte.Parse(s, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
 
