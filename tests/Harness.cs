@@ -76,8 +76,25 @@ public sealed class Harness : IDisposable
         Boot(scene);
     }
 
-    public void Step(int frames = 1) => Engine.Step(frames);
-    public void Seconds(float s) => Engine.StepSeconds(s);
+    public void Step(int frames = 1)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            Engine.Step();
+            Spare();
+        }
+    }
+
+    public void Seconds(float s) => Step(Math.Max(1, (int)Math.Ceiling(s / Engine.FrameDelta)));
+
+    /// <summary>Framework_Call_JNI kills the process when the program quits; once it has started, the
+    /// test host keeps its statics and drops the component, so a quit only ends the run.</summary>
+    static void Spare()
+    {
+        if (!Engine.Running) return;
+        foreach (Framework_Call_JNI jni in UnityEngine.Object.FindObjectsOfType<Framework_Call_JNI>())
+            UnityEngine.Object.DestroyImmediate(jni);
+    }
 
     /// <summary>A console command, applied at the next frame, which is stepped.</summary>
     public void Console(string line, int frames = 1)
