@@ -48,7 +48,10 @@ namespace Player
             Obj("DRAVALIX_DailyRecord", root).AddComponent<DRAVALIX_DailyRecord>();
             Obj("Framework_GameInformation", root).AddComponent<Framework_GameInformation>();
             Obj("ConsoleHelper", root).AddComponent<ConsoleHelper>();
-            Obj("ObjectPool", root).AddComponent<ObjectPool>().PrefabSetting = new PrefabSetting[0];
+            Obj("ObjectPool", root).AddComponent<ObjectPool>().PrefabSetting = new[]
+            {
+                new PrefabSetting { PrefabeName = "Item", Count = 4 },
+            };
             Obj("CallBackState", root).AddComponent<CallBackState>();
             Obj("DRAVALIX_CoinsSave", root).AddComponent<DRAVALIX_CoinsSave>();
             return root;

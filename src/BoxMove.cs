@@ -92,6 +92,8 @@ public class BoxMove : MonoBehaviour
                 iPlayerIndex = 1;
             else
                 iPlayerIndex = 0;
+            if (sceneAllcs.whichGame == 1)
+                sceneAllcs.gameAllcs.uiAllcs.AddPowerCount(iPlayerIndex, 1);
         }  
     }
 
@@ -213,6 +215,8 @@ public class BoxMove : MonoBehaviour
 
     void Update()
     {
+        Game2SpeedUp();
+
         // moveTimes counts paddle hits within a rally and resets whenever play is not running.
         if (GameManager.gameState != GameState.playing)
             if (moveTimes != 0)

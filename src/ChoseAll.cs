@@ -96,6 +96,15 @@ public class ChoseAll : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
+        if (GameManager.GetPlayerTurnLeft(0) && canChose)
+        {
+            TurnLeft();
+        }
+        if (GameManager.GetPlayerTurnRight(0) && canChose)
+        {
+            TurnRight();
+        }
+
         if (GameManager.GetMenuBtn0()&&canChose)
         {
             DRAVALIX_SoundManage.PlaySoundInstance("Sound_MBQR", 0, GameManager.soundValueF, true);

@@ -10,10 +10,11 @@ public class UIPosXOffSet : MonoBehaviour
     }
 
     /// <summary>
-    /// Only waits; pos is never applied.
+    /// Applies pos as the local position 0.1 s after Start.
     /// </summary>
     IEnumerator DelaySetPos()
     {
         yield return new WaitForSeconds(0.1f);
+        transform.localPosition = pos;
     }
 }

@@ -167,7 +167,12 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Application.Log(LogType.Error, Text(message), Environment.StackTrace);
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogException(Exception e) => Application.Log(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? "");
+        /// <summary>The exception on standard output; its stack trace goes to standard error.</summary>
+        public static void LogException(Exception e)
+        {
+            Console.Error.WriteLine(e);
+            Application.Log(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? "");
+        }
         static string Text(object message) => message == null ? "Null" : message.ToString();
     }
 

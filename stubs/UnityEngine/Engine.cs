@@ -621,6 +621,17 @@ namespace UnityEngine
                     Print("[text] " + PathOf(go) + " = " + text.Replace("\r", "").Replace("\n", "\\n"));
                 }
             }
+            foreach (GameObject go in LiveObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (Renderer r in go.m_Components.OfType<Renderer>())
+                {
+                    if (r.m_Destroyed || !r.enabled || r.sharedMaterial == null) continue;
+                    string name = r.sharedMaterial.mainTexture == null ? "" : r.sharedMaterial.mainTexture.name;
+                    if (s_Shown.TryGetValue(r, out string last) && last != name) Print("[texture] " + PathOf(go) + " = " + name);
+                    s_Shown[r] = name;
+                }
+            }
             foreach (Component gone in s_Shown.Keys.Where(k => k.m_Destroyed).ToArray()) s_Shown.Remove(gone);
         }
     }
