@@ -21,6 +21,9 @@ namespace Player
             Engine.RegisterScene("InitSetting", InitSetting);
             Engine.RegisterScene("Start", Start);
             Engine.RegisterScene("Main", MainScene);
+            Engine.RegisterScene("TestKey", TestScenes.TestKey);
+            Engine.RegisterScene("TestMove", TestScenes.TestMove);
+            Engine.RegisterScene("TestMove2", TestScenes.TestMove2);
         }
 
         /// <summary>Scene 0: the first start copies the setting files and restarts; later starts go to scene 1.</summary>

@@ -39,7 +39,7 @@ namespace AndroidSide
         public static void Turn(char c, float seconds)
         {
             s_Byte = (byte)c;
-            s_Until = Time.unscaledTime + Math.Max(seconds, Engine.FrameDelta);
+            s_Until = Time.unscaledTime + Math.Max(0f, seconds - Engine.FrameDelta);
         }
 
         public object open(string path)

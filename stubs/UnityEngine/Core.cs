@@ -69,7 +69,7 @@ namespace UnityEngine
             float now = Engine.s_UnscaledTime;
             foreach (KeyCode k in s_Held.ToArray())
             {
-                if (s_Until[k] > now + 1e-6f) continue;
+                if (s_Until[k] > now - Engine.FrameDelta / 2) continue;
                 s_Held.Remove(k);
                 s_Up.Add(k);
             }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI's InputField and UnityEngine.Events' UnityEvent: the console's
-// `type <object> <text>` ends an edit with that text.
+// `type <object> <text>` ends an edit with that text; a listener's exception is logged as the
+// player loop logs it.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -32,7 +33,8 @@ namespace UnityEngine.UI
         public void EndEdit(string value)
         {
             text = value;
-            onEndEdit.Invoke(value);
+            try { onEndEdit.Invoke(value); }
+            catch (Exception e) { Debug.LogException(e); }
         }
     }
 }
