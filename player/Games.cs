@@ -77,7 +77,7 @@ namespace Player
             UIMove titleMove = title.AddComponent<UIMove>();
             titleMove.pausePos = new Vector3(0, 1, 0);
             titleMove.outPos = new Vector3(12, 1, 0);
-            titleMove.pauseTime = 1;
+            titleMove.pauseTime = 2;
             game.uiAllcs = ui;
 
             GameObject sceneObj = Obj("SceneAll", gameObj);
