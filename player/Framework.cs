@@ -18,10 +18,6 @@ namespace Player
         {
             GameObject root = Obj("DRAVALIX_Framework_Root");
 
-            GameObject menu = Obj("Framework_Menu", root);
-            menu.AddComponent<Framework_Menu_Manager>();
-            menu.SetActive(false);
-
             GameObject fps = Obj("Framework_FPS", root, -6.5f, 4.5f);
             var counter = fps.AddComponent<Framework_FramesPerSecond>();
             counter.text = fps.AddComponent<TextMesh>();
@@ -34,7 +30,6 @@ namespace Player
             jni.SetActive(false);
 
             Framework_Main main = root.AddComponent<Framework_Main>();
-            main.entMenu = menu;
             main.entFPS = fps;
             main.mCamera = menuCamera;
             main.entAndroidJNI = jni;
@@ -51,6 +46,13 @@ namespace Player
             Obj("ObjectPool", root).AddComponent<ObjectPool>().PrefabSetting = new PrefabSetting[0];
             Obj("CallBackState", root).AddComponent<CallBackState>();
             Obj("DRAVALIX_CoinsSave", root).AddComponent<DRAVALIX_CoinsSave>();
+
+            // The menu's scripts run after MessageManager's, as the framework's script order has
+            // it, so a key message reaches the menu, its pages and their coroutines in one frame.
+            GameObject menu = Obj("Framework_Menu", root);
+            menu.SetActive(false);
+            Menu.Build(menu, menuCamera);
+            main.entMenu = menu;
             return root;
         }
     }

@@ -21,6 +21,7 @@ namespace Player
             Engine.RegisterScene("InitSetting", InitSetting);
             Engine.RegisterScene("Start", Start);
             Engine.RegisterScene("Main", MainScene);
+            Engine.RegisterScene("BackState", BackState);
         }
 
         /// <summary>Scene 0: the first start copies the setting files and restarts; later starts go to scene 1.</summary>
@@ -64,6 +65,16 @@ namespace Player
             game.boolText = Text("BoolText", manager, "", -6, 3.5f);
             game.tipChargeAll = Obj("TipChargeAll", manager);
             game.tipChargeAll.SetActive(false);
+        }
+
+        /// <summary>While the menu is open: the menu camera's picture on a quad.</summary>
+        static void BackState()
+        {
+            Camera("Main Camera");
+            GameObject quad = Obj("BackState");
+            quad.transform.localScale = new Vector3(16, 10, 1);
+            quad.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
+            quad.AddComponent<ShowBackState>();
         }
 
         static BufButton Button(string name, GameObject parent, KeyCode key)

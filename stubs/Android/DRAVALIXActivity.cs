@@ -1,6 +1,9 @@
 // Stand-in for the framework's Java activity (com.DRAVALIX.Framework.DRAVALIXActivity): the
-// restart broadcast and the USB link to the I/O board (IOBoard.cs).
+// restart broadcast, the USB link to the I/O board (IOBoard.cs), the clock (logged, this machine's
+// clock left alone) and the machine information, read from this machine.
 using System;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace AndroidSide
@@ -31,5 +34,37 @@ namespace AndroidSide
         public byte[] USB_Read() => IOBoard.Ring;
 
         public static int Get_miUSBReadRear() => IOBoard.Rear;
+
+        /// <summary>The activity runs the "date -s" command as root; here it is shown and the clock left alone.</summary>
+        public bool SetLocalTime(string command)
+        {
+            Engine.Print("[android] " + command);
+            return true;
+        }
+
+        public string getCpuName() => Field("/proc/cpuinfo", "model name", ':') ?? Field("/proc/cpuinfo", "Hardware", ':') ?? "unknown";
+
+        public string getOs() => (Field("/etc/os-release", "PRETTY_NAME", '=') ?? Environment.OSVersion.ToString()).Trim('"');
+
+        public string getProuduct()
+        {
+            string dmi = "/sys/class/dmi/id/product_name";
+            return File.Exists(dmi) ? File.ReadAllText(dmi).Trim() : Environment.MachineName;
+        }
+
+        /// <summary>MemTotal of /proc/meminfo in GB, e.g. "23.5 GB".</summary>
+        public string getTotalMemory2()
+        {
+            string kb = Field("/proc/meminfo", "MemTotal", ':');
+            return kb == null ? "unknown" : (long.Parse(kb.Split(' ')[0]) / 1048576.0).ToString("0.0") + " GB";
+        }
+
+        /// <summary>The value after the separator on the first line of the file that starts with the key.</summary>
+        static string Field(string file, string key, char separator)
+        {
+            if (!File.Exists(file)) return null;
+            string line = File.ReadLines(file).FirstOrDefault(l => l.StartsWith(key) && l.IndexOf(separator) > 0);
+            return line?.Substring(line.IndexOf(separator) + 1).Trim();
+        }
     }
 }

@@ -349,10 +349,11 @@ namespace UnityEngine
             else if (mb.m_OnEnabled) { mb.m_OnEnabled = false; Call(mb, "OnDisable"); }
         }
 
+        /// <summary>As Unity's behaviour lists: a script enabled during a pass gets it from the next pass on.</summary>
         static void ForEachScript(string method)
         {
-            foreach (MonoBehaviour mb in Scripts().ToArray())
-                if (mb.m_Started && mb.m_OnEnabled && !mb.m_Destroyed) Call(mb, method);
+            foreach (MonoBehaviour mb in Scripts().Where(m => m.m_Started && m.m_OnEnabled).ToArray())
+                if (mb.m_OnEnabled && !mb.m_Destroyed) Call(mb, method);
         }
 
         internal static MethodInfo FindMethod(Type type, string name)
