@@ -36,9 +36,6 @@ namespace Player
             m.mObjButtonSub = Quad("Framework_Menu_BSub", menu, -32.3f, HotBoxY, 0, RowH, RowH);
             m.mObjButtonAdd.AddComponent<BoxCollider>();
             m.mObjButtonSub.AddComponent<BoxCollider>();
-            m.m_fTopY = RowsTop;
-            m.m_fBottomY = -40;
-            m.m_fLeftX = -30;
             m.m_fTipRightX = 73;
             m.m_fInputTestRightX = 20;
             m.Other_Font = new Font { name = "Arial" };

@@ -52,7 +52,7 @@ public class MenuTests
             Keys(h, "M");
             Assert.Equal("BackState", h.Scene);
             Assert.Equal("[FF9933]Game Setting[-]", Shown(h, "Items")[0]);
-            Assert.All(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => Assert.True(s.mute));
+            Assert.True(UnityEngine.Object.FindObjectsOfType<AudioSource>().Single().mute);
             Keys(h, "U");
             Assert.Equal("[FF9933]Back to Game[-]", Shown(h, "Items")[11]);
             Keys(h, "DRRDLDL");

@@ -42,7 +42,7 @@ namespace AndroidSide
             return true;
         }
 
-        public string getCpuName() => Field("/proc/cpuinfo", "model name", ':') ?? Field("/proc/cpuinfo", "Hardware", ':') ?? "unknown";
+        public string getCpuName() => Field("/proc/cpuinfo", "model name", ':') ?? Field("/proc/cpuinfo", "Hardware", ':') ?? Environment.ProcessorCount + " processors";
 
         public string getOs() => (Field("/etc/os-release", "PRETTY_NAME", '=') ?? Environment.OSVersion.ToString()).Trim('"');
 
@@ -55,8 +55,7 @@ namespace AndroidSide
         /// <summary>MemTotal of /proc/meminfo in GB, e.g. "23.5 GB".</summary>
         public string getTotalMemory2()
         {
-            string kb = Field("/proc/meminfo", "MemTotal", ':');
-            return kb == null ? "unknown" : (long.Parse(kb.Split(' ')[0]) / 1048576.0).ToString("0.0") + " GB";
+            return (long.Parse(Field("/proc/meminfo", "MemTotal", ':').Split(' ')[0]) / 1048576.0).ToString("0.0") + " GB";
         }
 
         /// <summary>The value after the separator on the first line of the file that starts with the key.</summary>
