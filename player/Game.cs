@@ -22,6 +22,7 @@ namespace Player
             Engine.RegisterScene("InitSetting", InitSetting);
             Engine.RegisterScene("Start", Start);
             Engine.RegisterScene("Main", MainScene);
+            Engine.RegisterScene("BackState", BackState);
             Engine.RegisterScene("TestKey", TestScenes.TestKey);
             Engine.RegisterScene("TestMove", TestScenes.TestMove);
             Engine.RegisterScene("TestMove2", TestScenes.TestMove2);
@@ -102,6 +103,16 @@ namespace Player
             tip.batteryRender = Quad("BatteryLevel", tip.tipChargeP, 0, 0, 0.9f, 0.4f, "Battery1");
             tip.chargeTex = Texs("Battery", 3);
             return tipObj;
+        }
+
+        /// <summary>While the menu is open: the menu camera's picture on a quad.</summary>
+        static void BackState()
+        {
+            Camera("Main Camera");
+            GameObject quad = Obj("BackState");
+            quad.transform.localScale = new Vector3(16, 10, 1);
+            quad.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
+            quad.AddComponent<ShowBackState>();
         }
 
         static BufButton Button(string name, GameObject parent, KeyCode key)
