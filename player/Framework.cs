@@ -54,6 +54,7 @@ namespace Player
             };
             Obj("CallBackState", root).AddComponent<CallBackState>();
             Obj("DRAVALIX_CoinsSave", root).AddComponent<DRAVALIX_CoinsSave>();
+            Obj("DRAVALIX_ZLB", root).AddComponent<DRAVALIX_ZLB>();
             return root;
         }
     }

@@ -33,6 +33,11 @@ namespace Player
             glow.alphaStartValue = 1;
             glow.alphaEndValue = 0.5f;
             Obj("Rotator", hallObj, 6.5f, 4.3f).AddComponent<AutoRota>().dir = new Vector3(0, 0, 2);
+            GameObject zlbText = Obj("ZLB_Text", hallObj, -6.5f, -4.6f);
+            DRAVALIX_ZLB_State zlbState = hallObj.AddComponent<DRAVALIX_ZLB_State>();
+            Set(zlbState, "objZLB_Text", zlbText);
+            Set(zlbState, "labelZLBState_Connect", Obj("Connect", zlbText).AddComponent<UILabel>());
+            Set(zlbState, "labelZLBState_Net", Obj("Net", zlbText, 0, -0.3f).AddComponent<UILabel>());
 
             GameObject voice = Obj("HallVoice", hallObj);
             voice.AddComponent<AudioSource>().clip = Resources.Load<AudioClip>("Sounds/Voice_Welcome");

@@ -67,12 +67,12 @@ public class Framework_Call_JNI : MonoBehaviour
         UnityEngine.Application.Quit();
     }
 
-    public static void SetLocalTime(int year, int month, int day, int hour, int minute, int second)
+    public static bool SetLocalTime(int year, int month, int day, int hour, int minute, int second)
     {
         // Builds a "date -s" argument of the form yyyyMMdd.HHmmss; for example 2024, 3, 5, 9, 7, 2
         // gives "20240305.090702". Only the fields after the year are zero-padded.
         string strTime = "date -s " + "\"" + year.ToString() + month.ToString("D2") + day.ToString("D2") + "." + hour.ToString("D2") + minute.ToString("D2") + second.ToString("D2") + "\"";
-        obj_Activity.Call<bool>("SetLocalTime", strTime);
+        return obj_Activity.Call<bool>("SetLocalTime", strTime);
     }
 
 

@@ -41,10 +41,10 @@ public class WindowMod : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Empty body that always returns true, even though the clock is never set.
+	/// Sets the clock through the cabinet's Android side and returns whether it took the time.
 	/// </summary>
 	public static bool SetDateNTime(int year, int month, int day, int hour, int minute, int second) 
 	{
-		return true;
+		return Framework_Call_JNI.SetLocalTime(year, month, day, hour, minute, second);
 	}
 }

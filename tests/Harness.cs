@@ -53,7 +53,7 @@ public sealed class Harness : IDisposable
     public static void ResetStatics()
     {
         var own = new[] { null, "AnimationOrTween", "GarreDor", "Com_Communication", "ZLB", "AndroidSide" };
-        var stubs = new[] { "Loom", "UILabel", "NGUITools", "MiniJSON", "ZLBCOM" };
+        var stubs = new[] { "Loom", "UILabel", "NGUITools", "MiniJSON" };
         foreach (Type t in typeof(GlobalSetting).Assembly.GetTypes())
         {
             if (!own.Contains(t.Namespace) || stubs.Contains(t.Name) || t.Name.Contains("<") || t.IsGenericTypeDefinition) continue;

@@ -25,6 +25,13 @@ namespace AndroidSide
             }
         }
 
+        /// <summary>Runs the "date -s" command that sets the cabinet's clock; here it is shown and this machine's clock is left alone.</summary>
+        public bool SetLocalTime(string command)
+        {
+            Engine.Print("[android] " + command);
+            return true;
+        }
+
         public int USB_Write(byte[] buffer, int offset, int count) => IOBoard.Write(buffer, offset, count);
 
         /// <summary>The whole ring that the board fills; Get_miUSBReadRear says how far.</summary>

@@ -91,7 +91,8 @@ namespace ZLB
                 {
                     m_Current = frame;
                     ZLB_Info.IsZLBConnected = true;
-                    ReceiveMsgEvent?.Invoke(tag);
+                    try { ReceiveMsgEvent?.Invoke(tag); }
+                    catch (Exception e) { Debug.LogException(e); }   // as Unity logs a thread's exception
                 }
             }) { IsBackground = true, Name = "zlb" };
             thread.Start();
@@ -117,9 +118,17 @@ namespace ZLB
         public void ZLBWrite(ZLBDataFormat data, int repeat, int interval)
         {
             Engine.Print(string.Format("[zlb] {0:X2} {1:X2} {2:X2} {3}", data.State, data.PlayerIndex, data.MsgTag,
-                string.Concat(data.Data.Take(data.DataLength > 0 ? data.DataLength : data.Data.Count).Select(b => b.ToString("X2")))));
+                string.Concat(data.Data.Take(data.DataLength).Select(b => b.ToString("X2")))).TrimEnd());
         }
 
-        public void Dispose() { }
+        /// <summary>Closes the link: the box is no longer heard and its last frame is dropped.</summary>
+        public void Dispose()
+        {
+            lock (m_Gate)
+            {
+                m_Current = new ZLBDataFormat(0, 0, 0, 0, new List<byte>());
+                ZLB_Info.IsZLBConnected = false;
+            }
+        }
     }
 }
