@@ -49,6 +49,7 @@ namespace Player
             };
             Obj("CallBackState", root).AddComponent<CallBackState>();
             Obj("DRAVALIX_CoinsSave", root).AddComponent<DRAVALIX_CoinsSave>();
+            Obj("DRAVALIX_ZLB", root).AddComponent<DRAVALIX_ZLB>();
 
             // The menu's scripts run after MessageManager's, as the framework's script order has
             // it, so a key message reaches the menu, its pages and their coroutines in one frame.

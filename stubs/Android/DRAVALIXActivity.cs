@@ -28,6 +28,13 @@ namespace AndroidSide
             }
         }
 
+        /// <summary>Runs the "date -s" command that sets the cabinet's clock; here it is shown and this machine's clock is left alone.</summary>
+        public bool SetLocalTime(string command)
+        {
+            Engine.Print("[android] " + command);
+            return true;
+        }
+
         public int USB_Write(byte[] buffer, int offset, int count) => IOBoard.Write(buffer, offset, count);
 
         /// <summary>The whole ring that the board fills; Get_miUSBReadRear says how far.</summary>
@@ -36,12 +43,6 @@ namespace AndroidSide
         public static int Get_miUSBReadRear() => IOBoard.Rear;
 
         /// <summary>The activity runs the "date -s" command as root; here it is shown and the clock left alone.</summary>
-        public bool SetLocalTime(string command)
-        {
-            Engine.Print("[android] " + command);
-            return true;
-        }
-
         public string getCpuName() => Field("/proc/cpuinfo", "model name", ':') ?? Field("/proc/cpuinfo", "Hardware", ':') ?? Environment.ProcessorCount + " processors";
 
         public string getOs() => (Field("/etc/os-release", "PRETTY_NAME", '=') ?? Environment.OSVersion.ToString()).Trim('"');
