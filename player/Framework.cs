@@ -41,6 +41,7 @@ namespace Player
 
             Obj("MessageManager", root).AddComponent<MessageManager>();
             Obj("Framework_UART_Manager", root).AddComponent<Framework_UART_Manager>();
+            Obj("Framework_COM_Manager", root).AddComponent<Framework_COM_Manager>();
             var keys = Obj("Framework_Keyboard_Test", root).AddComponent<Framework_Keyboard_Test>();
             keys.ManualTestKeys = new[] { KeyCode.M, KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow };
             keys.ManualTestGetKeys = new KeyCode[0];

@@ -15,6 +15,7 @@ namespace Player
             if (s_Done) return;
             s_Done = true;
             AndroidSide.IOBoard.Install();
+            AndroidSide.SerialBoard.Install();
             AndroidSide.DevNodeManager.Install();
             ZLB.ZLBCOM.Install();
             Framework.Register();

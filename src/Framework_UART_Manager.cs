@@ -498,9 +498,51 @@ public class Framework_UART_Manager : MonoBehaviour
         {
             fRunFrames[IOBoardIndex]++;
             SetMCUData(IOBoardIndex);
+            // As on USB, GetData returns -1 for this board until a reply passes the checksum.
+            IsSuccessRec[IOBoardIndex] = false;
+            try
+            {
+                if (iWriteOrRead[IOBoardIndex] == READ_SIGN && serialPort.BytesToRead > 0)
+                {
+                    // Bytes are gathered after those already held until a whole reply is there.
+                    iReadReturnLen[IOBoardIndex] += serialPort.Read(UART_Read_buf[IOBoardIndex], iReadReturnLen[IOBoardIndex], UART_Read_buf[IOBoardIndex].Length - iReadReturnLen[IOBoardIndex]);
+                    if (UART_ReadDataCheckSumOK(IOBoardIndex))
+                    {
+                        IsSuccessRec[IOBoardIndex] = true;
+                        fPassTime[IOBoardIndex] = 0;
+                        ComError[IOBoardIndex] = false;
+                        iWriteOrRead[IOBoardIndex] = WRITE_SIGN;
+                        miPCsendFrames[IOBoardIndex]++;
+                        if (miPCsendFrames[IOBoardIndex] > 250)
+                            miPCsendFrames[IOBoardIndex] = 1;
+                        fTotal[IOBoardIndex]++;
+                        fFPS[IOBoardIndex] = fTotal[IOBoardIndex] / Time.time;
+                        ClearSendTicketsOrCoins(IOBoardIndex);
+                        Read_UART_Analyse(IOBoardIndex);
+                        Deal_Input_CMD(IOBoardIndex);
+                    }
+                }
+                // Open_SIGN and WRITE_SIGN both send the next frame, opening the port first when it
+                // is closed.
+                if (iWriteOrRead[IOBoardIndex] != READ_SIGN)
+                {
+                    if (!serialPort.IsOpen) serialPort.Open();
+                    AutoSendTicketsOrCoins(IOBoardIndex);
+                    SetWriteUARTData(IOBoardIndex);
+                    serialPort.Write(UART_Write_buf[IOBoardIndex], 0, iWriteLen[IOBoardIndex]);
+                    iWriteOrRead[IOBoardIndex] = READ_SIGN;
+                }
+            }
+            catch (System.Exception)
+            {
+                // A port that cannot be opened, written or read is closed and tried again with the
+                // frame sent after the timeout below.
+                serialPort.Close();
+                iWriteOrRead[IOBoardIndex] = READ_SIGN;
+            }
 
-            // On the COM path nothing is written or read, so fPassTime always reaches 2 seconds
-            // and this block reruns on every 2-second cycle.
+            // After 2 seconds without a good reply, inputs are reset, ComError is set and the next
+            // frame is sent.
             if (fPassTime[IOBoardIndex] >= 2f)
             {
                 for (iLoop = 0; iLoop < UART_Read_ControlData[IOBoardIndex].Length; iLoop++)

@@ -24,6 +24,7 @@ namespace Com_Communication
         {
             miWriteLen = iWriteLen;
             miReadLen = iReadLen;
+            mRead = new byte[iReadLen];
             sp = new SerialPort("COM1", 9600, Parity.None, 8, StopBits.One);
             if (!sp.IsOpen)
                 sp.Open();
@@ -32,13 +33,13 @@ namespace Com_Communication
         }
 
         /// <summary>
-        /// Only the write is done here. lpReadBuffer is reassigned locally, so the caller's buffer
-        /// is never filled, and the return value is always 1.
+        /// The bytes the thread read last are copied into the caller's buffer and the frame is
+        /// written; the return value is always 1.
         /// </summary>
         public int Routine(byte[] lpWriteBuffer, byte[] lpReadBuffer, out int iReadRetLen)
         {
             iReadRetLen = miReadLen;
-            lpReadBuffer = mRead;
+            mRead.CopyTo(lpReadBuffer, 0);
             SendSerialPortData(lpWriteBuffer);
             return 1;
         }
@@ -464,8 +465,9 @@ public class Framework_COM_Manager : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs once per frame for a board. After 2 seconds pass without fPassTime being reset, every
-    /// read value is set to 0 and the board is flagged with ComError.
+    /// Runs once per frame for a board: a reply that passes the checksum is unpacked and the next
+    /// frame is sent. After 2 seconds without one, every read value is set to 0 and the board is
+    /// flagged with ComError.
     /// </summary>
     IEnumerator IEUART_COM(int IOBoardIndex)
     {
@@ -473,8 +475,50 @@ public class Framework_COM_Manager : MonoBehaviour
         {
             fRunFrames[IOBoardIndex]++;
             SetMCUData(IOBoardIndex);
-            // Nothing in this file resets fPassTime except the timeout itself, so the timeout
-            // repeats every 2 seconds.
+            // GetData returns -1 until a reply passes the checksum.
+            IsSuccessRec = false;
+            try
+            {
+                if (iWriteOrRead[IOBoardIndex] == READ_SIGN && serialPort.BytesToRead > 0)
+                {
+                    // Bytes are gathered after those already held until a whole reply is there.
+                    iReadReturnLen[IOBoardIndex] += serialPort.Read(UART_Read_buf[IOBoardIndex], iReadReturnLen[IOBoardIndex], UART_Read_buf[IOBoardIndex].Length - iReadReturnLen[IOBoardIndex]);
+                    if (UART_ReadDataCheckSumOK(IOBoardIndex))
+                    {
+                        IsSuccessRec = true;
+                        fPassTime[IOBoardIndex] = 0;
+                        ComError[IOBoardIndex] = false;
+                        iWriteOrRead[IOBoardIndex] = WRITE_SIGN;
+                        miPCsendFrames[IOBoardIndex]++;
+                        if (miPCsendFrames[IOBoardIndex] > 250)
+                            miPCsendFrames[IOBoardIndex] = 1;
+                        fTotal[IOBoardIndex]++;
+                        fFPS[IOBoardIndex] = fTotal[IOBoardIndex] / Time.time;
+                        ClearSendTicketsOrCoins(IOBoardIndex);
+                        Read_UART_Analyse(IOBoardIndex);
+                        Deal_Input_CMD(IOBoardIndex);
+                    }
+                }
+                // Open_SIGN and WRITE_SIGN both send the next frame, opening the port first when it
+                // is closed.
+                if (iWriteOrRead[IOBoardIndex] != READ_SIGN)
+                {
+                    if (!serialPort.IsOpen) serialPort.Open();
+                    AutoSendTicketsOrCoins(IOBoardIndex);
+                    SetWriteUARTData(IOBoardIndex);
+                    serialPort.Write(UART_Write_buf[IOBoardIndex], 0, iWriteLen[IOBoardIndex]);
+                    iWriteOrRead[IOBoardIndex] = READ_SIGN;
+                }
+            }
+            catch (System.Exception)
+            {
+                // A port that cannot be opened, written or read is closed and tried again with the
+                // frame sent after the timeout below.
+                serialPort.Close();
+                iWriteOrRead[IOBoardIndex] = READ_SIGN;
+            }
+            // After 2 seconds without a good reply, the inputs are reset, ComError is set and the
+            // next frame is sent.
             if (fPassTime[IOBoardIndex] >= 2.0f)
             {
                 //复位读取的值为0
@@ -788,8 +832,7 @@ public class Framework_COM_Manager : MonoBehaviour
     /// <param name="Name">按键名称</param>
     public int GetData(string Name, int IOBoardIndex = 0)
     {
-        // IsSuccessRec is never set to true in this file, so unless that happens these overloads
-        // return -1 or false.
+        // These overloads return -1 or false until a reply passes the checksum.
         if (IsSuccessRec)
         {
             int result = 0;

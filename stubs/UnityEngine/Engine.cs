@@ -38,6 +38,8 @@ namespace UnityEngine
         public static event Action FrameUpdate;
         /// <summary>Runs at the end of each frame, after the text lines (device stand-ins).</summary>
         public static event Action FrameEnd;
+        /// <summary>Runs when a run starts, before its first scene loads (device stand-ins).</summary>
+        public static event Action RunStarted;
         /// <summary>Runs when a run ends; the host decides what follows (exit, or a test's next run).</summary>
         public static event Action RunEnded;
         public static bool Running { get; private set; }
@@ -108,6 +110,7 @@ namespace UnityEngine
             s_TimeScale = 1f;
             Input.Reset();
             s_Shown.Clear();
+            Guard(RunStarted);
             s_PendingScene = scene;
             LoadPendingScene();
         }
