@@ -429,27 +429,7 @@ public class Framework_UART_Manager : MonoBehaviour
 
                 if (UART_ReadDataCheckSumOK(IOBoardIndex))
                 {
-                    IsSuccessRec[IOBoardIndex] = true;
-                    fPassTime[IOBoardIndex] = 0;
-                    mCheckSumErrorTime[IOBoardIndex] = 0;
-                    ComError[IOBoardIndex] = false;
-                    iWriteOrRead[IOBoardIndex] = WRITE_SIGN;
-                    // The sequence number only advances on a good reply, so a frame that gets no
-                    // good reply is resent with the same number.
-                    miPCsendFrames[IOBoardIndex]++;
-                    if (miPCsendFrames[IOBoardIndex] > 250)
-                        miPCsendFrames[IOBoardIndex] = 1;
-
-                    fTotal[IOBoardIndex]++;
-                    // The rate is good replies divided by seconds since startup, so it is an
-                    // average over the whole run, not a current rate.
-                    fFPS[IOBoardIndex] = fTotal[IOBoardIndex] / Time.time;
-
-                    // Payouts already in the frame are subtracted from the pending count only
-                    // after the board has returned a valid reply.
-                    ClearSendTicketsOrCoins(IOBoardIndex);
-                    Read_UART_Analyse(IOBoardIndex);
-                    Deal_Input_CMD(IOBoardIndex);
+                    GoodReply(IOBoardIndex);
                 }
                 else
                 {
@@ -492,6 +472,35 @@ public class Framework_UART_Manager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// A reply passed the checksum: the link is up, the board goes back to write and its inputs are
+    /// taken.
+    /// </summary>
+    private void GoodReply(int IOBoardIndex)
+    {
+        IsSuccessRec[IOBoardIndex] = true;
+        fPassTime[IOBoardIndex] = 0;
+        mCheckSumErrorTime[IOBoardIndex] = 0;
+        ComError[IOBoardIndex] = false;
+        iWriteOrRead[IOBoardIndex] = WRITE_SIGN;
+        // The sequence number only advances on a good reply, so a frame that gets no
+        // good reply is resent with the same number.
+        miPCsendFrames[IOBoardIndex]++;
+        if (miPCsendFrames[IOBoardIndex] > 250)
+            miPCsendFrames[IOBoardIndex] = 1;
+
+        fTotal[IOBoardIndex]++;
+        // The rate is good replies divided by seconds since startup, so it is an
+        // average over the whole run, not a current rate.
+        fFPS[IOBoardIndex] = fTotal[IOBoardIndex] / Time.time;
+
+        // Payouts already in the frame are subtracted from the pending count only
+        // after the board has returned a valid reply.
+        ClearSendTicketsOrCoins(IOBoardIndex);
+        Read_UART_Analyse(IOBoardIndex);
+        Deal_Input_CMD(IOBoardIndex);
+    }
+
     IEnumerator IEUART_COM(int IOBoardIndex)
     {
         while (true)
@@ -508,18 +517,7 @@ public class Framework_UART_Manager : MonoBehaviour
                     iReadReturnLen[IOBoardIndex] += serialPort.Read(UART_Read_buf[IOBoardIndex], iReadReturnLen[IOBoardIndex], UART_Read_buf[IOBoardIndex].Length - iReadReturnLen[IOBoardIndex]);
                     if (UART_ReadDataCheckSumOK(IOBoardIndex))
                     {
-                        IsSuccessRec[IOBoardIndex] = true;
-                        fPassTime[IOBoardIndex] = 0;
-                        ComError[IOBoardIndex] = false;
-                        iWriteOrRead[IOBoardIndex] = WRITE_SIGN;
-                        miPCsendFrames[IOBoardIndex]++;
-                        if (miPCsendFrames[IOBoardIndex] > 250)
-                            miPCsendFrames[IOBoardIndex] = 1;
-                        fTotal[IOBoardIndex]++;
-                        fFPS[IOBoardIndex] = fTotal[IOBoardIndex] / Time.time;
-                        ClearSendTicketsOrCoins(IOBoardIndex);
-                        Read_UART_Analyse(IOBoardIndex);
-                        Deal_Input_CMD(IOBoardIndex);
+                        GoodReply(IOBoardIndex);
                     }
                 }
                 // Open_SIGN and WRITE_SIGN both send the next frame, opening the port first when it
