@@ -433,19 +433,7 @@ public class Framework_UART_Manager : MonoBehaviour
                 }
                 else
                 {
-                    mCheckSumErrorTime[IOBoardIndex]++;
-                    fPassTime[IOBoardIndex] = 0;
-                    // More than 6 bad checksums in a row, that is 7 or more, raise ComError. The
-                    // counter resets on any good reply.
-                    if (mCheckSumErrorTime[IOBoardIndex] > 6)
-                    {
-                        ComError[IOBoardIndex] = true;
-                    }
-                    else
-                    {
-                        ComError[IOBoardIndex] = false;
-                    }
-                    iWriteOrRead[IOBoardIndex] = WRITE_SIGN;
+                    BadReply(IOBoardIndex);
                 }
             }
             else if (iUartRtn == -2)
@@ -501,6 +489,26 @@ public class Framework_UART_Manager : MonoBehaviour
         Deal_Input_CMD(IOBoardIndex);
     }
 
+    /// <summary>
+    /// A reply failed the checksum: it is counted and the frame is sent again.
+    /// </summary>
+    private void BadReply(int IOBoardIndex)
+    {
+        mCheckSumErrorTime[IOBoardIndex]++;
+        fPassTime[IOBoardIndex] = 0;
+        // More than 6 bad checksums in a row, that is 7 or more, raise ComError. The
+        // counter resets on any good reply.
+        if (mCheckSumErrorTime[IOBoardIndex] > 6)
+        {
+            ComError[IOBoardIndex] = true;
+        }
+        else
+        {
+            ComError[IOBoardIndex] = false;
+        }
+        iWriteOrRead[IOBoardIndex] = WRITE_SIGN;
+    }
+
     IEnumerator IEUART_COM(int IOBoardIndex)
     {
         while (true)
@@ -511,13 +519,18 @@ public class Framework_UART_Manager : MonoBehaviour
             IsSuccessRec[IOBoardIndex] = false;
             try
             {
-                if (iWriteOrRead[IOBoardIndex] == READ_SIGN && serialPort.BytesToRead > 0)
+                if (iWriteOrRead[IOBoardIndex] == READ_SIGN && serialPort.IsOpen && serialPort.BytesToRead > 0)
                 {
-                    // Bytes are gathered after those already held until a whole reply is there.
-                    iReadReturnLen[IOBoardIndex] += serialPort.Read(UART_Read_buf[IOBoardIndex], iReadReturnLen[IOBoardIndex], UART_Read_buf[IOBoardIndex].Length - iReadReturnLen[IOBoardIndex]);
+                    // Bytes are gathered until one reply's length is held; what follows stays in the
+                    // port for the next frame. The check uses up a whole reply, good or bad.
+                    iReadReturnLen[IOBoardIndex] += serialPort.Read(UART_Read_buf[IOBoardIndex], iReadReturnLen[IOBoardIndex], iReadLen[IOBoardIndex] - iReadReturnLen[IOBoardIndex]);
                     if (UART_ReadDataCheckSumOK(IOBoardIndex))
                     {
                         GoodReply(IOBoardIndex);
+                    }
+                    else if (iReadReturnLen[IOBoardIndex] == 0)
+                    {
+                        BadReply(IOBoardIndex);
                     }
                 }
                 // Open_SIGN and WRITE_SIGN both send the next frame, opening the port first when it
@@ -531,7 +544,7 @@ public class Framework_UART_Manager : MonoBehaviour
                     iWriteOrRead[IOBoardIndex] = READ_SIGN;
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception e) when (e is IOException || e is System.UnauthorizedAccessException || e is System.TimeoutException)
             {
                 // A port that cannot be opened, written or read is closed and tried again with the
                 // frame sent after the timeout below.
@@ -539,10 +552,11 @@ public class Framework_UART_Manager : MonoBehaviour
                 iWriteOrRead[IOBoardIndex] = READ_SIGN;
             }
 
-            // After 2 seconds without a good reply, inputs are reset, ComError is set and the next
-            // frame is sent.
+            // After 2 seconds without a good reply, inputs are reset, ComError is set, the bytes held
+            // are dropped and the next frame is sent.
             if (fPassTime[IOBoardIndex] >= 2f)
             {
+                iReadReturnLen[IOBoardIndex] = 0;
                 for (iLoop = 0; iLoop < UART_Read_ControlData[IOBoardIndex].Length; iLoop++)
                 {
                     UART_Read_ControlData[IOBoardIndex][iLoop].SetValue(0);

@@ -1,5 +1,9 @@
 // J24: the I/O board over a serial port, the stand-in board answering on a socat pseudo-terminal that
 // Config.ini's comX names: Framework_UART_Manager's serial path and Framework_COM_Manager.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Threading;
 using AndroidSide;
 using UnityEngine;
@@ -67,19 +71,100 @@ public class SerialTests
         }
     }
 
+    /// <summary>A board of the test's own on a socat pseudo-terminal: the n-th frame the program writes
+    /// (n from 0) gets answer(n) in one write, as a real line can run replies together.</summary>
+    sealed class RawBoard : IDisposable
+    {
+        readonly Process m_Socat;
+
+        public RawBoard(string port, int frameLength, Func<int, byte[]> answer)
+        {
+            m_Socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + port + " STDIO") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(port), 5000));
+            Stream from = m_Socat.StandardOutput.BaseStream, to = m_Socat.StandardInput.BaseStream;
+            new Thread(() =>
+            {
+                var frame = new byte[frameLength];
+                try
+                {
+                    for (int n = 0; ; n++)
+                    {
+                        for (int got = 0, r; got < frameLength; got += r)
+                            if ((r = from.Read(frame, got, frameLength - got)) <= 0) return;
+                        byte[] reply = answer(n);
+                        to.Write(reply, 0, reply.Length);
+                        to.Flush();
+                    }
+                }
+                catch (IOException) { }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose()
+        {
+            m_Socat.Kill();
+            m_Socat.WaitForExit();
+        }
+    }
+
+    /// <summary>A reply of that length with Coin0 (its first field) set, its checksum right or wrong.</summary>
+    static byte[] Reply(int length, byte coin0, bool good = true)
+    {
+        var reply = new byte[length];
+        reply[0] = 0xAA;
+        reply[1] = coin0;
+        reply[length - 1] = (byte)(~reply.Take(length - 1).Sum(b => b) + (good ? 0 : 1));
+        return reply;
+    }
+
+    static int Coin0(string section) => section == "UART" ? Framework_UART_Manager.instance.GetData("Coin0") : Framework_COM_Manager.instance.GetData("Coin0");
+
+    [Theory]
+    [InlineData("UART", 8, 15)]
+    [InlineData("COM", 10, 16)]
+    public void AReplyRunTogetherWithTheNextIsReadOnce(string section, int frameLength, int replyLength)
+    {
+        string port = "/tmp/dravalix-test-" + Guid.NewGuid().ToString("N");
+        using (var h = Serial(section, port))
+        using (new RawBoard(port, frameLength, n => n == 0 ? Reply(replyLength, 1).Concat(Reply(replyLength, 0)).ToArray() : Reply(replyLength, 0)))
+        {
+            h.Boot("Main");
+            int read = 0;
+            Wait.Until(() => (read += Coin0(section) == 1 ? 1 : 0) < 0, 2);
+            Assert.Equal(1, read);
+            Assert.Equal(0, Coin0(section));
+        }
+    }
+
+    [Theory]
+    [InlineData("UART", 8, 15)]
+    [InlineData("COM", 10, 16)]
+    public void ABadReplyIsCountedAndTheFrameSentAgain(string section, int frameLength, int replyLength)
+    {
+        string port = "/tmp/dravalix-test-" + Guid.NewGuid().ToString("N");
+        using (var h = Serial(section, port))
+        using (new RawBoard(port, frameLength, n => Reply(replyLength, 2, n != 0)))
+        {
+            h.Boot("Main");
+            bool error = false;
+            Assert.True(Wait.Until(() => (error |= (section == "UART" ? Framework_UART_Manager.instance.ComError : Framework_COM_Manager.instance.ComError)[0]) || Coin0(section) == 2));
+            Assert.False(error);
+        }
+    }
+
     [Fact]
     public void APortThatDoesNotOpenRaisesComErrorAndIsTriedAgain()
     {
-        using (var h = Serial("UART", "/tmp/dravalix-no-such-port/" + System.Guid.NewGuid().ToString("N")))
+        string port = "/tmp/dravalix-test-" + Guid.NewGuid().ToString("N");
+        using (var h = Serial("UART", port))
         {
             h.Boot("Main");
             h.Seconds(2.1f);
             var uart = Framework_UART_Manager.instance;
             Assert.True(uart.ComError[0]);
             Assert.Equal(-1, uart.GetData("Coin0"));
-            int frames = uart.fRunFrames[0];
-            h.Seconds(2.1f);
-            Assert.True(uart.fRunFrames[0] > frames);
+            using (new RawBoard(port, 8, n => Reply(15, 0)))
+                Assert.True(Wait.Until(() => !uart.ComError[0], 5));
         }
     }
 }

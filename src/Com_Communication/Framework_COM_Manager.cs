@@ -146,6 +146,7 @@ public class Framework_COM_Manager : MonoBehaviour
 
 
     float[] fPassTime;
+    int[] mCheckSumErrorTime;       //连续校验和错误的次数
     int[] iWriteOrRead;             //发送、读取、初始化操作（COM口每秒能交换数据1000+次）
     const int WRITE_SIGN = 1;
     const int READ_SIGN = 2;
@@ -194,6 +195,7 @@ public class Framework_COM_Manager : MonoBehaviour
         iReadLen = new int[GlobalSetting.IOBoardCount];
         iReadReturnLen = new int[GlobalSetting.IOBoardCount];
         fPassTime = new float[GlobalSetting.IOBoardCount];
+        mCheckSumErrorTime = new int[GlobalSetting.IOBoardCount];
         iWriteOrRead = new int[GlobalSetting.IOBoardCount];
 
         miPCsendFrames = new int[GlobalSetting.IOBoardCount];
@@ -479,14 +481,16 @@ public class Framework_COM_Manager : MonoBehaviour
             IsSuccessRec = false;
             try
             {
-                if (iWriteOrRead[IOBoardIndex] == READ_SIGN && serialPort.BytesToRead > 0)
+                if (iWriteOrRead[IOBoardIndex] == READ_SIGN && serialPort.IsOpen && serialPort.BytesToRead > 0)
                 {
-                    // Bytes are gathered after those already held until a whole reply is there.
-                    iReadReturnLen[IOBoardIndex] += serialPort.Read(UART_Read_buf[IOBoardIndex], iReadReturnLen[IOBoardIndex], UART_Read_buf[IOBoardIndex].Length - iReadReturnLen[IOBoardIndex]);
+                    // Bytes are gathered until one reply's length is held; what follows stays in the
+                    // port for the next frame. The check uses up a whole reply, good or bad.
+                    iReadReturnLen[IOBoardIndex] += serialPort.Read(UART_Read_buf[IOBoardIndex], iReadReturnLen[IOBoardIndex], iReadLen[IOBoardIndex] - iReadReturnLen[IOBoardIndex]);
                     if (UART_ReadDataCheckSumOK(IOBoardIndex))
                     {
                         IsSuccessRec = true;
                         fPassTime[IOBoardIndex] = 0;
+                        mCheckSumErrorTime[IOBoardIndex] = 0;
                         ComError[IOBoardIndex] = false;
                         iWriteOrRead[IOBoardIndex] = WRITE_SIGN;
                         miPCsendFrames[IOBoardIndex]++;
@@ -497,6 +501,15 @@ public class Framework_COM_Manager : MonoBehaviour
                         ClearSendTicketsOrCoins(IOBoardIndex);
                         Read_UART_Analyse(IOBoardIndex);
                         Deal_Input_CMD(IOBoardIndex);
+                    }
+                    else if (iReadReturnLen[IOBoardIndex] == 0)
+                    {
+                        // A bad reply is counted and the frame sent again; more than 6 in a row
+                        // raise ComError.
+                        mCheckSumErrorTime[IOBoardIndex]++;
+                        fPassTime[IOBoardIndex] = 0;
+                        ComError[IOBoardIndex] = mCheckSumErrorTime[IOBoardIndex] > 6;
+                        iWriteOrRead[IOBoardIndex] = WRITE_SIGN;
                     }
                 }
                 // Open_SIGN and WRITE_SIGN both send the next frame, opening the port first when it
@@ -510,17 +523,18 @@ public class Framework_COM_Manager : MonoBehaviour
                     iWriteOrRead[IOBoardIndex] = READ_SIGN;
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception e) when (e is System.IO.IOException || e is System.UnauthorizedAccessException || e is System.TimeoutException)
             {
                 // A port that cannot be opened, written or read is closed and tried again with the
                 // frame sent after the timeout below.
                 serialPort.Close();
                 iWriteOrRead[IOBoardIndex] = READ_SIGN;
             }
-            // After 2 seconds without a good reply, the inputs are reset, ComError is set and the
-            // next frame is sent.
+            // After 2 seconds without a good reply, the inputs are reset, ComError is set, the bytes
+            // held are dropped and the next frame is sent.
             if (fPassTime[IOBoardIndex] >= 2.0f)
             {
+                iReadReturnLen[IOBoardIndex] = 0;
                 //复位读取的值为0
                 for (iLoop = 0; iLoop < UART_Read_ControlData[IOBoardIndex].Length; iLoop++)
                 {
@@ -716,9 +730,7 @@ public class Framework_COM_Manager : MonoBehaviour
         //如果最前端的AA和接收区起始位置不同，则清理不正确的数据，把AA前对齐。
         if (temp2 != 0)
         {
-            // This shift copies only temp2 bytes, not all of them, so bytes after the first
-            // 2*temp2 positions are not moved down.
-            for (j = 0; j < temp2; j++)
+            for (j = 0; j < iReadReturnLen[IOBoardIndex] - temp2; j++)
             {
                 UART_Read_buf[IOBoardIndex][j] = UART_Read_buf[IOBoardIndex][j + temp2];
             }
