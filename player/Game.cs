@@ -115,12 +115,5 @@ namespace Player
             quad.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
             quad.AddComponent<ShowBackState>();
         }
-
-        static BufButton Button(string name, GameObject parent, KeyCode key)
-        {
-            BufButton b = Obj(name, parent).AddComponent<BufButton>();
-            Set(b, "eKey0", key);
-            return b;
-        }
     }
 }

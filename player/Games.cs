@@ -122,9 +122,9 @@ namespace Player
                 power.uiAllcs = ui;
                 power.powerRender = meter;
                 GameObject sheet = Obj("PowerSprite" + i, ui.gameObject, i == 0 ? -6 : 6, -4.6f);
-                sheet.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent")) { mainTexture = Resources.Load<Texture2D>("PowerMeter") };
+                sheet.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent")) { mainTexture = Resources.Load<Texture2D>("Textures_EN/PowerMeter") };
                 power.mySprite = sheet.AddComponent<DRAVALIX_Sprite>();
-                power.mySprite.spriteData = Resources.Load<TextAsset>("PowerMeter");
+                power.mySprite.spriteData = Resources.Load<TextAsset>("Textures_EN/PowerMeter");
                 sheet.AddComponent<UIPScaleBigSmall>().changeMulti = 1.2f;
             }
         }

@@ -58,12 +58,5 @@ namespace Player
             test.moveSpeedInput = speed;
             test.delayInput = delay;
         }
-
-        static BufButton Button(string name, GameObject parent, KeyCode key)
-        {
-            BufButton b = Obj(name, parent).AddComponent<BufButton>();
-            Set(b, "eKey0", key);
-            return b;
-        }
     }
 }

@@ -66,6 +66,7 @@ public class DRAVALIX_SoundManage : MonoBehaviour
         }
         AudioSource source = NewSource(clip, iChannel, fVolume, false);
         source.Play();
+        listEffect.RemoveAll(s => s == null);
         listEffect.Add(source);
         Destroy(source, clip.length);
     }
@@ -130,23 +131,6 @@ public class DRAVALIX_SoundManage : MonoBehaviour
             {
                 source.mute = bMute;
             }
-        }
-    }
-
-    void Update()
-    {
-        //物件被删除后停止它的音乐
-        List<GameObject> listGone = new List<GameObject>();
-        foreach (GameObject obj in dicMusic.Keys)
-        {
-            if (obj == null)
-            {
-                listGone.Add(obj);
-            }
-        }
-        foreach (GameObject obj in listGone)
-        {
-            Stop(obj);
         }
     }
 }

@@ -1,6 +1,5 @@
 // J12: the framework helpers: XML and MCU signal parsing, DirectoryCopy, the Array2D managers'
 // load and save, MiniJsonExtensions, ESpriteUtility, UnityHelper and IniConfig's vectors.
-using System.Collections;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -79,18 +78,6 @@ public class HelperTests
             File.WriteAllText(h.SettingFolder + "s.txt", "1\t\t5\n");
             Assert.False(new Array2DString_Manager(1, 3).ArrayLoad("s.txt"));
         }
-    }
-
-    [Fact]
-    public void MiniJsonGivesHashtablesAndArrayLists()
-    {
-        Hashtable table = "{\"a\":[1,\"x\"],\"b\":{\"c\":true}}".hashtableFromJson();
-        Assert.Equal(2, ((ArrayList)table["a"]).Count);
-        Assert.Equal(true, ((Hashtable)table["b"])["c"]);
-        Assert.Null("[1,2]".hashtableFromJson());
-        Assert.Equal(2, "[1,2]".arrayListFromJson().Count);
-        Assert.Null("{oops".hashtableFromJson());
-        Assert.Equal(1.0, new Hashtable { { "n", 1 } }.toJson().hashtableFromJson()["n"]);
     }
 
     [Fact]

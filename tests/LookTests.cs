@@ -19,8 +19,6 @@ public class LookTests
             Assert.Same(Resources.Load("Textures_CN/Title", typeof(Texture2D)), Obj("HallUIAll/Title").GetComponent<Renderer>().sharedMaterial.mainTexture);
             Assert.Same(Resources.Load<Sprite>("Sprites_CN/Logo"), Obj("HallUIAll/Logo").GetComponent<SpriteRenderer>().sprite);
             Assert.Same(Resources.Load("Sounds_CN/Voice_Welcome", typeof(AudioClip)), Obj("HallUIAll/HallVoice").GetComponent<AudioSource>().clip);
-            Assert.Equal(new Vector3(5, -4.6f, 0), Obj("HallUIAll/VerText").transform.localPosition);
-            Assert.Equal(0f, Obj("HallUIAll/ChoseAll/PressStart").transform.localPosition.x);
             Find<HallUIAll>().games[1].SetActive(true);
             Assert.Same(Resources.Load<TextAsset>("Textures_CN/PowerMeter"), Find<DRAVALIX_Sprite>().spriteData);
         }

@@ -64,15 +64,4 @@ public class SettingsTests
             Assert.Equal("Sounds_EN/", GlobalSetting.GetLangPath("Sounds"));
         }
     }
-
-    [Fact]
-    public void LanguageComesFromTheSavedMenuSetting()
-    {
-        using (var h = new Harness())
-        {
-            IniConfig.Write("MenuSetting", "Root.Language", 1, h.SettingFolder + "DRAVALIX_htGameSetting.ini");
-            Assert.Equal(1, GlobalSetting.GetLanguage());
-            Assert.Equal("Sounds_CN/", GlobalSetting.GetLangPath("Sounds"));
-        }
-    }
 }

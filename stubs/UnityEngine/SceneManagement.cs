@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.SceneManagement over the scene registry that player/ fills.
+// Stand-in for UnityEngine.SceneManagement over the scene registry that player/ fills, and for
+// UnityEngine.EventSystems, which the code names only in a using.
 namespace UnityEngine.SceneManagement
 {
     public struct Scene
