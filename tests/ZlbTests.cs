@@ -61,7 +61,7 @@ public class ZlbTests
     }
 
     [Fact]
-    public void TheBoxCreditsCoinsOwesTicketsAndSetsTheClockButNoSeatIsEverLicensed()
+    public void TheBoxCreditsCoinsOwesTicketsAndSetsTheClockButTheLicenceServerAlwaysRefuses()
     {
         using (var h = new Harness())
         {
@@ -86,13 +86,10 @@ public class ZlbTests
             h.Seconds(6);
             Assert.Equal(2, h.Lines("[zlb] 00 00 73").Length);
 
-            foreach (string seat in new[] { "01", "02", "00" }) h.Console("zlb 08 " + seat + " 01");
+            foreach (string seat in new[] { "01", "02", "00" }) h.Console("zlb 08 " + seat + " 00");
             h.Console("zlb 10 00 01 02 03 04");
-            FieldInfo license = typeof(DRAVALIX_ZLB).GetField("License", BindingFlags.Instance | BindingFlags.NonPublic);
-            Assert.Equal((ushort)0, license.GetValue(DRAVALIX_ZLB.instance));
-            Assert.False(DRAVALIX_ZLB.instance.GetForbid(0) || DRAVALIX_ZLB.instance.GetForbid(1));
-            Assert.Equal(11223344u, ZLB_Info.MachinePermission);
-            Assert.DoesNotContain(File.ReadAllLines(h.SettingFolder + "Config.ini"), l => l.StartsWith("License") || l.StartsWith("MP"));
+            Assert.True(DRAVALIX_ZLB.instance.GetForbid(0) && DRAVALIX_ZLB.instance.GetForbid(1));
+            Assert.False(DRAVALIX_ZLB.instance.GetPermission(0) || DRAVALIX_ZLB.instance.GetPermission(1));
         }
     }
 

@@ -2,8 +2,9 @@
 // (`zlb <tag> <player> [bytes]`, hex) and reach the program off the main thread through
 // ReceiveMsgEvent, as a serial library delivers them; each frame the program writes is printed as
 // `[zlb] <state> <player> <tag> <data hex>`. The box is also the machine's licence server, and this
-// stand-in always refuses: a licence frame (tag 0x08) it delivers says "not licensed" and a
-// machine-permission frame (tag 0x10) never carries the granting state, whatever the console asks.
+// stand-in always refuses and never grants, whatever the console sends: it delivers each licence frame
+// (tag 0x08) with data 01, which DRAVALIX_ZLB reads as the seat forbidden, and each machine-permission
+// frame (tag 0x10) in state 0x40 with permission 0 (four zero bytes).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -83,8 +84,9 @@ namespace ZLB
         /// <summary>A frame from the box: kept as the current one and announced on a worker thread.</summary>
         public void Receive(byte tag, byte player, List<byte> data)
         {
-            if (tag == 0x08) data = new List<byte> { 0x00 };
-            var frame = new ZLBDataFormat(0x00, player, tag, (byte)data.Count, data);
+            if (tag == 0x08) data = new List<byte> { 0x01 };
+            if (tag == 0x10) data = new List<byte> { 0, 0, 0, 0 };
+            var frame = new ZLBDataFormat(tag == 0x10 ? (byte)0x40 : (byte)0x00, player, tag, (byte)data.Count, data);
             var thread = new Thread(() =>
             {
                 lock (m_Gate)
