@@ -196,8 +196,9 @@ public class ZlbTests
             Framework_GameInformation.AddInfor(0, "A", 3);
             foreach (string tag in new[] { "0B", "0C", "0D" }) h.Console("zlb " + tag + " 00");
             Assert.Equal(new[] { "[zlb] 80 00 0B 2C0100000500", "[zlb] 80 00 0C 00000700", "[zlb] 80 00 0D 0300000002000000" }, h.Lines("[zlb] 80"));
-            var menuExit = (Framework_Menu_Manager.MenuEvent)typeof(Framework_Menu_Manager).GetField("OnMenuEvent", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            menuExit(false, true);
+            h.Console("key M", 5);
+            h.Console("key UpArrow", 3);
+            h.Console("key RightArrow", 3);
             Assert.Equal("[zlb] 40 00 71 " + GlobalSetting.GetCoinsPerRound().ToString("X2") + "01" + GlobalSetting.GetMenuPayOut().ToString("X2") + "02" + Id0,
                 h.Lines("[zlb] 40 00 71").Single());
 
