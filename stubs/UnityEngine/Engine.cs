@@ -388,19 +388,6 @@ namespace UnityEngine
             return null;
         }
 
-        internal static void SendMessage(GameObject go, string method, object value, SendMessageOptions options)
-        {
-            bool found = false;
-            foreach (MonoBehaviour mb in go.m_Components.OfType<MonoBehaviour>().ToArray())
-            {
-                if (FindMethod(mb.GetType(), method) == null) continue;
-                found = true;
-                Call(mb, method, value);
-            }
-            if (!found && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + method + " has no receiver!");
-        }
-
         // ---------------------------------------------------------------- destruction
 
         internal static void Destroy(Object obj, float t)

@@ -311,8 +311,6 @@ namespace UnityEngine
         public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
         public Color backgroundColor = Color.black;
 
-        public static Camera main => GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>();
-
         float PixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
         float PixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
 
