@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InCubic, OutCubic, InCirc, OutCirc, Flash }
+    public enum Ease { Linear, OutQuad, InCubic, OutCubic, OutCirc, Flash }
 
     public abstract class Tween
     {
@@ -41,10 +41,8 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
                 case Ease.InCubic: return t * t * t;
                 case Ease.OutCubic: { float u = 1f - t; return 1f - u * u * u; }
-                case Ease.InCirc: return 1f - (float)Math.Sqrt(Math.Max(0f, 1f - t * t));
                 case Ease.OutCirc: { float u = t - 1f; return (float)Math.Sqrt(Math.Max(0f, 1f - u * u)); }
                 case Ease.Flash: return t >= 1f ? 1f : ((int)(t * 4f) % 2 == 0 ? t : 0f);
                 default: { float u = 1f - t; return 1f - u * u; }
@@ -95,8 +93,6 @@ namespace DG.Tweening
             }
             return killed.Length;
         }
-
-        public static int TotalPlayingTweens() => s_Tweens.Count;
     }
 
     public static class TweenSettingsExtensions

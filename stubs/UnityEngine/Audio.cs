@@ -8,9 +8,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; private set; }
-        public int frequency { get; private set; } = 44100;
-        public int channels { get; private set; } = 1;
-        public int samples => (int)(length * frequency);
 
         /// <summary>Reads the length from a RIFF/WAVE header (fmt and data chunks).</summary>
         internal static AudioClip FromWav(string name, byte[] wav)
@@ -22,12 +19,7 @@ namespace UnityEngine
             {
                 string id = Encoding.ASCII.GetString(wav, p, 4);
                 int size = BitConverter.ToInt32(wav, p + 4);
-                if (id == "fmt " && p + 20 <= wav.Length)
-                {
-                    clip.channels = BitConverter.ToInt16(wav, p + 10);
-                    clip.frequency = BitConverter.ToInt32(wav, p + 12);
-                    byteRate = BitConverter.ToInt32(wav, p + 16);
-                }
+                if (id == "fmt " && p + 20 <= wav.Length) byteRate = BitConverter.ToInt32(wav, p + 16);
                 else if (id == "data" && byteRate > 0) clip.length = (float)size / byteRate;
                 p += 8 + size + (size & 1);
             }
@@ -42,7 +34,6 @@ namespace UnityEngine
         public bool loop;
         public bool mute;
         public bool playOnAwake = true;
-        public float pitch = 1f;
         public float panStereo;
         bool m_Playing;
         float m_StartedAt;
@@ -79,14 +70,7 @@ namespace UnityEngine
             Engine.Print("[sound] " + m_Clip.name);
         }
 
-        public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
-        public void PlayOneShot(AudioClip c, float volumeScale)
-        {
-            if (c != null) Engine.Print("[sound] " + c.name);
-        }
-
         public void Stop() => m_Playing = false;
-        public void Pause() => m_Playing = false;
 
         internal override void Activated()
         {

@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isTrigger;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         internal bool Live => m_Enabled && !m_Destroyed && gameObject.activeInHierarchy;
     }

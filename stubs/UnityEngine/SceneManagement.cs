@@ -6,15 +6,11 @@ namespace UnityEngine.SceneManagement
     {
         public int buildIndex { get; internal set; }
         public string name => Engine.SceneName(buildIndex);
-        public bool isLoaded => buildIndex == Engine.s_CurrentScene;
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     /// <summary>A load happens at the end of the frame, as DESIGN.md's engine says.</summary>
     public static class SceneManager
     {
-        public static int sceneCountInBuildSettings => Engine.SceneCount;
         public static Scene GetActiveScene() => new Scene { buildIndex = Engine.s_CurrentScene };
         public static void LoadScene(int sceneBuildIndex) => Engine.RequestScene(sceneBuildIndex, null);
         public static void LoadScene(string sceneName) => Engine.RequestScene(Index(sceneName), null);

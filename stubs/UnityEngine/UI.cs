@@ -11,8 +11,6 @@ namespace UnityEngine.Events
     {
         readonly List<Action<T0>> m_Listeners = new List<Action<T0>>();
         public void AddListener(Action<T0> call) => m_Listeners.Add(call);
-        public void RemoveListener(Action<T0> call) => m_Listeners.Remove(call);
-        public void RemoveAllListeners() => m_Listeners.Clear();
         public void Invoke(T0 arg)
         {
             foreach (Action<T0> a in m_Listeners.ToArray()) a(arg);
