@@ -10,7 +10,7 @@ public class GameManager : MonoBehaviour {
 	public static bool[] playerTurnLeft=new bool[2],playerTurnRight=new bool[2];
 	/// <summary>
 	/// Speed counters, each held between 0 and 4: raised by one per turntable packet and lowered by
-	/// one each frame in LateUpdate.
+	/// one each frame in LateUpdate; without the turntable listener, 4 while a BufButton is held, else 0.
 	/// </summary>
 	public static float[] playerTurnLeftSpeed=new float[2],playerTurnRightSpeed=new float[2];
 	public static int[] turnLeftSpeed=new int[2],turnRightSpeed=new int[2];
@@ -361,6 +361,11 @@ public class GameManager : MonoBehaviour {
 
             playerTurnLeft[1] = left1.BKeyDown;
             playerTurnRight[1] = right1.BKeyDown;
+        }
+        for (int i = 0; i < 2 && akeyNodeMg == null; i++)
+        {
+            playerTurnLeftSpeed[i] = playerTurnLeft[i] ? 4 : 0;
+            playerTurnRightSpeed[i] = playerTurnRight[i] ? 4 : 0;
         }
 
         if (Input.GetKeyDown(KeyCode.F1))

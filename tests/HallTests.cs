@@ -107,10 +107,10 @@ public class HallTests
         {
             IniConfig.Write("GAMEMODE", "TurnTableMode", 0, h.SettingFolder + "Config.ini");
             h.Boot("Main");
-            h.Step(2);
-            h.Console("key D 0.2", 2);
-            Assert.True(GameManager.playerTurnRight[0]);
-            Assert.False(GameManager.playerTurnLeft[0]);
+            h.Step(40);
+            NoTestPress();
+            h.Console("key A 0.3", 30);
+            Assert.Equal(1, Find<ChoseAll>().gameIndex);
         }
     }
 
