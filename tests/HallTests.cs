@@ -85,10 +85,11 @@ public class HallTests
         {
             h.Boot("Main");
             h.Step(2);
+            ConsoleInput.Enqueue("turn l 0.2");
             h.Console("turn j 0.2");
             Assert.Equal(3f, GameManager.playerTurnLeftSpeed[1]);
             Assert.True(GameManager.GetPlayerTurnLeft(1));
-            Assert.False(GameManager.GetPlayerTurnLeft(0));
+            Assert.True(GameManager.GetPlayerTurnRight(0));
             h.Step(11);
             Assert.Equal(3f, GameManager.playerTurnLeftSpeed[1]);
             h.Step(1);

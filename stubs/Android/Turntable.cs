@@ -1,8 +1,9 @@
 // Stand-in for the turntables behind com.dravalix.sensor.node.DevNodeManager, a device: the console's
 // `turn <char> [seconds]` makes a turntable send that byte (g/l: player 1 left/right from node "_a",
 // j/i: player 2 from node "_b"; a node without a suffix sends all four) every read delay, for that
-// long or one frame. Each packet goes to the manager's IDataReceive listener on a worker thread,
-// and readLastData gives the byte being sent, 0 when the turntable stands still.
+// long or one frame. Each turntable keeps its own byte, so both can turn at once. Each packet goes to
+// the manager's IDataReceive listener on a worker thread, and readLastData gives the byte being sent
+// (player 1's first on a node without a suffix), 0 when the turntables stand still.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,13 +17,13 @@ namespace AndroidSide
     public class DevNodeManager
     {
         static readonly List<DevNodeManager> s_Started = new List<DevNodeManager>();
-        static byte s_Byte;
-        static float s_Until = float.NegativeInfinity;
+        static readonly byte[] s_Byte = new byte[2];
+        static readonly float[] s_Until = { float.NegativeInfinity, float.NegativeInfinity };
 
         readonly AndroidJavaProxy m_Listener;
         string m_Path = "";
         int m_ReadDelay = 10;
-        float m_Carry;
+        readonly float[] m_Carry = new float[2];
 
         public DevNodeManager(object activity, int type) : this(activity, type, null) { }
 
@@ -35,11 +36,12 @@ namespace AndroidSide
         public static void Install() =>
             ConsoleInput.Commands["turn"] = w => Turn(w[1][0], w.Length > 2 ? float.Parse(w[2], CultureInfo.InvariantCulture) : 0f);
 
-        /// <summary>The turntables send that byte from the next frame on, for that many seconds or one frame.</summary>
+        /// <summary>The byte's turntable sends it from the next frame on, for that many seconds or one frame.</summary>
         public static void Turn(char c, float seconds)
         {
-            s_Byte = (byte)c;
-            s_Until = Time.unscaledTime + Math.Max(0f, seconds - Engine.FrameDelta);
+            int t = c == 'j' || c == 'i' ? 1 : 0;
+            s_Byte[t] = (byte)c;
+            s_Until[t] = Time.unscaledTime + Math.Max(0f, seconds - Engine.FrameDelta);
         }
 
         public object open(string path)
@@ -65,22 +67,22 @@ namespace AndroidSide
         bool Sends(byte b) =>
             m_Path.EndsWith("_a") ? b == 'g' || b == 'l' : m_Path.EndsWith("_b") ? b == 'j' || b == 'i' : true;
 
-        public byte[] readLastData() => new[] { Sending && Sends(s_Byte) ? s_Byte : (byte)0 };
+        public byte[] readLastData() => new[] { s_Byte.Where((b, t) => Sending(t) && Sends(b)).FirstOrDefault() };
 
-        static bool Sending => Time.unscaledTime < s_Until + 1e-4f;
+        static bool Sending(int t) => Time.unscaledTime < s_Until[t] + 1e-4f;
 
         /// <summary>Each frame, the packets of one frame's time, at one per read delay.</summary>
         static void Send()
         {
-            if (!Sending) return;
             DevNodeManager[] started;
             lock (s_Started) started = s_Started.ToArray();
-            foreach (DevNodeManager m in started.Where(m => m.m_Listener != null && m.Sends(s_Byte)))
+            for (int t = 0; t < 2; t++)
+            foreach (DevNodeManager m in started.Where(m => Sending(t) && m.m_Listener != null && m.Sends(s_Byte[t])))
             {
-                m.m_Carry += Engine.FrameDelta * 1000f;
-                int packets = (int)(m.m_Carry / m.m_ReadDelay);
-                m.m_Carry -= packets * m.m_ReadDelay;
-                var received = new byte[] { s_Byte };
+                m.m_Carry[t] += Engine.FrameDelta * 1000f;
+                int packets = (int)(m.m_Carry[t] / m.m_ReadDelay);
+                m.m_Carry[t] -= packets * m.m_ReadDelay;
+                var received = new byte[] { s_Byte[t] };
                 var worker = new Thread(() =>
                 {
                     for (int i = 0; i < packets; i++) m.m_Listener.Invoke("onReceive", new object[] { received, 1 });
