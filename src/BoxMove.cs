@@ -92,7 +92,8 @@ public class BoxMove : MonoBehaviour
                 iPlayerIndex = 1;
             else
                 iPlayerIndex = 0;
-            if (sceneAllcs.whichGame == 1)
+            if (sceneAllcs.whichGame == 1 && GameManager.gameState != GameState.over
+                && GameManager.gameState != GameState.leftGetScore && GameManager.gameState != GameState.rightGetScore)
                 sceneAllcs.gameAllcs.uiAllcs.AddPowerCount(iPlayerIndex, 1);
         }  
     }

@@ -39,17 +39,20 @@ public class GameVariantTests
             Assert.Equal(1, scene.whichGame);
             UIAll0 ui = scene.gameAllcs.uiAllcs;
             for (int i = 0; i < 10; i++) HitPaddle(scene, 1);
-            HitPaddle(scene, 0);
-            Assert.Equal(new[] { 1f, 10f }, ui.powerCount);
+            for (int i = 0; i < 3; i++) HitPaddle(scene, 0);
+            Assert.Equal(new[] { 3f, 10f }, ui.powerCount);
             Assert.Equal(1f, ui.biaoRender[1].material.GetFloat("_CutVal"));
             Assert.Contains("[texture] GameAll1/SceneAll/PlayerBlock1 = Paddle1_1", h.Output);
             Assert.DoesNotContain(h.Output, l => l.Contains("PlayerBlock0 = Paddle0_1"));
             scene.boxMovecs.transform.position = new Vector3(-7.5f, 0, 0);
             scene.boxMovecs.toLeft = true;
             h.Step(3);
-            Assert.Equal(0f, ui.powerCount[0]);
+            Assert.Equal(1f, ui.powerCount[0]);
             DRAVALIX_Sprite sprite = Find<DRAVALIX_Sprite>();
             Assert.True(sprite.isPlaying());
+            h.Seconds(2.5f);
+            Assert.Equal(GameState.leftServe, GameManager.gameState);
+            Assert.Equal(1f, ui.powerCount[0]);
             Assert.DoesNotContain(h.Output, l => l.StartsWith("Exception"));
         }
     }
