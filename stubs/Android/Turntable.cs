@@ -77,19 +77,19 @@ namespace AndroidSide
             DevNodeManager[] started;
             lock (s_Started) started = s_Started.ToArray();
             for (int t = 0; t < 2; t++)
-            foreach (DevNodeManager m in started.Where(m => Sending(t) && m.m_Listener != null && m.Sends(s_Byte[t])))
-            {
-                m.m_Carry[t] += Engine.FrameDelta * 1000f;
-                int packets = (int)(m.m_Carry[t] / m.m_ReadDelay);
-                m.m_Carry[t] -= packets * m.m_ReadDelay;
-                var received = new byte[] { s_Byte[t] };
-                var worker = new Thread(() =>
+                foreach (DevNodeManager m in started.Where(m => Sending(t) && m.m_Listener != null && m.Sends(s_Byte[t])))
                 {
-                    for (int i = 0; i < packets; i++) m.m_Listener.Invoke("onReceive", new object[] { received, 1 });
-                });
-                worker.Start();
-                worker.Join();
-            }
+                    m.m_Carry[t] += Engine.FrameDelta * 1000f;
+                    int packets = (int)(m.m_Carry[t] / m.m_ReadDelay);
+                    m.m_Carry[t] -= packets * m.m_ReadDelay;
+                    var received = new byte[] { s_Byte[t] };
+                    var worker = new Thread(() =>
+                    {
+                        for (int i = 0; i < packets; i++) m.m_Listener.Invoke("onReceive", new object[] { received, 1 });
+                    });
+                    worker.Start();
+                    worker.Join();
+                }
         }
     }
 }
