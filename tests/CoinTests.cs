@@ -33,6 +33,19 @@ public class CoinTests
     }
 
     [Fact]
+    public void TheOnScreenCoinButtonShownByTheCornerClickCreditsPlayerOne()
+    {
+        using (var h = new Harness())
+        {
+            h.Boot("Main");
+            h.Step(2);
+            h.Console("click 830 518");
+            h.Console("gui Coin", 2);
+            Assert.Equal(1, GlobalSetting.GetCoinIn(0));
+        }
+    }
+
+    [Fact]
     public void BoardCoinsAndServiceCoinsCreditPlayersWhileTheBoardAnswers()
     {
         using (var h = new Harness())

@@ -98,6 +98,10 @@ namespace UnityEngine
                     if (field == null) throw new ArgumentException("no InputField on " + w[1]);
                     field.EndEdit(string.Join(" ", w.Skip(2)));
                     break;
+                case "gui":
+                    bool timed = w.Length > 2 && float.TryParse(w[w.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out _);
+                    GUI.Press(string.Join(" ", w.Skip(1).Take(w.Length - (timed ? 2 : 1))), timed ? Seconds(w, w.Length - 1) : 0f);
+                    break;
                 case "battery":
                     SystemInfo.SetBattery(float.Parse(w[1], CultureInfo.InvariantCulture), (BatteryStatus)Enum.Parse(typeof(BatteryStatus), w[2], true));
                     break;

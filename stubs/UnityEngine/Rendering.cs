@@ -1,8 +1,9 @@
 // Stand-in for Unity's rendering side (UnityEngine.CoreModule, TextRenderingModule, IMGUIModule,
 // ParticleSystemModule): renderers, materials, textures (pixels kept, PNG written blank-capable),
 // meshes, cameras, TextMesh, fonts, text assets, particle systems and the immediate-mode GUI.
-// Nothing is drawn: values are kept as Unity keeps them, and the GUI's controls are never pressed.
+// Nothing is drawn: values are kept as Unity keeps them, and the GUI's controls are pressed by the console.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -405,24 +406,38 @@ namespace UnityEngine
         public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
     }
 
-    /// <summary>The immediate-mode GUI draws nothing here, so no control is ever pressed.</summary>
+    /// <summary>The immediate-mode GUI draws nothing here; the console presses the control that shows a text.</summary>
     public static class GUI
     {
+        static readonly Dictionary<string, float> s_Asked = new Dictionary<string, float>(), s_HeldUntil = new Dictionary<string, float>();
+
+        /// <summary>The control showing that text is pressed at its next drawing; a RepeatButton is held that many seconds, else one frame.</summary>
+        public static void Press(string text, float seconds) => s_Asked[text] = seconds;
+
+        internal static bool Pressed(string text, bool repeat = false)
+        {
+            if (repeat && s_HeldUntil.TryGetValue(text, out float until) && until > Engine.s_UnscaledTime - Engine.FrameDelta / 2) return true;
+            if (!s_Asked.TryGetValue(text, out float seconds)) return false;
+            s_Asked.Remove(text);
+            if (repeat) s_HeldUntil[text] = Engine.s_UnscaledTime + Math.Max(0f, seconds - Engine.FrameDelta);
+            return true;
+        }
+
         public delegate void WindowFunction(int id);
         public static Color contentColor { get; set; } = Color.white;
         public static Color color { get; set; } = Color.white;
-        public static bool Button(Rect position, string text) => false;
+        public static bool Button(Rect position, string text) => Pressed(text);
         public static void Label(Rect position, string text) { }
         public static void DragWindow(Rect position) { }
     }
 
     public static class GUILayout
     {
-        public static bool Button(string text, params GUILayoutOption[] options) => false;
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => false;
-        public static bool Button(GUIContent content, params GUILayoutOption[] options) => false;
-        public static bool RepeatButton(string text, params GUILayoutOption[] options) => false;
-        public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) => value;
+        public static bool Button(string text, params GUILayoutOption[] options) => GUI.Pressed(text);
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Pressed(text);
+        public static bool Button(GUIContent content, params GUILayoutOption[] options) => GUI.Pressed(content.text);
+        public static bool RepeatButton(string text, params GUILayoutOption[] options) => GUI.Pressed(text, true);
+        public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) => value != GUI.Pressed(content.text);
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static void Space(float pixels) { }
