@@ -2,6 +2,7 @@
 // keeps the program going across its own restarts, as Android relaunches the app; each run is a
 // child process (`--run`) reading the same standard input.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -54,9 +55,12 @@ namespace Player
         {
             Game.Setup();
             string restartFile = Environment.GetEnvironmentVariable(RestartFileVariable);
+            var unread = new List<string>();
             AndroidSystem.Relaunch = ms =>
             {
-                if (restartFile != null) File.WriteAllLines(restartFile, new[] { ms.ToString() }.Concat(ConsoleInput.TakeUnread()));
+                // Each restart asked for keeps what the ones before it took.
+                unread.AddRange(ConsoleInput.TakeUnread());
+                if (restartFile != null) File.WriteAllLines(restartFile, new[] { ms.ToString() }.Concat(unread));
             };
             foreach (string line in (Environment.GetEnvironmentVariable(PendingVariable) ?? "").Split('\n'))
                 if (line.Trim().Length > 0) ConsoleInput.Enqueue(line);
