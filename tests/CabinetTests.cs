@@ -12,10 +12,7 @@ public class CabinetTests
     {
         using (var h = new Harness())
         {
-            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "run");
-            Directory.CreateDirectory(dir);
-            string was = Directory.GetCurrentDirectory();
-            Directory.SetCurrentDirectory(dir);
+            string dir = "/mnt/sdcard/Android/data/" + h.Package + "/";
             try
             {
                 h.Boot("Main");
@@ -23,7 +20,7 @@ public class CabinetTests
                 h.Console("key T", 40);
                 Assert.Contains("[text] DRAVALIX_Framework_Root/Framework_FPS = FPS:60.00", h.Output);
                 h.Console("key Backspace");
-                string[] shots = Directory.GetFiles(Path.GetDirectoryName(dir), "*Screenshot.png");
+                string[] shots = Directory.GetFiles(dir, "*Screenshot.png");
                 Assert.Single(shots);
                 var png = new Texture2D(1, 1);
                 Assert.True(png.LoadImage(File.ReadAllBytes(shots[0])));
@@ -34,7 +31,7 @@ public class CabinetTests
                 h.Console("key F11");
                 Assert.Equal(1f, Time.timeScale);
             }
-            finally { Directory.SetCurrentDirectory(was); }
+            finally { if (Directory.Exists(dir)) Directory.Delete(dir, true); }
         }
     }
 

@@ -146,7 +146,8 @@ namespace UnityEngine
         }
         public static string streamingAssetsPath => Path.Combine(Root, "StreamingAssets");
         public static string dataPath => Path.Combine(Root, "Data");
-        public static string persistentDataPath => Path.Combine(Root, "Data");
+        /// <summary>As on Android: the package's folder on external storage, made at first use.</summary>
+        public static string persistentDataPath => Directory.CreateDirectory("/mnt/sdcard/Android/data/" + AndroidSide.AndroidSystem.PackageName + "/files").FullName;
 
         public static void Quit() => Engine.RequestQuit();
 
@@ -269,12 +270,13 @@ namespace UnityEngine
 
     public static class ScreenCapture
     {
-        /// <summary>Writes a blank PNG of the screen's size; a relative name is taken from the working folder.</summary>
+        /// <summary>Writes a blank PNG of the screen's size; a relative name is taken from persistentDataPath, as on Android.</summary>
         public static void CaptureScreenshot(string filename)
         {
             var tex = new Texture2D(Screen.width, Screen.height);
-            File.WriteAllBytes(Path.GetFullPath(filename), tex.EncodeToPNG());
-            Debug.Log("Screenshot written: " + Path.GetFullPath(filename));
+            string path = Path.GetFullPath(Path.Combine(Application.persistentDataPath, filename));
+            File.WriteAllBytes(path, tex.EncodeToPNG());
+            Debug.Log("Screenshot written: " + path);
         }
     }
 
