@@ -155,14 +155,14 @@ namespace UnityEngine
         public static void RunRealtime()
         {
             Stopwatch clock = Stopwatch.StartNew();
-            long next = 0;
+            double next = 0;
             while (Running)
             {
                 Frame();
-                next += (long)(FrameDelta * 1000);
-                long wait = next - clock.ElapsedMilliseconds;
+                next += FrameDelta * 1000.0;
+                double wait = next - clock.Elapsed.TotalMilliseconds;
                 if (wait > 0) Thread.Sleep((int)wait);
-                else if (wait < -250) next = clock.ElapsedMilliseconds;
+                else if (wait < -250) next = clock.Elapsed.TotalMilliseconds;
             }
         }
 
