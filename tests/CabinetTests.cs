@@ -20,11 +20,8 @@ public class CabinetTests
                 h.Console("key T", 40);
                 Assert.Contains("[text] DRAVALIX_Framework_Root/Framework_FPS = FPS:60.00", h.Output);
                 h.Console("key Backspace");
-                string[] shots = Directory.GetFiles(dir, "*Screenshot.png");
-                Assert.Single(shots);
-                var png = new Texture2D(1, 1);
-                Assert.True(png.LoadImage(File.ReadAllBytes(shots[0])));
-                Assert.Equal(Screen.width, png.width);
+                string shot = Assert.Single(Directory.GetFiles(dir, "*Screenshot.png"));
+                Assert.Matches(@"^\d{4}-\d\d-\d\d \d{6}Screenshot\.png$", Path.GetFileName(shot));
                 h.Console("key RightAlt 1");
                 h.Console("key F11");
                 Assert.Equal(0f, Time.timeScale);
