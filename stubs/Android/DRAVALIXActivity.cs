@@ -42,7 +42,7 @@ namespace AndroidSide
 
         public static int Get_miUSBReadRear() => IOBoard.Rear;
 
-        /// <summary>The activity runs the "date -s" command as root; here it is shown and the clock left alone.</summary>
+        /// <summary>The processor's name, from /proc/cpuinfo.</summary>
         public string getCpuName() => Field("/proc/cpuinfo", "model name", ':') ?? Field("/proc/cpuinfo", "Hardware", ':') ?? Environment.ProcessorCount + " processors";
 
         public string getOs() => (Field("/etc/os-release", "PRETTY_NAME", '=') ?? Environment.OSVersion.ToString()).Trim('"');

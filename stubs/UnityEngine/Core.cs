@@ -11,13 +11,8 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => Engine.FrameDelta * Engine.s_TimeScale;
-        public static float unscaledDeltaTime => Engine.FrameDelta;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time => Engine.s_Time;
         public static float unscaledTime => Engine.s_UnscaledTime;
-        public static float realtimeSinceStartup => Engine.s_UnscaledTime;
-        public static float timeSinceLevelLoad => Engine.s_Time - Engine.s_LevelLoadTime;
-        public static int frameCount => Engine.s_Frame;
         public static float timeScale
         {
             get { return Engine.s_TimeScale; }
@@ -29,7 +24,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
     }
@@ -101,13 +95,8 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => s_Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
-        public static bool anyKey => s_Held.Count > 0;
-        public static bool anyKeyDown => s_Down.Count > 0;
         /// <summary>Axes come from a joystick, and the cabinet stand-in has none.</summary>
         public static float GetAxis(string axisName) => 0f;
-        public static float GetAxisRaw(string axisName) => 0f;
-        public static bool GetMouseButton(int button) => button == 0 && s_MouseHeld;
         public static bool GetMouseButtonDown(int button) => button == 0 && s_MouseDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && s_MouseUp;
         public static Vector3 mousePosition => s_Mouse;
@@ -127,10 +116,7 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => true;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static string version => "1.0";
 
         static string s_Root;
         /// <summary>The repository: the nearest folder above the program that holds StreamingAssets.</summary>
@@ -163,7 +149,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Application.Log(LogType.Log, Text(message), Environment.StackTrace);
         public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Application.Log(LogType.Warning, Text(message), Environment.StackTrace);
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Application.Log(LogType.Error, Text(message), Environment.StackTrace);
@@ -183,7 +168,6 @@ namespace UnityEngine
         public static int height { get; private set; } = 520;
         public static bool fullScreen { get; set; } = true;
         public static int sleepTimeout { get; set; }
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static void SetResolution(int w, int h, bool full)
         {
             width = w;
@@ -198,8 +182,6 @@ namespace UnityEngine
         public const int SystemSetting = -2;
     }
 
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
@@ -208,7 +190,6 @@ namespace UnityEngine
     public static class AudioListener
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public enum BatteryStatus { Unknown, Charging, Discharging, NotCharging, Full }
@@ -263,9 +244,6 @@ namespace UnityEngine
             }
         }
 
-        public static string deviceUniqueIdentifier => Environment.MachineName;
-        public static string deviceModel => Environment.MachineName;
-        public static string operatingSystem => Environment.OSVersion.ToString();
     }
 
     public static class ScreenCapture

@@ -30,14 +30,13 @@ namespace UnityEngine
 
         internal static int s_CurrentScene = -1;
         internal static int s_Frame;
-        internal static float s_Time, s_UnscaledTime, s_TimeScale = 1f, s_LevelLoadTime;
+        internal static float s_Time, s_UnscaledTime, s_TimeScale = 1f;
 
         /// <summary>Each line the program shows; standard output unless a test takes it.</summary>
         public static Action<string> Output = line => { Console.Out.WriteLine(line); Console.Out.Flush(); };
         /// <summary>Runs once per frame after the scripts' Update (tweens and device stand-ins).</summary>
         public static event Action FrameUpdate;
         /// <summary>Runs at the end of each frame, after the text lines (device stand-ins).</summary>
-        public static event Action FrameEnd;
         /// <summary>Runs when a run starts, before its first scene loads (device stand-ins).</summary>
         public static event Action RunStarted;
         /// <summary>Runs when a run ends; the host decides what follows (exit, or a test's next run).</summary>
@@ -54,7 +53,6 @@ namespace UnityEngine
         /// <summary>Registers a scene under the next build index; build makes its objects.</summary>
         public static void RegisterScene(string name, Action build) => s_Scenes.Add(new KeyValuePair<string, Action>(name, build));
 
-        public static int SceneCount => s_Scenes.Count;
         public static int SceneIndex(string name) => s_Scenes.FindIndex(s => s.Key == name);
         public static string SceneName(int index) => index >= 0 && index < s_Scenes.Count ? s_Scenes[index].Key : "";
 
@@ -87,7 +85,6 @@ namespace UnityEngine
             foreach (GameObject go in s_Objects.ToArray())
                 if (go.m_Scene != DontDestroyScene && go.transform.parent == null) DestroyNow(go);
             s_CurrentScene = index;
-            s_LevelLoadTime = s_Time;
             Print("[scene] " + s_Scenes[index].Key);
             int first = s_Objects.Count;
             s_BuildingScene = index;
@@ -149,7 +146,6 @@ namespace UnityEngine
         }
 
         /// <summary>Steps frames until the given game time has passed (tests).</summary>
-        public static void StepSeconds(float seconds) => Step(Math.Max(1, (int)Math.Ceiling(seconds / FrameDelta)));
 
         /// <summary>Runs frames in real time at 60 a second until the run ends.</summary>
         public static void RunRealtime()
@@ -197,7 +193,6 @@ namespace UnityEngine
             }
             ResumeCoroutines(Coroutine.Kind.EndOfFrame);
             ShowTexts();
-            Guard(FrameEnd);
             if (s_PendingScene >= 0) LoadPendingScene();
             if (s_QuitRequested) Quit();
         }
@@ -660,7 +655,6 @@ namespace UnityEngine
         internal bool m_Done;
         public bool isDone => m_Done;
         public float progress => m_Done ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public sealed class Coroutine : YieldInstruction

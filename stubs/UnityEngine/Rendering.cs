@@ -17,8 +17,6 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public int sortingOrder { get; set; }
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
 
         public Material sharedMaterial
         {
@@ -41,15 +39,13 @@ namespace UnityEngine
             set { m_SharedMaterial = m_Instance = value; }
         }
 
-        public Material[] materials { get { return new[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
-
         public Bounds bounds
         {
             get
             {
                 Vector3 s = transform.lossyScale;
                 MeshFilter mf = GetComponent<MeshFilter>();
-                Vector3 size = mf != null && mf.sharedMesh != null ? Vector3.Scale(mf.sharedMesh.bounds.size, s) : s;
+                Vector3 size = mf != null && mf.mesh != null ? Vector3.Scale(mf.mesh.bounds.size, s) : s;
                 return new Bounds(transform.position, new Vector3(Math.Abs(size.x), Math.Abs(size.y), Math.Abs(size.z)));
             }
         }
@@ -61,11 +57,7 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] Color m_Color = Color.white;
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class Shader : Object
@@ -78,8 +70,6 @@ namespace UnityEngine
         [SerializeField] Texture m_MainTexture;
         [SerializeField] Color m_Color = Color.white;
         readonly System.Collections.Generic.Dictionary<string, float> m_Floats = new System.Collections.Generic.Dictionary<string, float>();
-        readonly System.Collections.Generic.Dictionary<string, Color> m_Colors = new System.Collections.Generic.Dictionary<string, Color>();
-        readonly System.Collections.Generic.Dictionary<string, Texture> m_Textures = new System.Collections.Generic.Dictionary<string, Texture>();
 
         public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
         public Material(Material source)
@@ -89,17 +79,13 @@ namespace UnityEngine
             m_MainTexture = source.m_MainTexture;
             m_Color = source.m_Color;
             mainTextureOffset = source.mainTextureOffset;
-            mainTextureScale = source.mainTextureScale;
             foreach (var f in source.m_Floats) m_Floats[f.Key] = f.Value;
-            foreach (var c in source.m_Colors) m_Colors[c.Key] = c.Value;
-            foreach (var t in source.m_Textures) m_Textures[t.Key] = t.Value;
         }
 
         public Shader shader { get; set; }
         public Texture mainTexture { get { return m_MainTexture; } set { m_MainTexture = value; } }
         public Color color { get { return m_Color; } set { m_Color = value; } }
         public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
 
         public void SetTextureOffset(string property, Vector2 offset)
         {
@@ -108,34 +94,19 @@ namespace UnityEngine
 
         public void SetFloat(string property, float value) => m_Floats[property] = value;
         public float GetFloat(string property) => m_Floats.TryGetValue(property, out float v) ? v : 0f;
-        public bool HasProperty(string property) => true;
-
-        public void SetColor(string property, Color value)
-        {
-            if (property == "_Color") m_Color = value;
-            else m_Colors[property] = value;
-        }
-        public Color GetColor(string property) => property == "_Color" ? m_Color : m_Colors.TryGetValue(property, out Color c) ? c : Color.clear;
 
         public void SetTexture(string property, Texture value)
         {
             if (property == "_MainTex") m_MainTexture = value;
-            else m_Textures[property] = value;
         }
-        public Texture GetTexture(string property) => property == "_MainTex" ? m_MainTexture : m_Textures.TryGetValue(property, out Texture t) ? t : null;
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
 
     public class Texture : Object
     {
         public virtual int width { get; protected set; }
         public virtual int height { get; protected set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     /// <summary>Keeps its pixels; EncodeToPNG writes them out, LoadImage reads a PNG's size (the art is blank).</summary>
@@ -143,14 +114,7 @@ namespace UnityEngine
     {
         Color32[] m_Pixels;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain)
-        {
-            Resize(width, height);
-            this.format = format;
-        }
-
-        public TextureFormat format { get; }
+        public Texture2D(int width, int height) => Resize(width, height);
 
         void Resize(int w, int h)
         {
@@ -165,10 +129,7 @@ namespace UnityEngine
             Array.Copy(colors, m_Pixels, colors.Length);
         }
         public Color32[] GetPixels32() => (Color32[])m_Pixels.Clone();
-        public void SetPixel(int x, int y, Color c) => m_Pixels[y * width + x] = c;
-        public Color GetPixel(int x, int y) => m_Pixels[y * width + x];
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
 
         public bool LoadImage(byte[] data)
         {
@@ -254,9 +215,8 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture == null ? "" : texture.name };
+            new Sprite { texture = texture, rect = rect, name = texture == null ? "" : texture.name };
     }
 
     public class Mesh : Object
@@ -294,11 +254,8 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         [SerializeField] Mesh m_Mesh;
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
         public Mesh mesh { get { return m_Mesh; } set { m_Mesh = value; } }
     }
-
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     /// <summary>Maps screen points to rays for an orthographic or perspective camera looking along its forward axis.</summary>
     public class Camera : Behaviour
@@ -307,10 +264,6 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
-        public float depth;
-        public int cullingMask = -1;
-        public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
-        public Color backgroundColor = Color.black;
 
         float PixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
         float PixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
@@ -329,10 +282,6 @@ namespace UnityEngine
         }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum TextAlignment { Left, Center, Right }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-
     public class Font : Object { }
 
     public class TextMesh : Component, IShownText
@@ -340,12 +289,6 @@ namespace UnityEngine
         [SerializeField] string m_Text = "";
         public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public int fontSize;
-        public float characterSize = 1f;
-        public Color color = Color.white;
-        public Font font;
-        public TextAnchor anchor;
-        public TextAlignment alignment;
-        public FontStyle fontStyle;
         string IShownText.ShownText => m_Text;
     }
 
@@ -360,12 +303,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        bool m_Playing;
         public Vector3 startRotation3D { get; set; }
-        public bool isPlaying => m_Playing;
-        public void Play() => m_Playing = true;
-        public void Stop() => m_Playing = false;
-        public void Clear() { }
     }
 
     public class GUIStyleState
@@ -381,9 +319,8 @@ namespace UnityEngine
 
     public class GUIContent
     {
-        public string text, tooltip;
-        public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
-        public GUIContent(string text) : this(text, "") { }
+        public string text;
+        public GUIContent(string text, string tooltip) { this.text = text; }
     }
 
     public sealed class GUILayoutOption
