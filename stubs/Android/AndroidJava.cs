@@ -69,7 +69,6 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) => Invoke(m_Class, m_Instance, methodName, args, typeof(void));
         public T Call<T>(string methodName, params object[] args) => (T)Invoke(m_Class, m_Instance, methodName, args, typeof(T));
-        public void CallStatic(string methodName, params object[] args) => Invoke(m_Class, null, methodName, args, typeof(void));
         public T CallStatic<T>(string methodName, params object[] args) => (T)Invoke(m_Class, null, methodName, args, typeof(T));
 
         public T GetStatic<T>(string fieldName)

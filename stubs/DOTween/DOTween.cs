@@ -146,9 +146,6 @@ namespace DG.Tweening
             return DOTween.To(target, duration, () => from = target.localScale, k => target.localScale = Vector3.LerpUnclamped(from, endValue, k));
         }
 
-        public static Tweener DOScale(this Transform target, float endValue, float duration) =>
-            target.DOScale(new Vector3(endValue, endValue, endValue), duration);
-
         public static Tweener DOScaleX(this Transform target, float endValue, float duration)
         {
             float from = 0f;
@@ -173,8 +170,6 @@ namespace DG.Tweening
             float from = 0f;
             return DOTween.To(target, duration, () => from = target.GetFloat(property), k => target.SetFloat(property, from + (endValue - from) * k));
         }
-
-        public static int DOKill(this Material target, bool complete = false) => DOTween.Kill(target, complete);
 
         static Color LerpColor(Color a, Color b, float k) =>
             new Color(a.r + (b.r - a.r) * k, a.g + (b.g - a.g) * k, a.b + (b.b - a.b) * k, a.a + (b.a - a.a) * k);

@@ -7,7 +7,6 @@ public class UILabel : MonoBehaviour, IShownText
     [SerializeField] string mText = "";
     [SerializeField] int mFontSize = 16;
     [SerializeField] int mWidth = 100;
-    public Color color = Color.white;
 
     public string text { get { return mText; } set { mText = value ?? ""; } }
     public int fontSize { get { return mFontSize; } set { mFontSize = value; } }

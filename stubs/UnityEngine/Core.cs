@@ -148,11 +148,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Application.Log(LogType.Log, Text(message), Environment.StackTrace);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Application.Log(LogType.Warning, Text(message), Environment.StackTrace);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Application.Log(LogType.Error, Text(message), Environment.StackTrace);
-        public static void LogError(object message, Object context) => LogError(message);
         /// <summary>The exception on standard output; its stack trace goes to standard error.</summary>
         public static void LogException(Exception e)
         {
@@ -259,7 +256,7 @@ namespace UnityEngine
     }
 
     /// <summary>Reads a local file or file:// URL at once; done from the next frame.</summary>
-    public class WWW : IDisposable
+    public class WWW
     {
         readonly byte[] m_Bytes;
         public WWW(string url)
@@ -276,11 +273,8 @@ namespace UnityEngine
         public string url { get; }
         public string error { get; }
         public bool isDone => true;
-        public float progress => 1f;
         public byte[] bytes => m_Bytes;
         public string text => System.Text.Encoding.UTF8.GetString(m_Bytes);
-        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(m_Bytes); return t; } }
-        public void Dispose() { }
     }
 
     /// <summary>Assets by path: those the host registers (prefabs, objects), then files under Resources/.</summary>

@@ -636,25 +636,13 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float m_Seconds;
-        public WaitForSecondsRealtime(float seconds) { m_Seconds = seconds; }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction
-    {
-        public abstract bool keepWaiting { get; }
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_Done;
         public bool isDone => m_Done;
-        public float progress => m_Done ? 1f : 0f;
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -669,7 +657,6 @@ namespace UnityEngine
         Kind m_Phase;
         int m_Frame;
         float m_Until = float.NegativeInfinity;
-        bool m_Realtime;
         object m_Other;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator root, string methodName)
@@ -686,23 +673,21 @@ namespace UnityEngine
             m_Phase = Kind.Frame;
             m_Until = float.NegativeInfinity;
             m_Other = null;
-            if (y is WaitForSeconds s) { m_Until = Engine.s_Time + s.m_Seconds; m_Realtime = false; }
-            else if (y is WaitForSecondsRealtime r) { m_Until = Engine.s_UnscaledTime + r.m_Seconds; m_Realtime = true; }
+            if (y is WaitForSeconds s) m_Until = Engine.s_Time + s.m_Seconds;
             else if (y is WaitForEndOfFrame) m_Phase = Kind.EndOfFrame;
             else if (y is WaitForFixedUpdate) m_Phase = Kind.Fixed;
-            else if (y is Coroutine || y is AsyncOperation || y is CustomYieldInstruction || y is WWW) m_Other = y;
+            else if (y is Coroutine || y is AsyncOperation || y is WWW) m_Other = y;
         }
 
         internal bool Ready(Kind phase)
         {
             if (phase != m_Phase) return false;
             if (phase != Kind.EndOfFrame && Engine.s_Frame <= m_Frame) return false;
-            if ((m_Realtime ? Engine.s_UnscaledTime : Engine.s_Time) + 1e-6f < m_Until) return false;
+            if (Engine.s_Time + 1e-6f < m_Until) return false;
             switch (m_Other)
             {
                 case Coroutine c: return c.Done;
                 case AsyncOperation op: return op.isDone;
-                case CustomYieldInstruction ci: return !ci.keepWaiting;
                 case WWW w: return w.isDone;
             }
             return true;

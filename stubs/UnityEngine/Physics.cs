@@ -35,7 +35,6 @@ namespace UnityEngine
         public Collider collider;
         public Vector3 point;
         public float distance;
-        public Transform transform => collider == null ? null : collider.transform;
     }
 
     public static class Physics

@@ -94,14 +94,9 @@ namespace UnityEngine
 
         public void SetFloat(string property, float value) => m_Floats[property] = value;
         public float GetFloat(string property) => m_Floats.TryGetValue(property, out float v) ? v : 0f;
-
-        public void SetTexture(string property, Texture value)
-        {
-            if (property == "_MainTex") m_MainTexture = value;
-        }
     }
 
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
+    public enum RenderTextureFormat { ARGB32 = 0 }
 
     public class Texture : Object
     {
@@ -298,7 +293,6 @@ namespace UnityEngine
         public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
         public string text => Encoding.UTF8.GetString(m_Bytes);
-        public byte[] bytes => m_Bytes;
     }
 
     public class ParticleSystem : Component
@@ -328,7 +322,7 @@ namespace UnityEngine
         internal GUILayoutOption() { }
     }
 
-    public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8 }
+    public enum EventType { KeyDown = 4, KeyUp = 5, Repaint = 7 }
 
     /// <summary>The GUI event that OnGUI is handling: a key going down or up this frame, else a repaint.</summary>
     public class Event
@@ -360,7 +354,6 @@ namespace UnityEngine
 
         public delegate void WindowFunction(int id);
         public static Color contentColor { get; set; } = Color.white;
-        public static Color color { get; set; } = Color.white;
         public static bool Button(Rect position, string text) => Pressed(text);
         public static void Label(Rect position, string text) { }
         public static void DragWindow(Rect position) { }
@@ -374,7 +367,6 @@ namespace UnityEngine
         public static bool RepeatButton(string text, params GUILayoutOption[] options) => GUI.Pressed(text, true);
         public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) => value != GUI.Pressed(content.text);
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Label(string text, params GUILayoutOption[] options) { }
         public static void Space(float pixels) { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
         public static void EndHorizontal() { }
