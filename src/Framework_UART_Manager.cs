@@ -610,7 +610,6 @@ public class Framework_UART_Manager : MonoBehaviour
                         i = 0;
                     UART_Write_ControlData[IOBoardIndex][iLoop].TmpBuf = i;
                     UART_Write_ControlData[IOBoardIndex][iLoop].Data = 0;
-                    Dic_UART_Write[IOBoardIndex][UART_Write_ControlData[IOBoardIndex][iLoop].Name] = 0;
                 }
             }
         }
@@ -639,9 +638,10 @@ public class Framework_UART_Manager : MonoBehaviour
             {
                 if (UART_Write_ControlData[IOBoardIndex][iLoop].Accumulation > 0)
                 {
-                    // Accumulating fields add each SetData value to the pending count. Plain
+                    // Accumulating fields add each SetData value to the pending count once. Plain
                     // fields are overwritten with it.
                     UART_Write_ControlData[IOBoardIndex][iLoop].TmpBuf += Value;
+                    Dic_UART_Write[IOBoardIndex][UART_Write_ControlData[IOBoardIndex][iLoop].Name] = 0;
                 }
                 else
                 {
@@ -739,9 +739,8 @@ public class Framework_UART_Manager : MonoBehaviour
                 break;
             }
         }
-        // If the loop finds no 0xAA, startPos stays 0, so this test never fires. A buffer that
-        // does not start with 0xAA is then checksummed from index 0.
-        if (startPos >= iReadReturnLen[IOBoardIndex])
+        // A buffer with no 0xAA anywhere is dropped.
+        if (i >= iReadReturnLen[IOBoardIndex])
         {
             iReadReturnLen[IOBoardIndex] = 0;
             return false;

@@ -92,6 +92,29 @@ public class CoinTests
     }
 
     [Fact]
+    public void EachBatchReachesTheBoardOnceWhenItsReplyIsLateOrAnotherOutputIsSetMeanwhile()
+    {
+        using (var h = new Harness())
+        {
+            h.Boot("Main");
+            h.Step(3);
+            h.Console("io Ticketreturn0 30");
+            h.Console("zlb 1C 01 28 00 00 00", 4);   // the return is read as the first batch goes out
+            Assert.Contains("[board] Ticket0=10", h.Output);
+            h.Console("io Ticketreturn0 10", 4);
+            h.Console("board off");
+            h.Console("zlb 1C 01 14 00 00 00");
+            h.Seconds(1.5f);
+            h.Console("zlb 1C 02 0C 00 00 00");
+            h.Seconds(1.5f);
+            h.Console("board on");
+            h.Seconds(1.5f);
+            Assert.Contains("[board] Ticket0=20", h.Output);
+            Assert.Contains("[board] Ticket1=12", h.Output);
+        }
+    }
+
+    [Fact]
     public void TicketsStillOwedAreSentAgainAfterARestart()
     {
         using (var h = new Harness())

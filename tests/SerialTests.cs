@@ -71,6 +71,27 @@ public class SerialTests
         }
     }
 
+    [Fact]
+    public void AComPayoutIsSentOnceWhenAnotherOutputIsSetBeforeTheBoardAnswers()
+    {
+        using (var h = Serial("COM"))
+        {
+            h.Boot("Main");
+            var com = Framework_COM_Manager.instance;
+            Assert.True(Wait.Until(() => com.GetData("Coin0") == 0));
+            h.Console("board off");
+            Thread.Sleep(300);
+            h.Step();
+            com.SetData("Ticket0", 5);
+            h.Step();
+            com.SetData("Lamp0", 1);
+            h.Step();
+            h.Console("board on");
+            Assert.True(Wait.Until(() => h.Output.Contains("[board] Lamp0=1"), 5));
+            Assert.Contains("[board] Ticket0=5", h.Output);
+        }
+    }
+
     /// <summary>A board of the test's own on a socat pseudo-terminal: the n-th frame the program writes
     /// (n from 0) gets answer(n) in one write, as a real line can run replies together.</summary>
     sealed class RawBoard : IDisposable
@@ -149,6 +170,20 @@ public class SerialTests
             bool error = false;
             Assert.True(Wait.Until(() => (error |= (section == "UART" ? Framework_UART_Manager.instance.ComError : Framework_COM_Manager.instance.ComError)[0]) || Coin0(section) == 2));
             Assert.False(error);
+        }
+    }
+
+    [Theory]
+    [InlineData("UART", 8, 15)]
+    [InlineData("COM", 10, 16)]
+    public void AReplyAfterAStrayByteIsMovedToTheFrontWhole(string section, int frameLength, int replyLength)
+    {
+        string port = "/tmp/dravalix-test-" + Guid.NewGuid().ToString("N");
+        using (var h = Serial(section, port))
+        using (new RawBoard(port, frameLength, n => new byte[] { 0 }.Concat(Reply(replyLength, 3)).ToArray()))
+        {
+            h.Boot("Main");
+            Assert.True(Wait.Until(() => Coin0(section) == 3));
         }
     }
 

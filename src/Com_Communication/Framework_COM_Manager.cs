@@ -230,9 +230,10 @@ public class Framework_COM_Manager : MonoBehaviour
         UART_type = IniConfig.ReadString("COM", "comX", "usb", strFileName);
         iBaudRate = IniConfig.ReadInt("COM", "BaudRate", 9600, strFileName);
 
-        // Only board 0 is initialised here, so the other board slots keep null control arrays and
-        // buffers.
-        Init(0);
+        for (int i = 0; i < GlobalSetting.IOBoardCount; i++)
+        {
+            Init(i);
+        }
     }
 
     void Init(int IOBoardIndex)
@@ -588,7 +589,7 @@ public class Framework_COM_Manager : MonoBehaviour
                 if (tmp2 > 0)
                 {
                     // Takes the amount just sent off the pending count, never going below zero,
-                    // then clears the field and its dictionary entry.
+                    // then clears the field.
                     tmp = tmp - tmp2;
                     if (tmp < 0)
                     {
@@ -596,7 +597,6 @@ public class Framework_COM_Manager : MonoBehaviour
                     }
                     UART_Write_ControlData[IOBoardIndex][iLoop].TmpBuf = tmp;
                     UART_Write_ControlData[IOBoardIndex][iLoop].Data = 0;
-                    Dic_UART_Write[IOBoardIndex][UART_Write_ControlData[IOBoardIndex][iLoop].Name] = 0;
                 }
             }
         }
@@ -623,11 +623,12 @@ public class Framework_COM_Manager : MonoBehaviour
         {
             if (Dic_UART_Write[IOBoardIndex].TryGetValue(UART_Write_ControlData[IOBoardIndex][iLoop].Name, out value))
             {
-                // Fields with Accumulation greater than 0 add each value set into TmpBuf instead
-                // of replacing Data, so calling SetData twice adds twice.
+                // Fields with Accumulation greater than 0 add each value set into TmpBuf once
+                // instead of replacing Data, so calling SetData twice adds twice.
                 if (UART_Write_ControlData[IOBoardIndex][iLoop].Accumulation > 0)
                 {
                     UART_Write_ControlData[IOBoardIndex][iLoop].TmpBuf += value;
+                    Dic_UART_Write[IOBoardIndex][UART_Write_ControlData[IOBoardIndex][iLoop].Name] = 0;
                 }
                 else
                 {
