@@ -32,6 +32,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
     int CurrentSendIndex = 0;
 
     bool BounsGet = false;
+    int BounsPlayerIndex;
 
     public Action<int> NetGameStartEvent;
     public Action<int> UserIDGetEvent;
@@ -128,7 +129,9 @@ public class DRAVALIX_ZLB : MonoBehaviour
     {
         StopAllCoroutines();
         ZLBCOM.instance.ReceiveMsgEvent -= new ZLBCOM.UartMsgIn(OnDataReceived);
-        ZLBCOM.instance.Dispose();
+        Framework_Menu_Manager.OnMenuEvent -= new Framework_Menu_Manager.MenuEvent(OnMenuEvent);
+        if (instance == this)
+            ZLBCOM.instance.Dispose();
     }
 
     void CheckLicense()
@@ -275,11 +278,12 @@ public class DRAVALIX_ZLB : MonoBehaviour
                 {
                     break;
                 }
+                int StartPlayerIndex = curReadZLBData.PlayerIndex - 1;
                 Loom.QueueOnMainThread(() =>
                 {
                     if (NetGameStartEvent != null)
                     {
-                        NetGameStartEvent((int)curReadZLBData.PlayerIndex - 1);
+                        NetGameStartEvent(StartPlayerIndex);
                     }
                 });
 
@@ -437,11 +441,12 @@ public class DRAVALIX_ZLB : MonoBehaviour
                 {
                     ZLB_Info.UserID[curReadZLBData.PlayerIndex - 1] = DataString;
                 }
+                int UserPlayerIndex = curReadZLBData.PlayerIndex - 1;
                 Loom.QueueOnMainThread(() =>
                 {
                     if (UserIDGetEvent != null)
                     {
-                        UserIDGetEvent((int)curReadZLBData.PlayerIndex - 1);
+                        UserIDGetEvent(UserPlayerIndex);
                     }
                 });
 
@@ -507,6 +512,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
                     else
                     {
                         BounsGet = true;
+                        BounsPlayerIndex = curReadZLBData.PlayerIndex - 1;
                     }
                 }
                 break;
@@ -561,7 +567,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
         {
             if (ReceiveMsgEvent != null)
             {
-                ReceiveMsgEvent((int)curReadZLBData.MsgTag);
+                ReceiveMsgEvent(CurrentReadMsgTag);
             }
         });
     }
@@ -916,6 +922,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
     List<ErrorInfo> ErrorList = new List<ErrorInfo>();
     public void ClearError()
     {
+        ErrorList.Clear();
         ZLBDataFormat WriteError = new ZLBDataFormat(0x40, 0, 0x67, 0, new List<byte>());
         ZLBCOM.instance.ZLBWrite(WriteError, 0, 0);
     }
@@ -1138,11 +1145,12 @@ public class DRAVALIX_ZLB : MonoBehaviour
         ServerBonusType = 0;
         ServerBonusNumber = 0;
         iPlayerIndex = 0;
-        if (BounsGet && IsSeatIndex(curReadZLBData.PlayerIndex - 1))
+        if (BounsGet && IsSeatIndex(BounsPlayerIndex))
         {
-            iPlayerIndex = curReadZLBData.PlayerIndex - 1;
-            ServerBonusType = ZLB_Info.ServerBonusType[curReadZLBData.PlayerIndex - 1];
-            ServerBonusNumber = ZLB_Info.ServerBonusNumber[curReadZLBData.PlayerIndex - 1];
+            BounsGet = false;
+            iPlayerIndex = BounsPlayerIndex;
+            ServerBonusType = ZLB_Info.ServerBonusType[BounsPlayerIndex];
+            ServerBonusNumber = ZLB_Info.ServerBonusNumber[BounsPlayerIndex];
             return true;
         }
         else

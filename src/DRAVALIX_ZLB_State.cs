@@ -18,12 +18,7 @@ public class DRAVALIX_ZLB_State : MonoBehaviour {
 		if( ShowZLBState && (DRAVALIX_ZLB.instance != null)) {
 			objZLB_Text.SetActive(true);
 
-			// The connect label is only written while connected, so after a disconnect it keeps
-			// its last text.
-			if (DRAVALIX_ZLB.instance.IsConnected())
-			{
-				labelZLBState_Connect.text = DRAVALIX_ZLB.instance.IsConnected() ? "OK" : "NO";
-			}
+			labelZLBState_Connect.text = DRAVALIX_ZLB.instance.IsConnected() ? "OK" : "NO";
 				
 			labelZLBState_Net.text = DRAVALIX_ZLB.instance.bGetQRCode ? "OK" : "NO";
 		}else {

@@ -41,7 +41,7 @@ public class ZlbTests
             h.Seconds(3);
             Assert.Empty(h.Lines("[zlb]"));
             Assert.Contains("[text] HallUIAll/ZLB_Text/Net = NO", h.Output);
-            Assert.Empty(h.Lines("[text] HallUIAll/ZLB_Text/Connect"));
+            Assert.Contains("[text] HallUIAll/ZLB_Text/Connect = NO", h.Output);
             h.Console("zlb 05 00");
             h.Seconds(1.5f);
             Assert.Equal(new[] { "[zlb] 00 01 70", "[zlb] 00 02 70", "[zlb] 00 00 FE 5041524D04" }, h.Lines("[zlb] 00"));
@@ -55,6 +55,9 @@ public class ZlbTests
             Assert.Equal("seat one", Decode(DRAVALIX_ZLB.instance.GetQRTexture(0)));
             Assert.Equal("seat two", Decode(DRAVALIX_ZLB.instance.GetQRTexture(1)));
             Assert.Equal("ABC", ZLB_Info.ZLB_DeviceCode);
+            Object.Instantiate(DRAVALIX_ZLB.instance.gameObject);   // a second one, destroyed as a duplicate
+            h.Step(2);
+            Assert.Equal("[text] HallUIAll/ZLB_Text/Connect = OK", h.Lines("[text] HallUIAll/ZLB_Text/Connect").Last());
             h.Seconds(7);
             Assert.Equal(3, h.Lines("[zlb] 00").Length);
         }
@@ -101,10 +104,16 @@ public class ZlbTests
             h.Boot("Main");
             h.Step(3);
             DRAVALIX_ZLB zlb = DRAVALIX_ZLB.instance;
-            int started = -2;
+            int started = -2, user = -2;
+            var tags = new List<int>();
             zlb.NetGameStartEvent = p => started = p;
-            h.Console("zlb 07 02", 2);
-            Assert.Equal(1, started);
+            zlb.UserIDGetEvent = p => user = p;
+            zlb.ReceiveMsgEvent = tags.Add;
+            h.Console("zlb 07 02", 0);
+            h.Console("zlb 16 02 01", 0);
+            h.Console("zlb 05 01", 2);   // read before the first two reach the main thread
+            Assert.Equal((1, 1), (started, user));
+            Assert.Equal(new[] { 0x07, 0x16, 0x05 }, tags);
             Assert.True(zlb.GetNetStartGame(1));
             Assert.False(zlb.GetNetStartGame(1));
             h.Console("zlb 0A 02 34 12");
@@ -125,9 +134,10 @@ public class ZlbTests
             Assert.True(zlb.GetOtherRankInfo(out ZLBRankInfo best));
             Assert.Equal((1, 10000, "Bo"), (best.Rank, best.Score, best.Name));
             h.Console("zlb 6F 02 01 10 00");
+            h.Console("zlb 1B 01");
             Assert.True(zlb.GetBonus(out int seat, out int type, out int number));
             Assert.Equal((1, 1, 16), (seat, type, number));
-            h.Console("zlb 1B 00");
+            Assert.False(zlb.GetBonus(out seat, out type, out number));
             Assert.True(zlb.GetBackToNormal());
             h.Console("zlb FF 00 01 02");
             Assert.Equal(new byte[] { 1, 2 }, zlb.GetTransmissionData());
