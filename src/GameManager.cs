@@ -191,7 +191,7 @@ public class GameManager : MonoBehaviour {
         }
     }
 
-    bool isTestVersion = true;
+    bool isTestVersion = false;
     private void PCTest0()
     {
         playerMenuBtn[0] = Input.GetKeyDown(KeyCode.W);

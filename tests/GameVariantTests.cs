@@ -12,7 +12,6 @@ public class GameVariantTests
     {
         h.Boot("Main");
         h.Step(40);
-        Find<GameManager>().StopCoroutine("Test");
         for (int i = 0; i < turns; i++) h.Console("turn g 0.1", 30);
         h.Console("key S", 25);
         h.Seconds(3.5f);

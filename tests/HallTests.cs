@@ -9,17 +9,14 @@ public class HallTests
 {
     static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
-    /// <summary>The cabinet's built-in test press would start a game every 2 s; these tests press by hand.</summary>
-    static void NoTestPress() => Find<GameManager>().StopCoroutine("Test");
-
     [Fact]
     public void TheCarouselTurnsWithTheTurntableAndStartsTheGameInFront()
     {
         using (var h = new Harness())
         {
             h.Boot("Main");
-            h.Step(40);
-            NoTestPress();
+            h.Seconds(3);
+            Assert.NotNull(Find<ChoseAll>());   // no game starts without a press
             Assert.Contains("[text] HallUIAll/VerText = Paddle Game V1.0.0", h.Output);
             Assert.Contains("[sound] Music_DEMO", h.Output);
             ChoseAll chose = Find<ChoseAll>();
@@ -46,7 +43,6 @@ public class HallTests
             IniConfig.Write("Setting", "AILevel", 2, h.SettingFolder + "PlayerSetting.ini");
             h.Boot("Main");
             h.Step(40);
-            NoTestPress();
             h.Console("key W", 40);
             SettingAll setting = Find<SettingAll>();
             Assert.NotNull(setting);
@@ -109,7 +105,6 @@ public class HallTests
             IniConfig.Write("GAMEMODE", "TurnTableMode", 0, h.SettingFolder + "Config.ini");
             h.Boot("Main");
             h.Step(40);
-            NoTestPress();
             h.Console("key A 0.3", 30);
             Assert.Equal(1, Find<ChoseAll>().gameIndex);
         }

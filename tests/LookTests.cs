@@ -80,7 +80,6 @@ public class LookTests
         {
             h.Boot("Main");
             h.Step(40);
-            Find<GameManager>().StopCoroutine("Test");
             h.Console("key S", 25);
             Transform title = Obj("GameAll0/UIAll/GameTitle").transform;
             h.Seconds(1.1f);

@@ -12,7 +12,6 @@ public class MatchTests
         IniConfig.Write("Setting", "FightTimes", fightTimes, h.SettingFolder + "PlayerSetting.ini");
         h.Boot("Main");
         h.Step(40);
-        Find<GameManager>().StopCoroutine("Test");
         h.Console("key S", 25);
         return Find<SceneAll0>();
     }

@@ -49,7 +49,6 @@ public class ZlbTests
             h.Console("zlb 70 01 " + Hex("seat one"));
             h.Console("zlb 70 02 " + Hex("seat two"), 3);
             h.Console("zlb FE 00 04 41 42 43");
-            h.Console("key W", 3);   // the game had started by itself: back to the hall
             Assert.Contains("[text] HallUIAll/ZLB_Text/Connect = OK", h.Output);
             Assert.Contains("[text] HallUIAll/ZLB_Text/Net = OK", h.Output);
             Assert.Equal("seat one", Decode(DRAVALIX_ZLB.instance.GetQRTexture(0)));
