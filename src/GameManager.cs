@@ -64,8 +64,8 @@ public class GameManager : MonoBehaviour {
 
     void OnEnable()
     {
-        // -2 is SleepTimeout.NeverSleep, which keeps the cabinet screen awake.
-        Screen.sleepTimeout = -2;
+        // -1 is SleepTimeout.NeverSleep, which keeps the cabinet screen awake.
+        Screen.sleepTimeout = -1;
     }
 
 	void Start () {
