@@ -136,7 +136,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
         mStrMainMenu = IniConfig.ReadString("MENU", "MainMenu", string.Empty, GlobalSetting.GetConfigReadOnlyPath()).Split(','); ;
         mStrTipTitle = IniConfig.ReadString("MENU", "TipTitle", string.Empty, GlobalSetting.GetConfigReadOnlyPath()).Split(','); ;
 
-        g_strProjectName = IniConfig.ReadString("MENU", "ProjectName", "ProjectNameEn_ProjectNameCn", GlobalSetting.GetConfigReadOnlyPath()).Split(',');
+        g_strProjectName = IniConfig.ReadString("MENU", "ProjectName", "ProjectNameEn,ProjectNameCn", GlobalSetting.GetConfigReadOnlyPath()).Split(',');
 
         g_strVer = IniConfig.ReadString("MENU", "Version", "Error", GlobalSetting.GetConfigPath());
         Menu_entVersion.GetComponent<TextMesh>().text = g_strProjectName[GlobalSetting.iLanguage] + g_strVer;

@@ -12,9 +12,9 @@ public class HallUIAll : MonoBehaviour {
     public AndroidVolume androidVolumecs;
 	// Use this for initialization
 	void Awake () {
-        // The name list is comma-separated and indexed by iLanguage; the default has no comma, so
-        // it holds a single entry.
-        string projectNamelanguages = IniConfig.ReadString("MENU", "ProjectName", "ProjectNameEn_ProjectNameCn", GlobalSetting.GetConfigReadOnlyPath());
+        // The name list is comma-separated and indexed by iLanguage; the default holds one name per
+        // language.
+        string projectNamelanguages = IniConfig.ReadString("MENU", "ProjectName", "ProjectNameEn,ProjectNameCn", GlobalSetting.GetConfigReadOnlyPath());
         string[] projectNames = projectNamelanguages.Split(new char[] { ',' });
         string ver = IniConfig.ReadString("MENU", "Version", "Error", GlobalSetting.GetConfigPath());
         verText.text = projectNames[GlobalSetting.iLanguage] + ver;

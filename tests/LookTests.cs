@@ -14,8 +14,11 @@ public class LookTests
         using (var h = new Harness())
         {
             IniConfig.Write("MenuSetting", "Root.Language", 1, h.SettingFolder + "DRAVALIX_htGameSetting.ini");
+            string readOnly = h.SettingFolder + "Menu0/ConfigReadOnly.ini";
+            File.WriteAllText(readOnly, File.ReadAllText(readOnly).Replace("ProjectName =", "; ProjectName ="));
             h.Boot("Main");
             h.Step(2);
+            Assert.Contains("[text] HallUIAll/VerText = ProjectNameCnV1.0.0", h.Output);
             Assert.Same(Resources.Load("Textures_CN/Title", typeof(Texture2D)), Obj("HallUIAll/Title").GetComponent<Renderer>().sharedMaterial.mainTexture);
             Assert.Same(Resources.Load<Sprite>("Sprites_CN/Logo"), Obj("HallUIAll/Logo").GetComponent<SpriteRenderer>().sprite);
             Assert.Same(Resources.Load("Sounds_CN/Voice_Welcome", typeof(AudioClip)), Obj("HallUIAll/HallVoice").GetComponent<AudioSource>().clip);
