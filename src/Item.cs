@@ -39,9 +39,6 @@ public class Item:MonoBehaviour
             return;
         }
         if (other.tag.Contains("Box")) {
-            // The pending move is stopped first, so a hit item jumps at once and does not jump a
-            // second time when the old timer runs out.
-            StopCoroutine("ChangePos");
             BoxMove otherBoxMove = other.GetComponent<BoxMove>();
             switch (myStyle) {
                 case ItemStyle.PlayerPalsy: {
@@ -92,6 +89,9 @@ public class Item:MonoBehaviour
                     } break;
             }
             DRAVALIX_SoundManage.PlaySoundInstance("Sound_HitItem",0,GameManager.soundValueF);
+            // The pending move is stopped only for a used item, so it jumps at once and does not
+            // jump a second time when the old timer runs out; a refused item keeps its timer.
+            StopCoroutine("ChangePos");
             RandStyle();
             RandPos();
         }

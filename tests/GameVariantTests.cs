@@ -100,6 +100,8 @@ public class GameVariantTests
                     items[i].transform.position = new Vector3(0, 20 + i, 0);
                 }
                 Item item = items[0];
+                item.gameObject.SetActive(false);
+                item.gameObject.SetActive(true);   // its move 5.2 to 6.5 s away is pending again
                 item.transform.position = new Vector3(3, 2, 0);
                 item.myStyle = style;
                 ball.transform.position = new Vector3(0, -5, 0);
@@ -119,6 +121,10 @@ public class GameVariantTests
             ball.ResetTrail(true);
             Hit(Item.ItemStyle.PlayerPalsy);
             Assert.True(ball.isPalsy && ball.trails[3].activeSelf);
+            Hit(Item.ItemStyle.PowerBall);
+            Assert.False(ball.isPowerBall);
+            h.Seconds(7);
+            Assert.NotEqual(new Vector3(3, 2, 0), items[0].transform.position);
         }
     }
 
