@@ -30,12 +30,13 @@ public class TipChargeAll : MonoBehaviour {
 		hadTip = false;
 		hadDelayFalse = false;
 		hadShowFlash = false;
-	}
-	
-	void Start () {
+		// Started on each enable, since OnDisable stops it.
 		if(Application.platform == RuntimePlatform.Android){
 			StartCoroutine("BatteryUpdate");
 		}
+	}
+	
+	void Start () {
 	}
 	
 	void OnDisable()

@@ -176,6 +176,11 @@ public class GameVariantTests
             h.Console("battery 0.9 Charging", 90);
             Assert.True(Find<TipChargeAll>().batteryCharging.activeSelf);
             Assert.Contains("[text] TipChargeAll/TipChargeP/BatteryText = 90%", h.Output);
+            GameObject tip = Find<TipChargeAll>().gameObject;
+            tip.SetActive(false);
+            tip.SetActive(true);
+            h.Console("battery 0.5 Discharging", 90);
+            Assert.Contains("[text] TipChargeAll/TipChargeP/BatteryText = 50%", h.Output);
         }
     }
 }
