@@ -13,10 +13,10 @@ public class UISmallBigChange : MonoBehaviour
         scaleBefore = transform.localScale;
     }
     // Use this for initialization
-    void Start()
+    void OnEnable()
     {
-        // Started in Start, not OnEnable, so the loop does not restart after the object is
-        // disabled and enabled again.
+        // Started in OnEnable, not Start, so the loop starts again after the object is disabled
+        // (which stops it) and enabled again.
         StartCoroutine("Change");    
     }
 

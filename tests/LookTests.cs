@@ -73,6 +73,12 @@ public class LookTests
             h.Seconds(0.5f);
             Assert.True(shake.shakeOK);
             Assert.Equal(pose, shake.transform.localEulerAngles);
+            h.Console("key W", 40);   // the settings screen hides the carousel, then back
+            h.Console("key W", 2);
+            h.Seconds(0.5f);
+            float big = press.localScale.x;
+            h.Seconds(0.5f);
+            Assert.NotEqual(big, press.localScale.x);
         }
     }
 
