@@ -60,10 +60,11 @@ public class YuSprite : MonoBehaviour
     {
         while (true)
         {
-            myRender.sprite = spritesCN[picIndex];
+            myRender.sprite = spritesCN[picIndex % spritesCN.Length];
             // Each frame is shown for 0.25 s, so four frames take one second per loop.
             yield return new WaitForSeconds(0.25f);
-            // picIndex is not reset on disable, so re-enabling resumes from the last frame.
+            // picIndex is not reset on disable, so re-enabling resumes from the last frame; it is
+            // shared by both arrays, so it is taken within the array shown.
             picIndex++;
             if (picIndex >= spritesCN.Length)
             {
@@ -77,7 +78,7 @@ public class YuSprite : MonoBehaviour
     {
         while (true)
         {
-            myRender.sprite = spritesEN[picIndex];
+            myRender.sprite = spritesEN[picIndex % spritesEN.Length];
             yield return new WaitForSeconds(0.25f);
             picIndex++;
             if (picIndex >= spritesEN.Length)
