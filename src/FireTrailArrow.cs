@@ -16,8 +16,8 @@ public class FireTrailArrow : MonoBehaviour {
         {            
             if (boxMovecs.xSpeed != 0)
             {
-                // Converts the ball's velocity direction to degrees for the particle rotation.
-                float angle = 57.29578f * Mathf.Atan2(boxMovecs.ySpeed, boxMovecs.xSpeed);
+                // The ball's velocity direction in radians, the unit of the particle rotation.
+                float angle = Mathf.Atan2(boxMovecs.ySpeed, boxMovecs.xSpeed);
                 myPS.startRotation3D = new Vector3(0, 0, angle);
             }
         }

@@ -113,7 +113,7 @@ public class LookTests
             BoxMove ball = scene.boxMovecs;
             ball.ySpeed = ball.xSpeed;
             h.Step(1);
-            Assert.Equal(45f, Find<FireTrailArrow>().myPS.startRotation3D.z, 1);
+            Assert.Equal(Mathf.PI / 4, Find<FireTrailArrow>().myPS.startRotation3D.z, 3);
             GameManager.scoreCount[0] = 1;
             h.Step(2);
             Transform score = Obj("GameAll0/UIAll/ScoreP0").transform;
