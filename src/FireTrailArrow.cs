@@ -14,7 +14,7 @@ public class FireTrailArrow : MonoBehaviour {
         }
         if (GameManager.gameState == GameState.playing)
         {            
-            if (boxMovecs.xSpeed != 0)
+            if (boxMovecs.xSpeed != 0 || boxMovecs.ySpeed != 0)
             {
                 // The ball's velocity direction in radians, the unit of the particle rotation.
                 float angle = Mathf.Atan2(boxMovecs.ySpeed, boxMovecs.xSpeed);
