@@ -39,7 +39,7 @@ public class OffSetMove : MonoBehaviour {
 	{
 		while (true) {
 			offsetY = offsetY + speed;
-			if (offsetY < xMax) {
+			if (offsetY > 1) {
 				offsetY = 0;
 			}
 			offset = new Vector2 (0, offsetY);
