@@ -184,12 +184,16 @@ public class TestKey : MonoBehaviour
 		}
 		if (Input.GetKey(KeyCode.Escape))
 		{
-			// t is never reset, so separate Escape holds add up toward the 3 s quit.
+			// t starts again at each release, so only one Escape hold of 3 s quits.
 			t += Time.deltaTime;
 			if (t > 3f)
 			{
 				Application.Quit();
 			}
+		}
+		else
+		{
+			t = 0f;
 		}
 		// The Menu press counter clears 2 s after the first press, so the three presses must fall
 		// inside that window.

@@ -41,7 +41,7 @@ public class TestSceneTests
 
             h.Console("key Escape 2.9", 180);
             Assert.True(Engine.Running);
-            h.Console("key Escape 0.2", 12);
+            h.Console("key Escape 3.2", 200);
             Assert.False(Engine.Running);
         }
     }
