@@ -269,8 +269,8 @@ public class GameManager : MonoBehaviour {
     private byte[] buf;
     private void ExitGame()
     {
-        // The timer keeps its value between presses, so the 10 seconds of holding both keys add up
-        // across separate holds.
+        // The timer starts again whenever either key is let go, so only one hold of both keys for
+        // 10 seconds quits.
         if (Input.GetKey(KeyCode.Escape) && Input.GetKey(KeyCode.Menu))
         {
             timer += Time.deltaTime;
@@ -279,6 +279,10 @@ public class GameManager : MonoBehaviour {
             {
                 Application.Quit();
             }
+        }
+        else
+        {
+            timer = 0;
         }
 
     }

@@ -52,6 +52,8 @@ public class MatchTests
             h.Console("key W", 2);
             Assert.Equal(GameState.over, GameManager.gameState);
             Assert.NotNull(Find<HallUIAll>());
+            h.Console("key Escape 6");
+            h.Console("key Menu 6", 400);
             h.Console("key Escape 10.5");
             h.Console("key Menu 10.5", 590);
             Assert.True(UnityEngine.Engine.Running);
