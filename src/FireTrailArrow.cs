@@ -14,10 +14,10 @@ public class FireTrailArrow : MonoBehaviour {
         }
         if (GameManager.gameState == GameState.playing)
         {            
-            if (boxMovecs.xSpeed != 0)
+            if (boxMovecs.xSpeed != 0 || boxMovecs.ySpeed != 0)
             {
-                // Converts the ball's velocity direction to degrees for the particle rotation.
-                float angle = 57.29578f * Mathf.Atan2(boxMovecs.ySpeed, boxMovecs.xSpeed);
+                // The ball's velocity direction in radians, the unit of the particle rotation.
+                float angle = Mathf.Atan2(boxMovecs.ySpeed, boxMovecs.xSpeed);
                 myPS.startRotation3D = new Vector3(0, 0, angle);
             }
         }

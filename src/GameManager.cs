@@ -64,8 +64,8 @@ public class GameManager : MonoBehaviour {
 
     void OnEnable()
     {
-        // -2 is SleepTimeout.NeverSleep, which keeps the cabinet screen awake.
-        Screen.sleepTimeout = -2;
+        // -1 is SleepTimeout.NeverSleep, which keeps the cabinet screen awake.
+        Screen.sleepTimeout = -1;
     }
 
 	void Start () {
@@ -191,7 +191,7 @@ public class GameManager : MonoBehaviour {
         }
     }
 
-    bool isTestVersion = true;
+    bool isTestVersion = false;
     private void PCTest0()
     {
         playerMenuBtn[0] = Input.GetKeyDown(KeyCode.W);
@@ -269,8 +269,8 @@ public class GameManager : MonoBehaviour {
     private byte[] buf;
     private void ExitGame()
     {
-        // The timer keeps its value between presses, so the 10 seconds of holding both keys add up
-        // across separate holds.
+        // The timer starts again whenever either key is let go, so only one hold of both keys for
+        // 10 seconds quits.
         if (Input.GetKey(KeyCode.Escape) && Input.GetKey(KeyCode.Menu))
         {
             timer += Time.deltaTime;
@@ -279,6 +279,10 @@ public class GameManager : MonoBehaviour {
             {
                 Application.Quit();
             }
+        }
+        else
+        {
+            timer = 0;
         }
 
     }

@@ -12,7 +12,6 @@ public class GameVariantTests
     {
         h.Boot("Main");
         h.Step(40);
-        Find<GameManager>().StopCoroutine("Test");
         for (int i = 0; i < turns; i++) h.Console("turn g 0.1", 30);
         h.Console("key S", 25);
         h.Seconds(3.5f);
@@ -101,6 +100,8 @@ public class GameVariantTests
                     items[i].transform.position = new Vector3(0, 20 + i, 0);
                 }
                 Item item = items[0];
+                item.gameObject.SetActive(false);
+                item.gameObject.SetActive(true);   // its move 5.2 to 6.5 s away is pending again
                 item.transform.position = new Vector3(3, 2, 0);
                 item.myStyle = style;
                 ball.transform.position = new Vector3(0, -5, 0);
@@ -120,6 +121,10 @@ public class GameVariantTests
             ball.ResetTrail(true);
             Hit(Item.ItemStyle.PlayerPalsy);
             Assert.True(ball.isPalsy && ball.trails[3].activeSelf);
+            Hit(Item.ItemStyle.PowerBall);
+            Assert.False(ball.isPowerBall);
+            h.Seconds(7);
+            Assert.NotEqual(new Vector3(3, 2, 0), items[0].transform.position);
         }
     }
 
@@ -171,6 +176,11 @@ public class GameVariantTests
             h.Console("battery 0.9 Charging", 90);
             Assert.True(Find<TipChargeAll>().batteryCharging.activeSelf);
             Assert.Contains("[text] TipChargeAll/TipChargeP/BatteryText = 90%", h.Output);
+            GameObject tip = Find<TipChargeAll>().gameObject;
+            tip.SetActive(false);
+            tip.SetActive(true);
+            h.Console("battery 0.5 Discharging", 90);
+            Assert.Contains("[text] TipChargeAll/TipChargeP/BatteryText = 50%", h.Output);
         }
     }
 }

@@ -14,8 +14,11 @@ public class LookTests
         using (var h = new Harness())
         {
             IniConfig.Write("MenuSetting", "Root.Language", 1, h.SettingFolder + "DRAVALIX_htGameSetting.ini");
+            string readOnly = h.SettingFolder + "Menu0/ConfigReadOnly.ini";
+            File.WriteAllText(readOnly, File.ReadAllText(readOnly).Replace("ProjectName =", "; ProjectName ="));
             h.Boot("Main");
             h.Step(2);
+            Assert.Contains("[text] HallUIAll/VerText = ProjectNameCnV1.0.0", h.Output);
             Assert.Same(Resources.Load("Textures_CN/Title", typeof(Texture2D)), Obj("HallUIAll/Title").GetComponent<Renderer>().sharedMaterial.mainTexture);
             Assert.Same(Resources.Load<Sprite>("Sprites_CN/Logo"), Obj("HallUIAll/Logo").GetComponent<SpriteRenderer>().sprite);
             Assert.Same(Resources.Load("Sounds_CN/Voice_Welcome", typeof(AudioClip)), Obj("HallUIAll/HallVoice").GetComponent<AudioSource>().clip);
@@ -70,6 +73,12 @@ public class LookTests
             h.Seconds(0.5f);
             Assert.True(shake.shakeOK);
             Assert.Equal(pose, shake.transform.localEulerAngles);
+            h.Console("key W", 40);   // the settings screen hides the carousel, then back
+            h.Console("key W", 2);
+            h.Seconds(0.5f);
+            float big = press.localScale.x;
+            h.Seconds(0.5f);
+            Assert.NotEqual(big, press.localScale.x);
         }
     }
 
@@ -80,7 +89,6 @@ public class LookTests
         {
             h.Boot("Main");
             h.Step(40);
-            Find<GameManager>().StopCoroutine("Test");
             h.Console("key S", 25);
             Transform title = Obj("GameAll0/UIAll/GameTitle").transform;
             h.Seconds(1.1f);
@@ -105,7 +113,7 @@ public class LookTests
             BoxMove ball = scene.boxMovecs;
             ball.ySpeed = ball.xSpeed;
             h.Step(1);
-            Assert.Equal(45f, Find<FireTrailArrow>().myPS.startRotation3D.z, 1);
+            Assert.Equal(Mathf.PI / 4, Find<FireTrailArrow>().myPS.startRotation3D.z, 3);
             GameManager.scoreCount[0] = 1;
             h.Step(2);
             Transform score = Obj("GameAll0/UIAll/ScoreP0").transform;

@@ -12,7 +12,6 @@ public class MatchTests
         IniConfig.Write("Setting", "FightTimes", fightTimes, h.SettingFolder + "PlayerSetting.ini");
         h.Boot("Main");
         h.Step(40);
-        Find<GameManager>().StopCoroutine("Test");
         h.Console("key S", 25);
         return Find<SceneAll0>();
     }
@@ -53,6 +52,8 @@ public class MatchTests
             h.Console("key W", 2);
             Assert.Equal(GameState.over, GameManager.gameState);
             Assert.NotNull(Find<HallUIAll>());
+            h.Console("key Escape 6");
+            h.Console("key Menu 6", 400);
             h.Console("key Escape 10.5");
             h.Console("key Menu 10.5", 590);
             Assert.True(UnityEngine.Engine.Running);
