@@ -190,7 +190,7 @@ public class Array2DFloat_Manager {
     public int ArraySave(string path, int FirstColumn = 0, int NumberOfColumn = 0, bool Append = false)
     {
         // 创建写入流
-        StreamWriter streamWriter = new StreamWriter(GlobalSetting.strSettingPath + path);
+        StreamWriter streamWriter = new StreamWriter(GlobalSetting.strSettingPath + path, Append);
         int iRow;
         int iColumn;
 

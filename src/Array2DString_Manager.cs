@@ -261,7 +261,7 @@ public class Array2DString_Manager
     public int ArraySave(string path, int FirstColumn = 0, int NumberOfColumn = 0, bool Append = false)
     {
         // 创建写入流
-        StreamWriter streamWriter = new StreamWriter(GlobalSetting.strSettingPath + path);
+        StreamWriter streamWriter = new StreamWriter(GlobalSetting.strSettingPath + path, Append);
         int iRow;
         int iColumn;
 

@@ -123,7 +123,7 @@ public class LOGFORMAT
             + runofTime + "\t"
             + this.coin + "\t"
             + this.ticket + "\t"
-            + outTicketRate.ToString("f2") + "\t"
+            + outTicketRate.ToString("f2", System.Globalization.CultureInfo.InvariantCulture) + "\t"
             + this.serverCoin;
         return content;
     }

@@ -7,7 +7,7 @@ public class DRAVALIX_LanguageSound : MonoBehaviour {
 	/// </summary>
 	void Awake () {
         AudioSource voice = GetComponent<AudioSource>();
-        if (voice != null)
+        if (voice != null && voice.clip != null)
         {
             string filePath = GlobalSetting.GetLangPath("Sounds");
             string soundName = voice.clip.name;

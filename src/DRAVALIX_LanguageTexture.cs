@@ -7,7 +7,8 @@ public class DRAVALIX_LanguageTexture : MonoBehaviour
 	{
 		MeshRenderer meshRen = transform.GetComponent<MeshRenderer>();
 		MeshFilter meshFilter = transform.GetComponent<MeshFilter>();
-		if (meshRen != null && meshFilter != null && transform.gameObject.GetComponent<Renderer>().sharedMaterial != null)
+		if (meshRen != null && meshFilter != null && transform.gameObject.GetComponent<Renderer>().sharedMaterial != null
+			&& transform.gameObject.GetComponent<Renderer>().sharedMaterial.mainTexture != null)
 		{
 			string path = GlobalSetting.GetLangPath("Textures");
 			string orgTexName = transform.gameObject.GetComponent<Renderer>().sharedMaterial.mainTexture.name;

@@ -288,7 +288,10 @@ public class DRAVALIX_Sprite : MonoBehaviour
     {
         if (mesh)
         {
-            Destroy(mesh);
+            if (Application.isPlaying)
+                Destroy(mesh);
+            else
+                DestroyImmediate(mesh);
         }
 
         // UnloadUnusedAssets runs on every destroy of this component and can be costly when many
@@ -353,7 +356,8 @@ public class DRAVALIX_Sprite : MonoBehaviour
                         miEnd = i;
                 }
             }
-            // A new name forces a restart so the coroutine picks up the new range.
+            // A new name stops the running coroutine and forces a restart on the new range.
+            StopCoroutine("PlayX");
             bPlaying = false;
         }
 

@@ -56,7 +56,7 @@ public class Framework_Main : MonoBehaviour {
         // 7 belong to player 3.
         iTotalElectronicCoinSelector = GlobalSetting.iTotalPlayers * iPosPerCoin;
 
-        strCoin = new string[GlobalSetting.iTotalPlayers];
+        strCoin = new string[iTotalElectronicCoinSelector];
         strServerCoin = new string[GlobalSetting.iTotalPlayers];
         strTicket = new string[GlobalSetting.iTotalPlayers];
         strTicketreturn = new string[GlobalSetting.iTotalPlayers];
@@ -124,8 +124,10 @@ public class Framework_Main : MonoBehaviour {
             mCamera.targetTexture = GlobalSetting.DRAVALIX_MenuRenderTexture;
         }
 
-        for (int i = 0;i < GlobalSetting.iTotalPlayers; i++){
+        for (int i = 0;i < iTotalElectronicCoinSelector; i++){
 			strCoin[i]="Coin"+i;
+        }
+        for (int i = 0;i < GlobalSetting.iTotalPlayers; i++){
 			strServerCoin[i]="KeyServerCoin"+i;
 			strTicket[i]="Ticket"+i;
 			strTicketreturn[i]="Ticketreturn"+i;

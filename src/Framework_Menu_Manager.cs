@@ -1211,7 +1211,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
                         Menu_Main_ArrayBackup.CopyTo(Menu_Main_Array, 0);
                         for (i = 0; i < Menu_Main_Array.Length; i++)
                         {
-                            Menu_Main_Array[i].Value = (int)Menu_DefaultValue[i, GlobalSetting.iLanguage];
+                            Menu_Main_Array[i].Value = Menu_DefaultValue[i, GlobalSetting.iLanguage];
                         }
                         mbSaveSettings = true;
 
@@ -1259,7 +1259,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
                         {
                             if (Menu_Main_Array[i].Level == 1)
                             {
-                                Menu_Main_Array[i].Value = (int)Menu_DefaultValue[i, GlobalSetting.iLanguage];
+                                Menu_Main_Array[i].Value = Menu_DefaultValue[i, GlobalSetting.iLanguage];
                                 if (OnMenuItemChangeEvent != null)
                                 {
                                     OnMenuItemChangeEvent(i);
@@ -1273,7 +1273,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
                         {
                             if (Menu_Main_Array[i].Level == 6)
                             {
-                                Menu_Main_Array[i].Value = (int)Menu_DefaultValue[i, GlobalSetting.iLanguage];
+                                Menu_Main_Array[i].Value = Menu_DefaultValue[i, GlobalSetting.iLanguage];
                                 if (OnMenuItemChangeEvent != null)
                                 {
                                     OnMenuItemChangeEvent(i);
@@ -1517,11 +1517,11 @@ public class Framework_Menu_Manager : MonoBehaviour {
                 if (mBookkeepingScript.g_strCellText.GetLength(1) > 2)
                 {
                     mBookkeepingScript.g_strCellText[i + 1, iRow++] = GlobalSetting.DRAVALIX_Coins.GetCell(i, 3).ToString();
-                    if (GlobalSetting.DRAVALIX_Coins.GetCell(i, 2) > 0)
+                    if (mBookkeepingScript.g_strCellText.GetLength(1) > 3 && GlobalSetting.DRAVALIX_Coins.GetCell(i, 2) > 0)
                     {
                         mBookkeepingScript.g_strCellText[i + 1, iRow++] = string.Format("{0:0.00}", GlobalSetting.DRAVALIX_Coins.GetCell(i, 3) / GlobalSetting.DRAVALIX_Coins.GetCell(i, 2));
                     }
-                    else
+                    else if (mBookkeepingScript.g_strCellText.GetLength(1) > 3)
                     {
                         mBookkeepingScript.g_strCellText[i + 1, iRow++] = "0.00";
                     }
@@ -1540,11 +1540,11 @@ public class Framework_Menu_Manager : MonoBehaviour {
             if (mBookkeepingScript.g_strCellText.GetLength(1) > 2)
             {
                 mBookkeepingScript.g_strCellText[i + 1, iRow++] = fTotalTickets.ToString();
-                if (fTotalCoins > 0)
+                if (mBookkeepingScript.g_strCellText.GetLength(1) > 3 && fTotalCoins > 0)
                 {
                     mBookkeepingScript.g_strCellText[i + 1, iRow++] = string.Format("{0:0.00}", fTotalTickets / fTotalCoins);
                 }
-                else
+                else if (mBookkeepingScript.g_strCellText.GetLength(1) > 3)
                 {
                     mBookkeepingScript.g_strCellText[i + 1, iRow++] = "0.00";
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -26,7 +27,7 @@ public class IniConfig
     public void Traversing()
     {
         string content = ReadFile(filePath);
-        StringReader reader = new StringReader(content);
+        StringReader reader = new StringReader(content ?? string.Empty);
         string line = null;
 
         while ((line = reader.ReadLine()) != null)
@@ -62,7 +63,7 @@ public class IniConfig
             return null;
         }
 
-        FileStream fs = new FileStream(filePath, FileMode.Open);
+        FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
         StreamReader sr = new StreamReader(fs, Encoding.Default);
 
         string result = sr.ReadToEnd();
@@ -339,19 +340,19 @@ public class IniConfig
 
         string[] strArray = str.Split(',');
 
-        // Fewer than three comma parts makes the index access throw IndexOutOfRangeException.
+        // A missing part, as with fewer than three comma parts or an absent key, gives 0.
         // Example: "(1,2,3)" gives (1,2,3).
-        if (!float.TryParse(strArray[0], out x))
+        if (!float.TryParse(strArray[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x))
         {
             x = 0.0F;
         }
 
-        if (!float.TryParse(strArray[1], out y))
+        if (strArray.Length < 2 || !float.TryParse(strArray[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
         {
             y = 0.0F;
         }
 
-        if (!float.TryParse(strArray[2], out z))
+        if (strArray.Length < 3 || !float.TryParse(strArray[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z))
         {
             z = 0.0F;
         }
@@ -372,12 +373,12 @@ public class IniConfig
 
         string[] strArray = str.Split(',');
 
-        if (!float.TryParse(strArray[0], out x))
+        if (!float.TryParse(strArray[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x))
         {
             x = 0.0F;
         }
 
-        if (!float.TryParse(strArray[1], out y))
+        if (strArray.Length < 2 || !float.TryParse(strArray[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
         {
             y = 0.0F;
         }

@@ -25,6 +25,7 @@ public class RealtimeSoundManager : MonoBehaviour{
 
 	private ArrayList extraAudios = new	ArrayList();//播出的额外声音
 	private PriorityLevel currPriority = PriorityLevel.Level1;
+	private Coroutine changeSound;// the exclusive sound's crossfade and wait, stopped when another starts
 	void Start () {//活跃和非活跃
 		AudioSource[]  tempAudios = GetComponents<AudioSource>();
         // Clips are looked up in a language folder chosen once at Start.
@@ -64,9 +65,10 @@ public class RealtimeSoundManager : MonoBehaviour{
 			if (info.priorityLevel >= currPriority) {
 				// Cancels a pending fade-out so it cannot stop the sound about to start.
 				StopCoroutine("StopSoundSoftly");
+				if (changeSound != null) StopCoroutine(changeSound);
 				//当没有播放时直接播放
                 if (!activeAudio.isPlaying && !inactiveAudio.isPlaying) {
-					StartCoroutine (ChangeSound(audioClip,info.maxVolume,false));
+					changeSound = StartCoroutine (ChangeSound(audioClip,info.maxVolume,false));
 				}
 				else {//当活跃状态可以播放时切换活跃状态
 					// Swaps roles so the new clip plays on the former inactive source while the
@@ -74,10 +76,10 @@ public class RealtimeSoundManager : MonoBehaviour{
 					AudioSource temp = activeAudio;
 					activeAudio = inactiveAudio;
 					inactiveAudio = temp;
-					StartCoroutine(ChangeSound(audioClip,info.maxVolume,true));
+					changeSound = StartCoroutine(ChangeSound(audioClip,info.maxVolume,true));
 				}
+				currPriority = info.priorityLevel;
 			}
-			currPriority = info.priorityLevel;
 		}
 		break;
 		case SoundType.BGM://BGM会创建一个新声音源，边播边扩散

@@ -32,7 +32,7 @@ public class SQLHelper
         }
         else
         {
-            return v.ToString();
+            return Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
@@ -105,7 +105,7 @@ public class SQLHelper
             query += "," + fieldsName[i] + " " + fieldsType[i];
         }
         query += ")";
-        Query(query);
+        Query(query).Close();
     }
 
     /// <summary>
@@ -115,7 +115,7 @@ public class SQLHelper
     public void DropTable(string tableName)
     {
         string query = "drop table if exists " + tableName;
-        Query(query);
+        Query(query).Close();
     }
 
     /// <summary>
@@ -200,14 +200,18 @@ public class SQLHelper
     {
         string query = "select count(*) from " + tableName;
         IDataReader r = Query(query);
-        return int.Parse(r.GetValue(0).ToString());
+        int rows = int.Parse(r.GetValue(0).ToString());
+        r.Close();
+        return rows;
     }
 
     public int ColsOfTable(string tableName)
     {
         string query = "select * from " + tableName;
         IDataReader reader = Query(query);
-        return reader.FieldCount;
+        int cols = reader.FieldCount;
+        reader.Close();
+        return cols;
     }
 
     /// <summary>
@@ -221,9 +225,10 @@ public class SQLHelper
         // Counts first so a search with no match returns null instead of an empty array.
         string query = "select count(*) from " + tableName + " where " + selectWhere;
         IDataReader r = Query(query);
-        
+        int count = int.Parse(r.GetValue(0).ToString());
+        r.Close();
 
-        if (int.Parse(r.GetValue(0).ToString()) <= 0)
+        if (count <= 0)
         {
             return null;
         }
@@ -237,6 +242,7 @@ public class SQLHelper
         {
             values[index] = r.GetValue(index).ToString();
         }
+        r.Close();
         return values;
     }
 
@@ -254,6 +260,7 @@ public class SQLHelper
         {
             res[i] = reader.GetName(i);
         }
+        reader.Close();
         return res;
     }
     /// <summary>
@@ -292,6 +299,7 @@ public class SQLHelper
             }
             rowCounter++;
         }
+        reader.Close();
         return table;
     }
 }

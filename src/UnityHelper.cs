@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 
 public class UnityHelper
 {
@@ -12,7 +13,7 @@ public class UnityHelper
 		strVector = strVector.Replace("(", string.Empty);
 		strVector = strVector.Replace(")", string.Empty);
 		string[] strs = strVector.Split(',');
-		Vector3 result = new Vector3(float.Parse(strs[0]), float.Parse(strs[1]), float.Parse(strs[2]));
+		Vector3 result = new Vector3(float.Parse(strs[0], CultureInfo.InvariantCulture), float.Parse(strs[1], CultureInfo.InvariantCulture), float.Parse(strs[2], CultureInfo.InvariantCulture));
 		return result;
 	}
 

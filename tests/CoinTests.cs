@@ -73,6 +73,23 @@ public class CoinTests
     }
 
     [Fact]
+    public void WithTwoCoinInputsAPlayerBothCreditHimAndTheServiceKeyStillCounts()
+    {
+        using (var h = new Harness())
+        {
+            string config = h.SettingFolder + "Config.ini";
+            File.WriteAllText(config, File.ReadAllText(config).Replace("PosPerCoin = 1", "PosPerCoin = 2"));
+            h.Boot("Main");
+            h.Step(3);
+            h.Console("io Coin1 2", 4);
+            Assert.Equal(2, GlobalSetting.GetCoinIn(0));
+            h.Seconds(3);
+            h.Console("io KeyServerCoin 1", 4);
+            Assert.Equal(1f, GlobalSetting.DRAVALIX_Coins.GetCell(1, 4));
+        }
+    }
+
+    [Fact]
     public void OwedTicketsGoOutInBatchesUntilReturned()
     {
         using (var h = new Harness())

@@ -63,6 +63,11 @@ public class GameVariantTests
         {
             Play(h, 1);
             DRAVALIX_Sprite sprite = Find<DRAVALIX_Sprite>();
+            sprite.Play("biao1", 1f, sprite.LOOP);
+            h.Step();
+            sprite.Play("biao", 1f, sprite.LOOP);
+            h.Seconds(0.6f);
+            Assert.Equal(0, sprite.GetCurIndex());
             sprite.Stop();
             int[] Run(int mode, int frames)
             {

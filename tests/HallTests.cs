@@ -139,6 +139,10 @@ public class HallTests
             h.Output.Clear();
             Find<RealtimeSoundManager>().PlaySound(new Sound("Sound_MBQR", SoundType.SoundEffect));
             Assert.Equal(new[] { "[sound] Sound_MBQR" }, h.Output);
+            h.Output.Clear();
+            foreach (var (clip, level) in new[] { ("Sound_GameOver", PriorityLevel.Level3), ("Sound_HitItem", PriorityLevel.Level1), ("Sound_GetScore", PriorityLevel.Level2) })
+                Find<RealtimeSoundManager>().PlaySound(new Sound(clip, SoundType.Exclusive, 1, level));
+            Assert.Equal(new[] { "[sound] Sound_GameOver" }, h.Output);
         }
     }
 }

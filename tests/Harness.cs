@@ -3,6 +3,7 @@
 // output captured and frames stepped with the fixed delta.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -108,6 +109,14 @@ public sealed class Harness : IDisposable
     public string[] Lines(string prefix)
     {
         lock (Output) return Output.Where(l => l.StartsWith(prefix)).ToArray();
+    }
+
+    /// <summary>Runs the action with this thread's culture set to that name, as a cabinet set to that locale has it.</summary>
+    public static void InCulture(string name, Action action)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo(name);
+        try { action(); } finally { CultureInfo.CurrentCulture = culture; }
     }
 
     public void Dispose()

@@ -52,6 +52,8 @@ public class HelperTests
             back.Init(2, 3);
             Assert.True(back.ArrayLoad("grid.txt", false));
             Assert.True(back.IsEqual(grid));
+            grid.ArraySave("grid.txt", 0, 0, true);
+            Assert.Equal(4, File.ReadAllLines(h.SettingFolder + "grid.txt").Length);
             File.WriteAllText(h.SettingFolder + "grid.txt", "1\tx\t2\n");
             Assert.False(back.ArrayLoad("grid.txt", false));
             Assert.False(back.ArrayLoad("none.txt", false));
@@ -104,8 +106,16 @@ public class HelperTests
         Assert.True(UnityHelper.IsNumeric("0123"));
         Assert.False(UnityHelper.IsNumeric("-1"));
         string path = Path.GetTempFileName();
-        File.WriteAllText(path, "[POS]\nA = (1,2,3)\nB = (4,x)\n");
-        Assert.Equal(new Vector3(1, 2, 3), IniConfig.ReadVector3("POS", "A", path));
+        File.WriteAllText(path, "[POS]\nA = (1,2,3.5)\nB = (4,x)\nC = (5)\n");
         Assert.Equal(new Vector2(4, 0), IniConfig.ReadVector2("POS", "B", path));
+        Assert.Equal(new Vector3(5, 0, 0), IniConfig.ReadVector3("POS", "C", path));
+        Assert.Equal(new Vector2(0, 0), IniConfig.ReadVector2("POS", "D", path));
+        Harness.InCulture("de-DE", () =>
+        {
+            Assert.Equal(new Vector3(1, -2, 3.5f), UnityHelper.ToVector3("(1,-2,3.5)"));
+            Assert.Equal(new Vector3(1, 2, 3.5f), IniConfig.ReadVector3("POS", "A", path));
+        });
+        using (File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            Assert.Equal(new Vector2(4, 0), IniConfig.ReadVector2("POS", "B", path));
     }
 }

@@ -175,6 +175,11 @@ public class MenuTests
             Keys(h, "DDUR");
             Assert.False(page.gameObject.activeSelf);
             Assert.Equal(2, GlobalSetting.GetCoinIn(0));
+            string columns = h.SettingFolder + "Menu0/ConfigReadOnly.ini";
+            File.WriteAllText(columns, File.ReadAllText(columns).Replace("ColumnName3 = Ratio,比率\n", ""));
+            Keys(h, "R");
+            Assert.Equal(new[] { "Player", "Coins", "Tickets", "1", "2", "4", "2", "1", "0", "Total", "3", "4" },
+                page.g_strCellText.Cast<string>());
             Assert.False(Directory.Exists(h.AppFolder + "Logs"));
         }
     }
@@ -211,6 +216,20 @@ public class MenuTests
             Keys(h, "DDRDRDR");
             Assert.Empty(Directory.GetFiles(h.SettingFolder, "DRAVALIX_Counter_EachDay_Coins_*"));
             Assert.Single(Directory.GetDirectories(h.AppFolder + "Logs", "*DailyRecord"));
+        }
+    }
+
+    [Fact]
+    public void ResettingTheGameSettingsRestoresAFractionalDefault()
+    {
+        using (var h = new Harness())
+        {
+            string rows = h.SettingFolder + "Menu0/Framework_Menu_Main.ini";
+            File.WriteAllText(rows, File.ReadAllText(rows).Replace("\t0,0\t8\tshowvalue\t0,10\t", "\t0,0\t7.5\tshowvalue\t0,10\t"));
+            h.Boot("Main");
+            h.Step(5);
+            Keys(h, "MUURDRUR");
+            Assert.Equal(7.5f, Setting("Volume"));
         }
     }
 

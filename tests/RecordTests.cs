@@ -40,7 +40,7 @@ public class RecordTests
         Assert.Equal(2, log.serverCoin);
         Assert.Equal(0.4f, log.outTicketRate, 3);
         log.AdjRunOfTime(1);
-        Assert.Equal("2026-12-01\tTue\t02:00\t10\t4\t0.40\t2", log.ToString());
+        Harness.InCulture("de-DE", () => Assert.Equal("2026-12-01\tTue\t02:00\t10\t4\t0.40\t2", log.ToString()));
         Assert.Equal(3, new LOGFORMAT("2026-12-01\tTue\t00:00\t6\t3\t0.50").ticket);
         Assert.False(LOGFORMAT.FormatChecking("2026-12-01\tTue\t00:00\tx\t3\t0.50"));
 

@@ -144,6 +144,7 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, (IEnumerator)result, methodName);
         }
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.Root == routine);
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.MethodName == methodName);
         public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
 
