@@ -71,7 +71,7 @@ public class Framework_UART_Manager : MonoBehaviour
         }
 
         VirtualKeyIn = new bool[GlobalSetting.IOBoardCount];
-        StrWirte = new string[GlobalSetting.IOBoardCount];
+        StrWrite = new string[GlobalSetting.IOBoardCount];
         StrRead = new string[GlobalSetting.IOBoardCount];
 
         IsSuccessRec = new bool[GlobalSetting.IOBoardCount];
@@ -104,7 +104,6 @@ public class Framework_UART_Manager : MonoBehaviour
         {
             // Frame counter starts at 1 and wraps from 250 back to 1, so the sent sequence byte is
             // never 0.
-            miPCsendFrames[IOBoardIndex] = 1;
             miPCsendFrames[IOBoardIndex] = 1;
             Dic_UART_Write[IOBoardIndex] = new Dictionary<string, int>();
             Dic_UART_Read[IOBoardIndex] = new Dictionary<string, int>();
@@ -212,11 +211,11 @@ public class Framework_UART_Manager : MonoBehaviour
         {
             for (int IOBoardIndex = 0; IOBoardIndex < GlobalSetting.IOBoardCount; IOBoardIndex++)
             {
-                if (StrWirte[IOBoardIndex] != null)
+                if (StrWrite[IOBoardIndex] != null)
                 {
                     // Each board gets a 400-pixel-wide column: writes at the left of it, reads 200
                     // pixels in. Height is 15 pixels per text line plus one spare line.
-                    GUI.Button(new Rect(400 * IOBoardIndex, 0, 180, (StrWirte[IOBoardIndex].Split('\n').Length + 1) * 15), StrWirte[IOBoardIndex]);
+                    GUI.Button(new Rect(400 * IOBoardIndex, 0, 180, (StrWrite[IOBoardIndex].Split('\n').Length + 1) * 15), StrWrite[IOBoardIndex]);
                 }
 
                 if (StrRead[IOBoardIndex] != null)
@@ -304,8 +303,8 @@ public class Framework_UART_Manager : MonoBehaviour
                 Dic_UART_Read_Virtual[IOBoardIndex].Add(UART_Read_ControlData[IOBoardIndex][j].Name, 0);
             }
         }
-        // This is a shallow array clone, so the backup holds the same UART_ReadManager objects as
-        // the live array.
+        // UART_ReadManager is a struct, so the clone holds copies of the fields as read from the
+        // file; EnterMenu restores the live array from them.
         UART_Read_ControlDataBak[IOBoardIndex] = (UART_ReadManager[])UART_Read_ControlData[IOBoardIndex].Clone();
 
         if (!sameProtocol)
@@ -602,10 +601,10 @@ public class Framework_UART_Manager : MonoBehaviour
             {
                 // Only the amount that was actually sent is subtracted. For example, 20 pending
                 // with 15 sent leaves 5 for the next frame.
-                int stop = UART_Write_ControlData[IOBoardIndex][iLoop].Data;
-                if (stop > 0)
+                int sent = UART_Write_ControlData[IOBoardIndex][iLoop].Data;
+                if (sent > 0)
                 {
-                    i -= stop;
+                    i -= sent;
                     if (i < 0)
                         i = 0;
                     UART_Write_ControlData[IOBoardIndex][iLoop].TmpBuf = i;
@@ -662,8 +661,6 @@ public class Framework_UART_Manager : MonoBehaviour
         // The header byte 0x55 is counted in the checksum. Each complete data byte is added once
         // it is filled.
         UART_Write_buf[IOBoardIndex][0] = 0x55;
-        k = 1;
-        j = 0;
         int iCheckSum = 0x55;
 
         for (iLoop = 1; iLoop < iWriteLen[IOBoardIndex]; iLoop++)
@@ -712,11 +709,11 @@ public class Framework_UART_Manager : MonoBehaviour
         UART_Write_buf[IOBoardIndex][iWriteLen[IOBoardIndex] - 1] = (byte)iCheckSum;
         if (ShowMCUTag)
         {
-            StrWirte[IOBoardIndex] = "Write:";
+            StrWrite[IOBoardIndex] = "Write:";
             for (iLoop = 0; iLoop < UART_Write_ControlData[IOBoardIndex].Length; iLoop++)
             {
-                StrWirte[IOBoardIndex] += "\n";
-                StrWirte[IOBoardIndex] += UART_Write_ControlData[IOBoardIndex][iLoop].Name + ":" + UART_Write_ControlData[IOBoardIndex][iLoop].Data + ".";
+                StrWrite[IOBoardIndex] += "\n";
+                StrWrite[IOBoardIndex] += UART_Write_ControlData[IOBoardIndex][iLoop].Name + ":" + UART_Write_ControlData[IOBoardIndex][iLoop].Data + ".";
             }
         }
     }
@@ -981,6 +978,6 @@ public class Framework_UART_Manager : MonoBehaviour
     /// method that also uses it inside its own loop.
     /// </summary>
     int iLoop;
-    string[] StrWirte;
+    string[] StrWrite;
     string[] StrRead;
 }

@@ -159,7 +159,7 @@ public class Framework_COM_Manager : MonoBehaviour
     public float[] fFPS;
     public int[] fRunFrames;
 
-    string[] StrWirte, StrRead;
+    string[] StrWrite, StrRead;
     bool ShowMCUTag = false;
     int iLoop;
 
@@ -183,7 +183,7 @@ public class Framework_COM_Manager : MonoBehaviour
             Destroy(this.gameObject);
         }
         VirtualKeyIn = new bool[GlobalSetting.IOBoardCount];
-        StrWirte = new string[GlobalSetting.IOBoardCount];
+        StrWrite = new string[GlobalSetting.IOBoardCount];
         StrRead = new string[GlobalSetting.IOBoardCount];
         UART_Read_ControlData = new UART_ReadManager[GlobalSetting.IOBoardCount][];
         UART_Write_ControlData = new UART_WriteManager[GlobalSetting.IOBoardCount][];
@@ -213,7 +213,6 @@ public class Framework_COM_Manager : MonoBehaviour
         // ReadSetting fills in later.
         for (int i = 0; i < GlobalSetting.IOBoardCount; i++)
         {
-            miPCsendFrames[i] = 1;
             miPCsendFrames[i] = 1;
             Dic_UART_Write[i] = new Dictionary<string, int>();
             Dic_UART_Read[i] = new Dictionary<string, int>();
@@ -311,8 +310,8 @@ public class Framework_COM_Manager : MonoBehaviour
         {
             for (int i = 0; i < GlobalSetting.IOBoardCount; i++)
             {
-                if (StrWirte[i] != null)
-                    GUI.Button(new Rect(i * 400, 0, 180, (StrWirte[i].Split('\n').Length + 1) * 15), StrWirte[i]);
+                if (StrWrite[i] != null)
+                    GUI.Button(new Rect(i * 400, 0, 180, (StrWrite[i].Split('\n').Length + 1) * 15), StrWrite[i]);
                 if (StrRead[i] != null)
                     GUI.Button(new Rect(200 + i * 400, 0, 180, (StrRead[i].Split('\n').Length + 1) * 15), StrRead[i]);
             }
@@ -388,8 +387,8 @@ public class Framework_COM_Manager : MonoBehaviour
             }
         }
 
-        // Clone makes a shallow copy, so if UART_ReadManager is a class the backup holds the same
-        // objects as the live array.
+        // UART_ReadManager is a struct, so the clone holds copies of the fields as read from the
+        // file; EnterMenu restores the live array from them.
         UART_Read_ControlDataBak[IOBoardIndex] = (UART_ReadManager[])UART_Read_ControlData[IOBoardIndex].Clone();
 
         sr = new StreamReader(GlobalSetting.strSettingPath + "DRAVALIX_UART_Write1.ini");
@@ -578,24 +577,24 @@ public class Framework_COM_Manager : MonoBehaviour
 
     void ClearSendTicketsOrCoins(int IOBoardIndex)
     {
-        int tmp, tmp2;
+        int iPending, iSent;
 
         for (iLoop = 0; iLoop < UART_Write_ControlData[IOBoardIndex].Length; iLoop++)
         {
-            tmp = UART_Write_ControlData[IOBoardIndex][iLoop].TmpBuf;
-            if (tmp > 0)
+            iPending = UART_Write_ControlData[IOBoardIndex][iLoop].TmpBuf;
+            if (iPending > 0)
             {
-                tmp2 = UART_Write_ControlData[IOBoardIndex][iLoop].Data;
-                if (tmp2 > 0)
+                iSent = UART_Write_ControlData[IOBoardIndex][iLoop].Data;
+                if (iSent > 0)
                 {
                     // Takes the amount just sent off the pending count, never going below zero,
                     // then clears the field.
-                    tmp = tmp - tmp2;
-                    if (tmp < 0)
+                    iPending = iPending - iSent;
+                    if (iPending < 0)
                     {
-                        tmp = 0;
+                        iPending = 0;
                     }
-                    UART_Write_ControlData[IOBoardIndex][iLoop].TmpBuf = tmp;
+                    UART_Write_ControlData[IOBoardIndex][iLoop].TmpBuf = iPending;
                     UART_Write_ControlData[IOBoardIndex][iLoop].Data = 0;
                 }
             }
@@ -643,15 +642,13 @@ public class Framework_COM_Manager : MonoBehaviour
     {
         int j = 0;
         int k = 0;
-        // Despite its name, checksum is the index of the byte currently being filled. It starts at
-        // 1 because byte 0 is the header.
-        int checksum = 1;
-        UART_Write_buf[IOBoardIndex][0] = 85;
+        // iByte is the index of the byte currently being filled. It starts at 1 because byte 0 is
+        // the header.
+        int iByte = 1;
+        UART_Write_buf[IOBoardIndex][0] = 0x55;
         int bitvalue;
-        int temp = 85;
+        int iCheckSum = 0x55;
 
-        checksum = 1;
-        k = 0;
         for (iLoop = 1; iLoop < iWriteLen[IOBoardIndex]; iLoop++)
         {
             UART_Write_buf[IOBoardIndex][iLoop] = 0;
@@ -664,39 +661,39 @@ public class Framework_COM_Manager : MonoBehaviour
                 // Bits are written most significant first. Here k has already been incremented, so
                 // bit k goes to position 8 - k; for example, the first bit goes to 0x80.
                 bitvalue = (UART_Write_ControlData[IOBoardIndex][j].Data >> (UART_Write_ControlData[IOBoardIndex][j].Bits - 1 - iLoop)) & 1;
-                UART_Write_buf[IOBoardIndex][checksum] += (byte)(bitvalue << (8 - k));
+                UART_Write_buf[IOBoardIndex][iByte] += (byte)(bitvalue << (8 - k));
                 if (k == 8)
                 {
-                    temp += UART_Write_buf[IOBoardIndex][checksum];
+                    iCheckSum += UART_Write_buf[IOBoardIndex][iByte];
                     k = 0;
-                    checksum++;
+                    iByte++;
                 }
             }
         }
         // The last two payload bytes are taken out of the running sum, replaced by the frame
         // counter and the echoed read byte, and then added back in.
-        temp -= (UART_Write_buf[IOBoardIndex][iWriteLen[IOBoardIndex] - 3]);
-        temp -= (UART_Write_buf[IOBoardIndex][iWriteLen[IOBoardIndex] - 2]);
+        iCheckSum -= (UART_Write_buf[IOBoardIndex][iWriteLen[IOBoardIndex] - 3]);
+        iCheckSum -= (UART_Write_buf[IOBoardIndex][iWriteLen[IOBoardIndex] - 2]);
         UART_Write_buf[IOBoardIndex][iWriteLen[IOBoardIndex] - 3] = (byte)miPCsendFrames[IOBoardIndex];
         UART_Write_buf[IOBoardIndex][iWriteLen[IOBoardIndex] - 2] = UART_Read_buf[IOBoardIndex][iReadLen[IOBoardIndex] - 2];
-        temp += (byte)(miPCsendFrames[IOBoardIndex]);
-        temp += UART_Read_buf[IOBoardIndex][iReadLen[IOBoardIndex] - 2];
+        iCheckSum += (byte)(miPCsendFrames[IOBoardIndex]);
+        iCheckSum += UART_Read_buf[IOBoardIndex][iReadLen[IOBoardIndex] - 2];
         // The checksum is the low byte of the inverted sum of the header and all payload bytes,
         // that is 0xFF minus that sum modulo 256.
-        temp = ~temp;
-        temp &= 0xFF;
-        UART_Write_buf[IOBoardIndex][iWriteLen[IOBoardIndex] - 1] = (byte)temp;
+        iCheckSum = ~iCheckSum;
+        iCheckSum &= 0xFF;
+        UART_Write_buf[IOBoardIndex][iWriteLen[IOBoardIndex] - 1] = (byte)iCheckSum;
         //==============================================================//
 
         if (ShowMCUTag)
         {
-            StrWirte[IOBoardIndex] = "Write:";
+            StrWrite[IOBoardIndex] = "Write:";
 
             for (iLoop = 0; iLoop < UART_Write_ControlData[IOBoardIndex].Length; iLoop++)
             {
-                StrWirte[IOBoardIndex] += "\n";
-                StrWirte[IOBoardIndex] += UART_Write_ControlData[IOBoardIndex][iLoop].Name + ":" + UART_Write_ControlData[IOBoardIndex][iLoop].Data + ".";
-            };
+                StrWrite[IOBoardIndex] += "\n";
+                StrWrite[IOBoardIndex] += UART_Write_ControlData[IOBoardIndex][iLoop].Name + ":" + UART_Write_ControlData[IOBoardIndex][iLoop].Data + ".";
+            }
         }
     }
 
@@ -716,7 +713,7 @@ public class Framework_COM_Manager : MonoBehaviour
         j = 0;
         for (j = 0; j < iReadReturnLen[IOBoardIndex]; j++)
         {
-            if (UART_Read_buf[IOBoardIndex][j] == 170)
+            if (UART_Read_buf[IOBoardIndex][j] == 0xAA)
             {
                 temp2 = j;
                 break;

@@ -33,7 +33,7 @@ namespace GarreDor
         /// Called each frame, taking turns: one 16-byte write, then reads until data arrives or
         /// about one second passes.
         /// </summary>
-        public int USB_Routine(byte[] lpWriteBuffer, byte[] lpReadBuffer, int iWrite, int iRead, int iValue, int[] iHandle)
+        public int USB_Routine(byte[] lpWriteBuffer, byte[] lpReadBuffer, int iVendorId, int iProductId, int iValue, int[] iHandle)
         {
             if (iAndroidWriteOrRead == WRITE_SIGN)
             {
@@ -43,10 +43,7 @@ namespace GarreDor
             }
             else
             {
-                int Read;
-                int Offset = 0;
-
-                Read = Framework_Call_JNI.USB_Read(lpReadBuffer, Offset, 16);
+                int Read = Framework_Call_JNI.USB_Read(lpReadBuffer, 0, 16);
 
                 if (Read > 0)
                 {
@@ -75,7 +72,6 @@ namespace GarreDor
         public int Routine(byte[] lpWriteBuffer, byte[] lpReadBuffer, out int iReadRetLen)
         {
             iReadRetLen =  miReadLen;
-            // Arguments are passed in order as iWrite, iRead and iValue.
             return USB_Routine(lpWriteBuffer, lpReadBuffer, vId, pId, 16, m_iHandle);
         }
 
