@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Static bridge to the Android activity; every static call below needs Start to have run first,
-/// because obj_Activity and cls_CompassActivity are set only there.
+/// because obj_Activity and cls_DRAVALIXActivity are set only there.
 /// </summary>
 public class Framework_Call_JNI : MonoBehaviour
 {
@@ -12,7 +12,7 @@ public class Framework_Call_JNI : MonoBehaviour
     private static extern int LoadMap();
 
     private static AndroidJavaObject obj_Activity;
-    private static AndroidJavaClass cls_CompassActivity = null;
+    private static AndroidJavaClass cls_DRAVALIXActivity = null;
     private static int m_iReadFront = 0;
     private static int m_iReadRear = 0;
     private static int m_iUSBReadFront = 0;
@@ -36,7 +36,7 @@ public class Framework_Call_JNI : MonoBehaviour
     public static int USB_Read(byte[] buffer, int iOffset, int iCount)
     {
         byte[] b = obj_Activity.Call<byte[]>("USB_Read");
-        m_iUSBReadRear = cls_CompassActivity.CallStatic<int>("Get_miUSBReadRear");
+        m_iUSBReadRear = cls_DRAVALIXActivity.CallStatic<int>("Get_miUSBReadRear");
         int i = 0;
 
         // The front index is kept here across calls while the rear index comes from Java each
@@ -121,11 +121,11 @@ public class Framework_Call_JNI : MonoBehaviour
 
         // The activity handed to OnInit has to be the running Unity activity, which UnityPlayer
         // exposes as currentActivity.
-        AndroidJavaClass obj_Class = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject obj_class = obj_Class.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaClass cls_UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject obj_CurrentActivity = cls_UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
         obj_Activity = new AndroidJavaObject("com.DRAVALIX.Framework.DRAVALIXActivity");
-        obj_Activity.Call("OnInit", obj_class);
-        cls_CompassActivity = new AndroidJavaClass("com.DRAVALIX.Framework.DRAVALIXActivity");
+        obj_Activity.Call("OnInit", obj_CurrentActivity);
+        cls_DRAVALIXActivity = new AndroidJavaClass("com.DRAVALIX.Framework.DRAVALIXActivity");
 
     }
 
