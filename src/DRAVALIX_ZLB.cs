@@ -25,14 +25,14 @@ public class DRAVALIX_ZLB : MonoBehaviour
     public bool bGetQRCode { get; private set; }
 
     [HideInInspector]
-    public bool bGetSevertime { get; private set; }
+    public bool bGetServerTime { get; private set; }
 
     //检验数字
     public int SendMsgCheckNum = 0;
     int CurrentSendIndex = 0;
 
-    bool BounsGet = false;
-    int BounsPlayerIndex;
+    bool BonusGet = false;
+    int BonusPlayerIndex;
 
     public Action<int> NetGameStartEvent;
     public Action<int> UserIDGetEvent;
@@ -51,7 +51,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
 
     List<int> listStageTime;
     List<int> listStageWinScore;
-    int netMatchCounttingTime;
+    int netMatchCountingTime;
     int netMatchPlayerCount;
     int netHighestScore;
 
@@ -177,7 +177,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
         listStageWinScore = new List<int>();
 
         bGetQRCode = false;
-        bGetSevertime = false;
+        bGetServerTime = false;
     }
 
     void OnMenuEvent(bool bEnter, bool bExitSave)
@@ -416,14 +416,14 @@ public class DRAVALIX_ZLB : MonoBehaviour
 
             case 0x12:
                 if (!HasData(3)) break;
-                netMatchCounttingTime = curReadZLBData.Data[0];
+                netMatchCountingTime = curReadZLBData.Data[0];
                 byte[] PlayerCount = new byte[2] { curReadZLBData.Data[2], curReadZLBData.Data[1] };
                 netMatchPlayerCount = Byte2Int(PlayerCount);
                 break;
 
             case 0x14:
                 if (!HasData(3)) break;
-                netMatchCounttingTime = curReadZLBData.Data[0];
+                netMatchCountingTime = curReadZLBData.Data[0];
                 byte[] HighPlayerCount = new byte[2] { curReadZLBData.Data[2], curReadZLBData.Data[1] };
                 netMatchPlayerCount = Byte2Int(HighPlayerCount);
                 break;
@@ -458,7 +458,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
                     ZLB_Info.CurUserRankInfo[curReadZLBData.PlayerIndex - 1].Rank = Byte2Int(Rank);
                     Rank = new byte[4] { curReadZLBData.Data[7], curReadZLBData.Data[6], curReadZLBData.Data[5], curReadZLBData.Data[4] };
                     ZLB_Info.CurUserRankInfo[curReadZLBData.PlayerIndex - 1].Score = Byte2Int(Rank);
-                    Rank = new byte[Math.Max(0, Math.Min((int)curReadZLBData.DataLength, curReadZLBData.Data.Count) - 8)];
+                    Rank = new byte[Math.Max(0, Math.Min(curReadZLBData.DataLength, curReadZLBData.Data.Count) - 8)];
                     for (int i = 0; i < Rank.Length; i++) Rank[i] = curReadZLBData.Data[i + 8];
                     ZLB_Info.CurUserRankInfo[curReadZLBData.PlayerIndex - 1].Name = Encoding.UTF8.GetString(Rank);
                 }
@@ -470,7 +470,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
                 ZLB_Info.OtherRankInfo.Rank = Byte2Int(OtherRank);
                 OtherRank = new byte[4] { curReadZLBData.Data[7], curReadZLBData.Data[6], curReadZLBData.Data[5], curReadZLBData.Data[4] };
                 ZLB_Info.OtherRankInfo.Score = Byte2Int(OtherRank);
-                OtherRank = new byte[Math.Max(0, Math.Min((int)curReadZLBData.DataLength, curReadZLBData.Data.Count) - 8)];
+                OtherRank = new byte[Math.Max(0, Math.Min(curReadZLBData.DataLength, curReadZLBData.Data.Count) - 8)];
                 for (int i = 0; i < OtherRank.Length; i++) OtherRank[i] = curReadZLBData.Data[i + 8];
                 ZLB_Info.OtherRankInfo.Name = Encoding.UTF8.GetString(OtherRank);
 
@@ -507,19 +507,18 @@ public class DRAVALIX_ZLB : MonoBehaviour
 
                     if (ZLB_Info.ServerBonusType[curReadZLBData.PlayerIndex - 1] == 0)
                     {
-                        BounsGet = false;
+                        BonusGet = false;
                     }
                     else
                     {
-                        BounsGet = true;
-                        BounsPlayerIndex = curReadZLBData.PlayerIndex - 1;
+                        BonusGet = true;
+                        BonusPlayerIndex = curReadZLBData.PlayerIndex - 1;
                     }
                 }
                 break;
             case 0x70:
                 if (IsSeatIndex(curReadZLBData.PlayerIndex - 1))
                 {
-                    ZLB_Info.QRCodeString[curReadZLBData.PlayerIndex - 1] = string.Empty;
                     ZLB_Info.QRCodeString[curReadZLBData.PlayerIndex - 1] = Encoding.Default.GetString(curReadZLBData.Data.ToArray()).TrimEnd('\0');
                 }
                 break;
@@ -536,10 +535,10 @@ public class DRAVALIX_ZLB : MonoBehaviour
                     WindowMod.SetDateNTime(year, month, day, hour, minute, second);
 
                     Debug.Log("ServerTime:" + year + "-" + month + "-" + day + "_" + hour + ":" + minute + ":" + second);
-                    bGetSevertime = true;
+                    bGetServerTime = true;
                     if (ServerDateTimeGetEvent != null)
                     {
-                        ServerDateTimeGetEvent((int)curReadZLBData.MsgTag);
+                        ServerDateTimeGetEvent(curReadZLBData.MsgTag);
                     }
                 }
                 else
@@ -621,11 +620,11 @@ public class DRAVALIX_ZLB : MonoBehaviour
         }
     }
 
-    public void GetMatchInfo(out int counttingTime, out int playerCount)
+    public void GetMatchInfo(out int countingTime, out int playerCount)
     {
-        counttingTime = netMatchCounttingTime;
+        countingTime = netMatchCountingTime;
         playerCount = netMatchPlayerCount;
-        netMatchCounttingTime = 0;
+        netMatchCountingTime = 0;
         netMatchPlayerCount = 0;
     }
 
@@ -763,7 +762,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
                                 DataList.Add((Byte)SendMsgCheckNum);
                                 if (ZLB_Info.UserID[CollectList[i].PlayerIndex] != null)
                                 {
-                                    Byte[] IDString = strToToHexByte(ZLB_Info.UserID[CollectList[i].PlayerIndex]);
+                                    Byte[] IDString = strToHexByte(ZLB_Info.UserID[CollectList[i].PlayerIndex]);
                                     for (int j = 0; j < 20; j++)
                                     {
                                         if (j< IDString.Length)
@@ -787,14 +786,12 @@ public class DRAVALIX_ZLB : MonoBehaviour
                                 DataList.Add((Byte)RestCoin);
                                 DataList.Add(CollectList[i].Type);
 
-                                Byte type = CollectList[i].Type;
-
                                 CollectList[i] = new CollectType
                                 {
                                     PlayerIndex = CollectList[i].PlayerIndex,
                                     Tag = CollectList[i].Tag,
                                     Number = CollectList[i].Number <= MAXLENGTH ? 0 : CollectList[i].Number - MAXLENGTH,
-                                    Type = type
+                                    Type = CollectList[i].Type
                                 };
 
                                 break;
@@ -825,7 +822,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
         DataList.Add((Byte)SendMsgCheckNum);  // 新的检验数字处理
         if (ZLB_Info.UserID[PlayerIndex] != null)
         {
-            Byte[] IDString = strToToHexByte(ZLB_Info.UserID[PlayerIndex]);
+            Byte[] IDString = strToHexByte(ZLB_Info.UserID[PlayerIndex]);
             for (int j = 0; j < 20; j++)
             {
                 if (j < IDString.Length)
@@ -864,7 +861,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
         DataList.Add((Byte)SendMsgCheckNum);  // 新的检验数字处理
         if (ZLB_Info.UserID[PlayerIndex] != null)
         {
-            Byte[] IDString = strToToHexByte(ZLB_Info.UserID[PlayerIndex]);
+            Byte[] IDString = strToHexByte(ZLB_Info.UserID[PlayerIndex]);
             for (int j = 0; j < 20; j++)
             {
                 if (j < IDString.Length)
@@ -913,9 +910,9 @@ public class DRAVALIX_ZLB : MonoBehaviour
         public Byte ErrorCode;
         public bool Tag;
 
-        public ErrorInfo(Byte errorCdeo, bool tag)
+        public ErrorInfo(Byte errorCode, bool tag)
         {
-            ErrorCode = errorCdeo;
+            ErrorCode = errorCode;
             Tag = tag;
         }
     }
@@ -978,7 +975,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
         List<Byte> DataList = new List<Byte>();
         if (ZLB_Info.UserID[PlayerIndex] != null)
         {
-            Byte[] IDString = strToToHexByte(ZLB_Info.UserID[PlayerIndex]);
+            Byte[] IDString = strToHexByte(ZLB_Info.UserID[PlayerIndex]);
             for (int i = 0; i < 20; i++)
             {
                 if (i < IDString.Length)
@@ -1019,7 +1016,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
         List<Byte> DataList = new List<Byte>();
         if (ZLB_Info.UserID[PlayerIndex] != null)
         {
-            Byte[] IDString = strToToHexByte(ZLB_Info.UserID[PlayerIndex]);
+            Byte[] IDString = strToHexByte(ZLB_Info.UserID[PlayerIndex]);
             for (int i = 0; i < 20; i++)
             {
                 if (i < IDString.Length)
@@ -1057,7 +1054,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
             DataList.Add((Byte)(SendMsgCheckNum));
             if (ZLB_Info.UserID[PlayerIndex] != null)
             {
-                TempByte = strToToHexByte(ZLB_Info.UserID[PlayerIndex]);
+                TempByte = strToHexByte(ZLB_Info.UserID[PlayerIndex]);
                 for (int j = 0; j < 20; j++)
                 {
                     if (j < TempByte.Length)
@@ -1083,7 +1080,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
             }
             else
             {
-                DataList.Add((Byte)0x00);
+                DataList.Add(0x00);
             }
             TempByte = Int2ByteArr(TicketCollect[PlayerIndex], 2);
             for (int i = 0; i < TempByte.Length; i++)
@@ -1113,7 +1110,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
                
                 if (ZLB_Info.UserID[PlayerIndex].Length == 40)
                 {
-                    Byte[] TempByte = strToToHexByte(ZLB_Info.UserID[PlayerIndex]);
+                    Byte[] TempByte = strToHexByte(ZLB_Info.UserID[PlayerIndex]);
                     for (int i = 0; i < 20; i++)
                     {
                         if (i < TempByte.Length)
@@ -1145,12 +1142,12 @@ public class DRAVALIX_ZLB : MonoBehaviour
         ServerBonusType = 0;
         ServerBonusNumber = 0;
         iPlayerIndex = 0;
-        if (BounsGet && IsSeatIndex(BounsPlayerIndex))
+        if (BonusGet && IsSeatIndex(BonusPlayerIndex))
         {
-            BounsGet = false;
-            iPlayerIndex = BounsPlayerIndex;
-            ServerBonusType = ZLB_Info.ServerBonusType[BounsPlayerIndex];
-            ServerBonusNumber = ZLB_Info.ServerBonusNumber[BounsPlayerIndex];
+            BonusGet = false;
+            iPlayerIndex = BonusPlayerIndex;
+            ServerBonusType = ZLB_Info.ServerBonusType[BonusPlayerIndex];
+            ServerBonusNumber = ZLB_Info.ServerBonusNumber[BonusPlayerIndex];
             return true;
         }
         else
@@ -1252,12 +1249,11 @@ public class DRAVALIX_ZLB : MonoBehaviour
         DataList.Add((Byte)ZLB_Info.TicketPayOut);
         DataList.Add((Byte)ZLB_Info.TotalPlayer);
 
-        List<byte> ListBYTE = DataList;
         for (int i = 0; i < 20; i++)
         {
-            ListBYTE.Add((Byte)0);
+            DataList.Add(0);
         }
-        ZLBDataFormat WriteMakeProfit = new ZLBDataFormat(0x40, 0x00, 0x71, 24, ListBYTE);
+        ZLBDataFormat WriteMakeProfit = new ZLBDataFormat(0x40, 0x00, 0x71, 24, DataList);
         ZLBCOM.instance.ZLBWrite(WriteMakeProfit, 0, 0);
     }
     public IEnumerator IEGetServerDateTime()
@@ -1269,10 +1265,10 @@ public class DRAVALIX_ZLB : MonoBehaviour
         }
         ZLBDataFormat Data = new ZLBDataFormat(0x00, 0x00, 0x73, 0, new List<Byte>());
         ZLBCOM.instance.ZLBWrite(Data, 0, 0);
-        while (!bGetSevertime)
+        while (!bGetServerTime)
         {
             yield return new WaitForSeconds(5);
-            if (!bGetSevertime)
+            if (!bGetServerTime)
             {
                 Data = new ZLBDataFormat(0x00, 0x00, 0x73, 0, new List<Byte>());
                ZLBCOM.instance.ZLBWrite(Data, 0, 0);
@@ -1281,7 +1277,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
         }
     }
 
-    public void SendDailyRecrod()
+    public void SendDailyRecord()
     {
         List<Byte> Listbyte = new List<Byte>();
         Listbyte.Add((Byte)(System.DateTime.Now.Year%100));
@@ -1376,7 +1372,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
         {
             yield return new WaitForSeconds(0.1f);
         }
-        SendDailyRecrod();
+        SendDailyRecord();
     }
 
     IEnumerator IEGetZLBDeviceCode()
@@ -1389,11 +1385,11 @@ public class DRAVALIX_ZLB : MonoBehaviour
             yield return new WaitForSeconds(1);
         }
         List<Byte> Lb = new List<byte>();
-        Lb.Add((Byte)0x50);
-        Lb.Add((Byte)0x41);
-        Lb.Add((Byte)0x52);
-        Lb.Add((Byte)0x4D);
-        Lb.Add((Byte)0x04);
+        Lb.Add(0x50);
+        Lb.Add(0x41);
+        Lb.Add(0x52);
+        Lb.Add(0x4D);
+        Lb.Add(0x04);
 
         ZLBDataFormat Data = new ZLBDataFormat(0x00, 0x00, 0xFE, 0x05, Lb);
         ZLBCOM.instance.ZLBWrite(Data, 0, 0);
@@ -1485,7 +1481,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
         return index >= 0 && index < GlobalSetting.iTotalPlayers;
     }
 
-    private static byte[] strToToHexByte(string hexString)
+    private static byte[] strToHexByte(string hexString)
     {
 
         hexString = hexString.Replace(" ", "");
@@ -1591,12 +1587,12 @@ public class DRAVALIX_ZLB : MonoBehaviour
         FileStream fs = new FileStream(@filePath, FileMode.Open);
         StreamReader sr = new StreamReader(fs, System.Text.Encoding.Default);
 
-        string kk0 = string.Empty;
+        string strLine = string.Empty;
         for (int i = 0; i < LineNum; i++)
         {
             try
             {
-                kk0 = sr.ReadLine();
+                strLine = sr.ReadLine();
             }
             catch (IOException)
             {
@@ -1609,7 +1605,7 @@ public class DRAVALIX_ZLB : MonoBehaviour
         }
         sr.Close();
         fs.Close();
-        return kk0;
+        return strLine;
     }
 
     public void WriteFile(string filePath, string key)

@@ -84,7 +84,7 @@ public class ZlbTests
             h.Seconds(5);
             h.Console("zlb 73 00 18 03 05 09 07 02");
             Assert.Contains("[android] date -s \"20240305.090702\"", h.Output);
-            Assert.True(DRAVALIX_ZLB.instance.bGetSevertime);
+            Assert.True(DRAVALIX_ZLB.instance.bGetServerTime);
             h.Seconds(6);
             Assert.Equal(2, h.Lines("[zlb] 00 00 73").Length);
 
