@@ -708,14 +708,13 @@ public class Framework_COM_Manager : MonoBehaviour
             return false;
         }
         //3条件，1：iReadReturnLen够长度，2：找到AA，3：校验和通过
-        int temp2, j;
-        temp2 = 0;
-        j = 0;
+        int startPos, iCheckSum, j;
+        startPos = 0;
         for (j = 0; j < iReadReturnLen[IOBoardIndex]; j++)
         {
             if (UART_Read_buf[IOBoardIndex][j] == 0xAA)
             {
-                temp2 = j;
+                startPos = j;
                 break;
             }
         }
@@ -726,28 +725,28 @@ public class Framework_COM_Manager : MonoBehaviour
             return false;
         }
         //如果最前端的AA和接收区起始位置不同，则清理不正确的数据，把AA前对齐。
-        if (temp2 != 0)
+        if (startPos != 0)
         {
-            for (j = 0; j < iReadReturnLen[IOBoardIndex] - temp2; j++)
+            for (j = 0; j < iReadReturnLen[IOBoardIndex] - startPos; j++)
             {
-                UART_Read_buf[IOBoardIndex][j] = UART_Read_buf[IOBoardIndex][j + temp2];
+                UART_Read_buf[IOBoardIndex][j] = UART_Read_buf[IOBoardIndex][j + startPos];
             }
-            iReadReturnLen[IOBoardIndex] -= temp2;
+            iReadReturnLen[IOBoardIndex] -= startPos;
         }
         //对齐后，
         if (iReadReturnLen[IOBoardIndex] < iReadLen[IOBoardIndex])
         {
             return false;
         }
-        temp2 = 0;
+        iCheckSum = 0;
         for (j = 0; j < (iReadLen[IOBoardIndex] - 1); j++)
         {
-            temp2 += UART_Read_buf[IOBoardIndex][j];
+            iCheckSum += UART_Read_buf[IOBoardIndex][j];
         }
-        temp2 = ~temp2;
-        temp2 &= 0xFF;
+        iCheckSum = ~iCheckSum;
+        iCheckSum &= 0xFF;
         //=============================================//
-        if (UART_Read_buf[IOBoardIndex][j] != temp2)//比较校验和
+        if (UART_Read_buf[IOBoardIndex][j] != iCheckSum)//比较校验和
         {
             // A frame that fails the check is still used up, so the next check starts at whatever
             // byte follows it.
