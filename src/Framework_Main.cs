@@ -14,7 +14,7 @@ public class Framework_Main : MonoBehaviour {
 	
 	public int[] iDRAVALIX_Main_SendTicketTmp = null;
 	public float[] fDRAVALIX_Main_SendTicketTime = null;
-	public int iEachTimeSendTikcets = 0;
+	public int iEachTimeSendTickets = 0;
 
     public Camera mCamera;
 
@@ -62,7 +62,7 @@ public class Framework_Main : MonoBehaviour {
         strTicketreturn = new string[GlobalSetting.iTotalPlayers];
         strTicketOver = new string[GlobalSetting.iTotalPlayers];
 
-        iEachTimeSendTikcets = IniConfig.ReadInt("GAMEMODE", "EachTimeSendTikcets", 30, GlobalSetting.GetConfigPath());
+        iEachTimeSendTickets = IniConfig.ReadInt("GAMEMODE", "EachTimeSendTikcets", 30, GlobalSetting.GetConfigPath());
 
         if(GlobalSetting.DRAVALIX_Coins==null){
             GlobalSetting.DRAVALIX_Coins = new Array2DFloat_Manager();
@@ -163,28 +163,28 @@ public class Framework_Main : MonoBehaviour {
         for (int i = 0; i < iTmp; i++) {
             strTmpLines[i] = strTmpLines[i].Trim('\r');
             string[] lines = strTmpLines[i].Split('\t');
-            int jjj = 0;
-            UNIT_TmpMenuManager.Menu_Main_Array[i].Level = int.Parse(lines[jjj++]);
-            UNIT_TmpMenuManager.Menu_Main_Array[i].strValueID = lines[jjj++];
-            UNIT_TmpMenuManager.Menu_Main_Array[i].Text_Item = lines[jjj++];
-            UNIT_TmpMenuManager.Menu_Main_Array[i].Text_CN = lines[jjj++];
-            UNIT_TmpMenuManager.Menu_Main_Array[i].type = lines[jjj++];
-            string[] strTmpI = lines[jjj++].Split(',');
+            int iField = 0;
+            UNIT_TmpMenuManager.Menu_Main_Array[i].Level = int.Parse(lines[iField++]);
+            UNIT_TmpMenuManager.Menu_Main_Array[i].strValueID = lines[iField++];
+            UNIT_TmpMenuManager.Menu_Main_Array[i].Text_Item = lines[iField++];
+            UNIT_TmpMenuManager.Menu_Main_Array[i].Text_CN = lines[iField++];
+            UNIT_TmpMenuManager.Menu_Main_Array[i].type = lines[iField++];
+            string[] strTmpI = lines[iField++].Split(',');
             UNIT_TmpMenuManager.Menu_Main_Array[i].jump.x = int.Parse(strTmpI[0]);
             UNIT_TmpMenuManager.Menu_Main_Array[i].jump.y = int.Parse(strTmpI[1]);
-            UNIT_TmpMenuManager.Menu_Main_Array[i].strDefaultValue = lines[jjj++];
-            UNIT_TmpMenuManager.Menu_Main_Array[i].strItemState = lines[jjj++];
-            strTmpI = lines[jjj++].Split(',');
+            UNIT_TmpMenuManager.Menu_Main_Array[i].strDefaultValue = lines[iField++];
+            UNIT_TmpMenuManager.Menu_Main_Array[i].strItemState = lines[iField++];
+            strTmpI = lines[iField++].Split(',');
             UNIT_TmpMenuManager.Menu_Main_Array[i].Bound.x = float.Parse(strTmpI[0]);
             UNIT_TmpMenuManager.Menu_Main_Array[i].Bound.y = float.Parse(strTmpI[1]);
-            UNIT_TmpMenuManager.Menu_Main_Array[i].OtherValue = lines[jjj++];
-            UNIT_TmpMenuManager.Menu_Main_Array[i].StrTipValue = lines[jjj++];
+            UNIT_TmpMenuManager.Menu_Main_Array[i].OtherValue = lines[iField++];
+            UNIT_TmpMenuManager.Menu_Main_Array[i].StrTipValue = lines[iField++];
             UNIT_TmpMenuManager.Menu_Main_Array[i].ClearTotalCoinsTickets
-                = lines[jjj++] == "TRUE" ? true : false;
-            UNIT_TmpMenuManager.Menu_Main_Array[i].OnCommand = lines[jjj++];
-            UNIT_TmpMenuManager.Menu_Main_Array[i].OffCommand = lines[jjj++];
+                = lines[iField++] == "TRUE" ? true : false;
+            UNIT_TmpMenuManager.Menu_Main_Array[i].OnCommand = lines[iField++];
+            UNIT_TmpMenuManager.Menu_Main_Array[i].OffCommand = lines[iField++];
             UNIT_TmpMenuManager.Menu_Main_Array[i].RestartEXE
-                = lines[jjj++] == "TRUE" ? true : false;
+                = lines[iField++] == "TRUE" ? true : false;
         }
 
         int I;
@@ -214,7 +214,7 @@ public class Framework_Main : MonoBehaviour {
         }
 
         if (UNIT_TmpMenuManager.Menu_DefaultValue == null) {
-            int jjj;
+            int iColumn;
             string[] strTmp = UNIT_TmpMenuManager.Menu_Main_Array[0].Text_Item.Split('^');
             // The number of columns is the number of '^'-separated parts in the first item's text.
             // A default with fewer parts than that throws an out-of-range error. A default without
@@ -225,12 +225,12 @@ public class Framework_Main : MonoBehaviour {
             for (I = 0; I < iTmp; I++) {
                 if (UNIT_TmpMenuManager.Menu_Main_Array[I].strDefaultValue.Contains("^")) {
                     strTmp = UNIT_TmpMenuManager.Menu_Main_Array[I].strDefaultValue.Split('^');
-                    for (jjj = 0; jjj < iTmpX; jjj++) {
-                        UNIT_TmpMenuManager.Menu_DefaultValue[I, jjj] = float.Parse(strTmp[jjj]);
+                    for (iColumn = 0; iColumn < iTmpX; iColumn++) {
+                        UNIT_TmpMenuManager.Menu_DefaultValue[I, iColumn] = float.Parse(strTmp[iColumn]);
                     }
                 } else {
-                    for (jjj = 0; jjj < iTmpX; jjj++) {
-                        UNIT_TmpMenuManager.Menu_DefaultValue[I, jjj] = float.Parse(UNIT_TmpMenuManager.Menu_Main_Array[I].strDefaultValue);
+                    for (iColumn = 0; iColumn < iTmpX; iColumn++) {
+                        UNIT_TmpMenuManager.Menu_DefaultValue[I, iColumn] = float.Parse(UNIT_TmpMenuManager.Menu_Main_Array[I].strDefaultValue);
                     }
                 }
             }
@@ -285,9 +285,9 @@ public class Framework_Main : MonoBehaviour {
 			index = filenames[i].IndexOf("/");
 			// A '/' at index 0 is not treated as a folder, because only index > 0 is checked.
 			if(index > 0){
-				string yes = filenames[i].Substring(0, index) + "/";
-				if(!Directory.Exists(GlobalSetting.GetSettingPath() + yes)){
-					Directory.CreateDirectory(GlobalSetting.GetSettingPath() + yes);
+				string strFolder = filenames[i].Substring(0, index) + "/";
+				if(!Directory.Exists(GlobalSetting.GetSettingPath() + strFolder)){
+					Directory.CreateDirectory(GlobalSetting.GetSettingPath() + strFolder);
 				}
 			}
 			www = new WWW(Application.streamingAssetsPath + "/Setting/" + filenames[i]);
@@ -492,8 +492,8 @@ public class Framework_Main : MonoBehaviour {
 					if(iT > 0  &&  iDRAVALIX_Main_SendTicketTmp[i] <= 0){
 						//20161219因TX票機硬體在收到59A3命令並回應後再去出票(但InsertTicket()會把票數扣掉)，造成(若同時要出2張票不會有問題，但只發1張時)錯誤(若要出1張票卻被UNIS_Coins.SubCell()扣掉兩張)
 						//為了降低判斷在電流不穩或突發情形下票務出錯 忍痛修改舊協定架構 在考慮不影響下個function情形下改成由108A3常態發出票數
-						if(iT>iEachTimeSendTikcets){
-							iT=iEachTimeSendTikcets;
+						if(iT>iEachTimeSendTickets){
+							iT=iEachTimeSendTickets;
 						}
 						iDRAVALIX_Main_SendTicketTmp[i] = iT;
 						Framework_UART_Manager.instance.SetData(strTicket[i], iT, 0);
@@ -584,8 +584,8 @@ public class Framework_Main : MonoBehaviour {
 						}
                         iT = (int)GlobalSetting.DRAVALIX_Coins.GetCell(ioBoardIndex, (int)GlobalSetting.E2PROM.Ticket);
 						if(iT>0 && iDRAVALIX_Main_SendTicketTmp[ioBoardIndex]<=0) {
-							if(iT > iEachTimeSendTikcets){
-								iT = iEachTimeSendTikcets;
+							if(iT > iEachTimeSendTickets){
+								iT = iEachTimeSendTickets;
 							}
 							iDRAVALIX_Main_SendTicketTmp[ioBoardIndex] = iT;
 							Framework_UART_Manager.instance.SetData("Ticket", iT, ioBoardIndex);
@@ -623,8 +623,8 @@ public class Framework_Main : MonoBehaviour {
 							}
                             iT = (int)GlobalSetting.DRAVALIX_Coins.GetCell(i, (int)GlobalSetting.E2PROM.Ticket);
 							if(iT>0 && iDRAVALIX_Main_SendTicketTmp[i]<=0) {
-								if(iT > iEachTimeSendTikcets){
-									iT = iEachTimeSendTikcets;
+								if(iT > iEachTimeSendTickets){
+									iT = iEachTimeSendTickets;
 								}
 								iDRAVALIX_Main_SendTicketTmp[i] = iT;
 								Framework_UART_Manager.instance.SetData(strTicket[i], iT, ioBoardIndex);
