@@ -84,7 +84,7 @@ public class Framework_Main : MonoBehaviour {
 				// The pending Ticket column of every player is cleared at start. Only RestTickets
 				// survives a restart, so anything still owed is paid through the TicketOver
 				// compensation path.
-				GlobalSetting.DRAVALIX_Coins.SetCell(i, (int)GlobalSetting.E2PROM.Ticket, (float)(0));
+				GlobalSetting.DRAVALIX_Coins.SetCell(i, (int)GlobalSetting.E2PROM.Ticket, 0);
             }
 			
 			// The snapshot starts equal to the loaded data, so the save thread writes nothing
@@ -345,7 +345,7 @@ public class Framework_Main : MonoBehaviour {
         // menu closes, in case the operator changed it.
         if (bEnter == false) {   //退出選單時要去更新GlobalSetting.IsTicketOut  因為它只有在開機時讀選單設定
             GlobalSetting.IsTicketOut = GlobalSetting.GetMenuSetting(
-                "Root.GameMode.Tickets Out") == 1 ? true : false; ;
+                "Root.GameMode.Tickets Out") == 1 ? true : false;
         }
     }
 

@@ -64,7 +64,7 @@ public class Framework_Menu_Bookkeeping : MonoBehaviour
 
         for (int i = 0; i < 4; ++i)
         {
-            GameObject clone = (GameObject)GameObject.Instantiate(Menu_entHotBox);
+            GameObject clone = GameObject.Instantiate(Menu_entHotBox);
             clone.transform.parent = gameObject.transform;
             // Hot boxes are stacked downward from the page item, one every fHotBox_H units,
             // starting fHotBox_T below it.
@@ -190,7 +190,7 @@ public class Framework_Menu_Bookkeeping : MonoBehaviour
 
                 GameObject clone;
                 GameObject cloneLabel;
-                clone = (GameObject)GameObject.Instantiate(g_EntText, pos, g_EntText.transform.rotation);
+                clone = GameObject.Instantiate(g_EntText, pos, g_EntText.transform.rotation);
                 cloneLabel = NGUITools.AddChild(BG,g_EntText2);
                 cloneLabel.transform.localPosition = new Vector3(g_EntText2.transform.localPosition.x + Xvalue * j, g_EntText2.transform.localPosition.y + -35 * i, 0);
 

@@ -132,9 +132,9 @@ public class Framework_Menu_Manager : MonoBehaviour {
         mObjButtonAdd.transform.localScale = new Vector3(Menu_entHotBox.transform.localScale.y, Menu_entHotBox.transform.localScale.y, 1);
         mObjButtonSub.transform.localScale = mObjButtonAdd.transform.localScale;
 
-        mStrPressTestButtontoexit = IniConfig.ReadString("MENU", "ExitInputTest", string.Empty, GlobalSetting.GetConfigReadOnlyPath()).Split(','); ;
-        mStrMainMenu = IniConfig.ReadString("MENU", "MainMenu", string.Empty, GlobalSetting.GetConfigReadOnlyPath()).Split(','); ;
-        mStrTipTitle = IniConfig.ReadString("MENU", "TipTitle", string.Empty, GlobalSetting.GetConfigReadOnlyPath()).Split(','); ;
+        mStrPressTestButtontoexit = IniConfig.ReadString("MENU", "ExitInputTest", string.Empty, GlobalSetting.GetConfigReadOnlyPath()).Split(',');
+        mStrMainMenu = IniConfig.ReadString("MENU", "MainMenu", string.Empty, GlobalSetting.GetConfigReadOnlyPath()).Split(',');
+        mStrTipTitle = IniConfig.ReadString("MENU", "TipTitle", string.Empty, GlobalSetting.GetConfigReadOnlyPath()).Split(',');
 
         g_strProjectName = IniConfig.ReadString("MENU", "ProjectName", "ProjectNameEn,ProjectNameCn", GlobalSetting.GetConfigReadOnlyPath()).Split(',');
 

@@ -34,7 +34,7 @@ public class Framework_Menu_YesNo : MonoBehaviour {
 
         for (int i = 0; i < 2; i++)
         {
-            GameObject goNew = (GameObject)Instantiate(Menu_entYesNoHotBox);
+            GameObject goNew = Instantiate(Menu_entYesNoHotBox);
             goNew.transform.parent = gameObject.transform;
             // Row i sits (i + 1) * HotBox_H below the title minus HotBox_T; with the defaults, row
             // 0 is 7.1 and row 1 is 11.7 units lower.
@@ -83,7 +83,7 @@ public class Framework_Menu_YesNo : MonoBehaviour {
             // Touching the row that is already selected confirms it, through the same KeyLeftArrow
             // path the keys use.
             if (iYesiCurrentRow == iTouchID)
-                MessageManager.instance.SendMessage("KeyLeftArrow", null); ;
+                MessageManager.instance.SendMessage("KeyLeftArrow", null);
             iYesiCurrentRow = iTouchID;
         }
 
