@@ -1286,8 +1286,8 @@ public class Framework_Menu_Manager : MonoBehaviour {
                     case 4: // Clear Total Tickets
                         for (i = 0; i < GlobalSetting.iTotalPlayers; i++)
                         {
-                            GlobalSetting.DRAVALIX_Coins.SetCell(i, 1, 0);
-                            GlobalSetting.DRAVALIX_Coins.SetCell(i, 5, 0);
+                            GlobalSetting.DRAVALIX_Coins.SetCell(i, (int)GlobalSetting.E2PROM.Ticket, 0);
+                            GlobalSetting.DRAVALIX_Coins.SetCell(i, (int)GlobalSetting.E2PROM.RestTickets, 0);
                         }
                         StartCoroutine(ResetMcu());
                         break;

@@ -422,7 +422,7 @@ public class GlobalSetting : MonoBehaviour
     //取得每个玩家剩余彩金票数
     public static int GetRestTickets(int pcIndex)
     {
-        return (int)DRAVALIX_Coins.GetCell(pcIndex, 5);
+        return (int)DRAVALIX_Coins.GetCell(pcIndex, (int)E2PROM.RestTickets);
     }
 
     //删除游戏中和相同目录下的文件
@@ -472,9 +472,9 @@ public class GlobalSetting : MonoBehaviour
         {
             // Columns 1 and 3 record tickets paid and total tickets, and column 5 the remaining
             // tickets.
-            DRAVALIX_Coins.AddCell(pcIndex, 1, iValue);//彩蛋出票
+            DRAVALIX_Coins.AddCell(pcIndex, (int)E2PROM.Ticket, iValue);//彩蛋出票
             DRAVALIX_Coins.AddCell(pcIndex, 3, iValue);//彩蛋出票
-            DRAVALIX_Coins.AddCell(pcIndex, 5, iValue);//彩蛋出票
+            DRAVALIX_Coins.AddCell(pcIndex, (int)E2PROM.RestTickets, iValue);//彩蛋出票
             DRAVALIX_DailyRecord.SetTicket(iValue);
 
             if (DRAVALIX_ZLB.instance != null)
@@ -543,7 +543,7 @@ public class GlobalSetting : MonoBehaviour
         {
             if (GetRestTickets(i) > 0)
             {
-                DRAVALIX_Coins.SetCell(i, 1, GetRestTickets(i));
+                DRAVALIX_Coins.SetCell(i, (int)E2PROM.Ticket, GetRestTickets(i));
             }
         }
 
