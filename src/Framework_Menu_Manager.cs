@@ -77,7 +77,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
     private float fHotBox_T;
     private GameObject mLastPickObj;
     private Vector3[] v3HotBoxPos;
-    private GameObject[] mOjbHotBoxButtons;
+    private GameObject[] mObjHotBoxButtons;
     private bool mbSaveSettings;
     private int iMenuIndex;
     private int iFirstRowFound;
@@ -231,7 +231,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
             // target.
             int MenuRow = 32;
             v3HotBoxPos = new Vector3[MenuRow];
-            mOjbHotBoxButtons = new GameObject[MenuRow];
+            mObjHotBoxButtons = new GameObject[MenuRow];
 
             for (int i = 0; i < MenuRow; i++)
             {
@@ -245,7 +245,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
                 Destroy(HotBoxButton.GetComponent<MeshRenderer>());
 
                 HotBoxButton.SetActive(false);
-                mOjbHotBoxButtons[i] = HotBoxButton;
+                mObjHotBoxButtons[i] = HotBoxButton;
             }
         }
 
@@ -256,12 +256,12 @@ public class Framework_Menu_Manager : MonoBehaviour {
                 // Row y = container y - HotBox_T - i * HotBox_H. With the defaults 2.5 and 4.6,
                 // row 2 lies 11.7 units below the container.
                 v3HotBoxPos[i] = new Vector3(Menu_entHotBox.transform.position.x, Menu_entContainer.transform.position.y - fHotBox_T - i * fHotBox_H, Menu_entHotBox.transform.position.z);
-                mOjbHotBoxButtons[i].transform.position = v3HotBoxPos[i];
-                mOjbHotBoxButtons[i].SetActive(true);
+                mObjHotBoxButtons[i].transform.position = v3HotBoxPos[i];
+                mObjHotBoxButtons[i].SetActive(true);
             }
             else
             {
-                mOjbHotBoxButtons[i].SetActive(false);
+                mObjHotBoxButtons[i].SetActive(false);
             }
         }
     }
@@ -971,14 +971,14 @@ public class Framework_Menu_Manager : MonoBehaviour {
                     g_iCurrentRow = (int)Menu_Main_Array[iCurrentArrayRow].jump.y;
                     // The time rows are level 5, in the order year, month, day, hour, minute,
                     // second. Date_navigate reads them back in the same order.
-                    int iTimeSttingStart = GetStartRow(5);
+                    int iTimeSettingStart = GetStartRow(5);
                     int iIndexTime = 0;
-                    Menu_Main_Array[iIndexTime + iTimeSttingStart].Value = System.DateTime.Now.Year; iIndexTime++;
-                    Menu_Main_Array[iIndexTime + iTimeSttingStart].Value = System.DateTime.Now.Month; iIndexTime++;
-                    Menu_Main_Array[iIndexTime + iTimeSttingStart].Value = System.DateTime.Now.Day; iIndexTime++;
-                    Menu_Main_Array[iIndexTime + iTimeSttingStart].Value = System.DateTime.Now.Hour; iIndexTime++;
-                    Menu_Main_Array[iIndexTime + iTimeSttingStart].Value = System.DateTime.Now.Minute; iIndexTime++;
-                    Menu_Main_Array[iIndexTime + iTimeSttingStart].Value = System.DateTime.Now.Second; iIndexTime++;
+                    Menu_Main_Array[iIndexTime + iTimeSettingStart].Value = System.DateTime.Now.Year; iIndexTime++;
+                    Menu_Main_Array[iIndexTime + iTimeSettingStart].Value = System.DateTime.Now.Month; iIndexTime++;
+                    Menu_Main_Array[iIndexTime + iTimeSettingStart].Value = System.DateTime.Now.Day; iIndexTime++;
+                    Menu_Main_Array[iIndexTime + iTimeSettingStart].Value = System.DateTime.Now.Hour; iIndexTime++;
+                    Menu_Main_Array[iIndexTime + iTimeSettingStart].Value = System.DateTime.Now.Minute; iIndexTime++;
+                    Menu_Main_Array[iIndexTime + iTimeSettingStart].Value = System.DateTime.Now.Second; iIndexTime++;
                     break;
                 case "Date_navigate":
                     Menu_entContainer2.transform.localPosition = new Vector3(0, 0, 0);
@@ -1849,7 +1849,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
     private void GetPayOutONOFFValue()
     {
         int iPayOutONOFFStart = 0;
-        int iPayOutValuePayOutValueStart = 0;
+        int iPayOutValueStart = 0;
         for (int i = 0; i < Menu_Main_Array.Length; i++)
         {
             if (Menu_Main_Array[i].strValueID.Contains("PayOut ON/OFF"))
@@ -1858,10 +1858,10 @@ public class Framework_Menu_Manager : MonoBehaviour {
             }
             if (Menu_Main_Array[i].strValueID.Contains("PayOutValue"))
             {
-                iPayOutValuePayOutValueStart = i;
+                iPayOutValueStart = i;
             }
         }
-        if (Menu_Main_Array[iPayOutONOFFStart].Value == 0 && Menu_Main_Array[iPayOutValuePayOutValueStart].strItemState == "showvalue")
+        if (Menu_Main_Array[iPayOutONOFFStart].Value == 0 && Menu_Main_Array[iPayOutValueStart].strItemState == "showvalue")
         {
             Hashtable hashInfo = null;
             hashInfo = new Hashtable();
@@ -1869,7 +1869,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
             hashInfo.Add("type", "UI Config");
             ChangeItemValue("PayOutValue", hashInfo);
         }
-        else if (Menu_Main_Array[iPayOutONOFFStart].Value == 1 && Menu_Main_Array[iPayOutValuePayOutValueStart].strItemState == "hideitem")
+        else if (Menu_Main_Array[iPayOutONOFFStart].Value == 1 && Menu_Main_Array[iPayOutValueStart].strItemState == "hideitem")
         {
             Hashtable hashInfo = null;
             hashInfo = new Hashtable();
