@@ -68,7 +68,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
     private string[] g_StrBookkeepingTitle;
     private int mShowTotalLines;
     private int iMenueLevel;
-    private int g_iLastMenuLevel;
+    private int g_iLastMenuRow;
     private int g_iCurrentRow;
     private System.Collections.Generic.Stack<int> stack_g_iCurrentRow;
     private int iCurrentArrayRow;
@@ -353,10 +353,10 @@ public class Framework_Menu_Manager : MonoBehaviour {
     /// </summary>
     public void ChangeItemValue(string strID, Hashtable hashTable)
     {
-        int sections = 0;
-        for (sections = 0; sections < Menu_Main_Array.Length; sections++)
+        int iRow = 0;
+        for (iRow = 0; iRow < Menu_Main_Array.Length; iRow++)
         {
-            if (strID == Menu_Main_Array[sections].strValueID)
+            if (strID == Menu_Main_Array[iRow].strValueID)
             {
                 break;
             }
@@ -366,31 +366,31 @@ public class Framework_Menu_Manager : MonoBehaviour {
             switch (de.Key.ToString())
             {
                 case "Text_Item":
-                    Menu_Main_Array[sections].Text_Item = (string)de.Value;
+                    Menu_Main_Array[iRow].Text_Item = (string)de.Value;
                     break;
                 case "Text_CN":
-                    Menu_Main_Array[sections].Text_CN = (string)de.Value;
+                    Menu_Main_Array[iRow].Text_CN = (string)de.Value;
                     break;
                 case "type":
-                    Menu_Main_Array[sections].type = (string)de.Value;
+                    Menu_Main_Array[iRow].type = (string)de.Value;
                     break;
                 case "Value":
-                    Menu_Main_Array[sections].Value = (float)de.Value;
+                    Menu_Main_Array[iRow].Value = (float)de.Value;
                     break;
                 case "strDefaultValue":
-                    Menu_Main_Array[sections].strDefaultValue = (string)de.Value;
+                    Menu_Main_Array[iRow].strDefaultValue = (string)de.Value;
                     break;
                 case "strItemState":
-                    Menu_Main_Array[sections].strItemState = (string)de.Value;
+                    Menu_Main_Array[iRow].strItemState = (string)de.Value;
                     break;
                 case "Bound":
-                    Menu_Main_Array[sections].Bound = (Vector2)de.Value;
+                    Menu_Main_Array[iRow].Bound = (Vector2)de.Value;
                     break;
                 case "OtherValue":
-                    Menu_Main_Array[sections].OtherValue = (string)de.Value;
+                    Menu_Main_Array[iRow].OtherValue = (string)de.Value;
                     break;
                 case "StrTipValue":
-                    Menu_Main_Array[sections].StrTipValue = (string)de.Value;
+                    Menu_Main_Array[iRow].StrTipValue = (string)de.Value;
                     break;
             }
         }
@@ -823,7 +823,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
                     Menu_entInputTip.SetActive(true);
                     g_iCanMoveItem = 1;
                     m_fValueRightX = m_fInputTestRightX;
-                    g_iLastMenuLevel = g_iCurrentRow;
+                    g_iLastMenuRow = g_iCurrentRow;
                     iMenueLevel = (int)Menu_Main_Array[iCurrentArrayRow].jump.x;
 
                     #region INITIAL FOR OTHER INPUT
@@ -865,7 +865,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
                             Menu_entTitle.GetComponent<TextMesh>().text = mStrMainMenu[GlobalSetting.iLanguage];
                             Menu_entTitle2.text = mStrMainMenu[GlobalSetting.iLanguage];
                             iMenueLevel = (int)Menu_Main_Array[iCurrentArrayRow].jump.x;
-                            g_iCurrentRow = g_iLastMenuLevel;
+                            g_iCurrentRow = g_iLastMenuRow;
                             Menu_entContainer2.transform.localPosition = new Vector3(0, 0, 0);
                             break;
                         }
@@ -878,12 +878,12 @@ public class Framework_Menu_Manager : MonoBehaviour {
                         for (int i = 0; i < iOI_iTotalRow; i++)
                         {
                             g_fInputDisplayTime[i] += Time.deltaTime;
-                            int iITemp = Framework_UART_Manager.instance.GetData_Initial(Menu_Main_Array[i + iOI_iStart].strValueID);
+                            int iInputValue = Framework_UART_Manager.instance.GetData_Initial(Menu_Main_Array[i + iOI_iStart].strValueID);
                             // A row's shown value changes at most every 0.5 s, so short pulses
                             // stay readable.
-                            if (iITemp != Menu_Main_Array[i + iOI_iStart].Value && g_fInputDisplayTime[i] > 0.5f)
+                            if (iInputValue != Menu_Main_Array[i + iOI_iStart].Value && g_fInputDisplayTime[i] > 0.5f)
                             {
-                                Menu_Main_Array[i + iOI_iStart].Value = iITemp;
+                                Menu_Main_Array[i + iOI_iStart].Value = iInputValue;
                                 g_fInputDisplayTime[i] = 0;
                             }
                         }
@@ -966,7 +966,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
                     Menu_entContainer2.transform.localPosition = new Vector3(-100, 0, 0);
                     Menu_entTitle.GetComponent<TextMesh>().text = GetTrueStringValue(Menu_Main_Array[iCurrentArrayRow].Text_Item, GlobalSetting.iLanguage);
                     Menu_entTitle2.text = GetTrueStringValue(Menu_Main_Array[iCurrentArrayRow].Text_Item, GlobalSetting.iLanguage);
-                    g_iLastMenuLevel = g_iCurrentRow;
+                    g_iLastMenuRow = g_iCurrentRow;
                     iMenueLevel = (int)Menu_Main_Array[iCurrentArrayRow].jump.x;
                     g_iCurrentRow = (int)Menu_Main_Array[iCurrentArrayRow].jump.y;
                     // The time rows are level 5, in the order year, month, day, hour, minute,
@@ -983,7 +983,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
                 case "Date_navigate":
                     Menu_entContainer2.transform.localPosition = new Vector3(0, 0, 0);
                     iMenueLevel = (int)Menu_Main_Array[iCurrentArrayRow].jump.x;
-                    g_iCurrentRow = g_iLastMenuLevel;
+                    g_iCurrentRow = g_iLastMenuRow;
                     int iConfigStart = GetStartRow(5);
                     // Sets the system clock from the six edited level-5 values.
                     Framework_Call_JNI.SetLocalTime((int)Menu_Main_Array[iConfigStart + 0].Value, (int)Menu_Main_Array[iConfigStart + 1].Value, (int)Menu_Main_Array[iConfigStart + 2].Value, (int)Menu_Main_Array[iConfigStart + 3].Value, (int)Menu_Main_Array[iConfigStart + 4].Value, (int)Menu_Main_Array[iConfigStart + 5].Value);
@@ -1021,27 +1021,27 @@ public class Framework_Menu_Manager : MonoBehaviour {
                     g_iCanMoveItem = 0;
                     Menu_entHotBox.SetActive(false);
                     iMenueLevel = (int)Menu_Main_Array[iCurrentArrayRow].jump.x;
-                    int iTimeSttingStart2 = GetStartRow((int)Menu_Main_Array[iCurrentArrayRow].jump.x);
-                    int iIndexTime2 = 0;
+                    int iInfoStart = GetStartRow((int)Menu_Main_Array[iCurrentArrayRow].jump.x);
+                    int iInfoIndex = 0;
                     string strUTFFile = GlobalSetting.strSettingPath + "tools/HardwareInfo.ini";
-                    Menu_Main_Array[iIndexTime2 + iTimeSttingStart2].OtherValue = Framework_Call_JNI.getCpuName(); iIndexTime2++;
-                    Menu_Main_Array[iIndexTime2 + iTimeSttingStart2].OtherValue = Framework_Call_JNI.getOs(); iIndexTime2++;
-                    Menu_Main_Array[iIndexTime2 + iTimeSttingStart2].OtherValue = Framework_Call_JNI.getProuduct(); iIndexTime2++;
-                    Menu_Main_Array[iIndexTime2 + iTimeSttingStart2].OtherValue = Framework_Call_JNI.getTotalMemory2(); iIndexTime2++;
-                    Menu_Main_Array[iIndexTime2 + iTimeSttingStart2].OtherValue = IniConfig.ReadString("Monitor", "Monitor", "Error", GlobalSetting.strConfigReadOnlyPath); iIndexTime2++;
+                    Menu_Main_Array[iInfoIndex + iInfoStart].OtherValue = Framework_Call_JNI.getCpuName(); iInfoIndex++;
+                    Menu_Main_Array[iInfoIndex + iInfoStart].OtherValue = Framework_Call_JNI.getOs(); iInfoIndex++;
+                    Menu_Main_Array[iInfoIndex + iInfoStart].OtherValue = Framework_Call_JNI.getProuduct(); iInfoIndex++;
+                    Menu_Main_Array[iInfoIndex + iInfoStart].OtherValue = Framework_Call_JNI.getTotalMemory2(); iInfoIndex++;
+                    Menu_Main_Array[iInfoIndex + iInfoStart].OtherValue = IniConfig.ReadString("Monitor", "Monitor", "Error", GlobalSetting.strConfigReadOnlyPath); iInfoIndex++;
                     // Resolution shows in red when the aspect is 16:9 but the width is not 1280,
                     // or 9:16 but the width is not 720.
                     if ((((float)Screen.width / Screen.height) * 1) == (16f / 9) && Screen.width != 1280 || (((float)Screen.width / Screen.height) * 1) == (9f / 16) && Screen.width != 720)
                     {
-                        Menu_Main_Array[iIndexTime2 + iTimeSttingStart2].OtherValue = "[FF0000]" + Screen.width + "X" + Screen.height + "[-]";
+                        Menu_Main_Array[iInfoIndex + iInfoStart].OtherValue = "[FF0000]" + Screen.width + "X" + Screen.height + "[-]";
                     }
                     else
                     {
-                        Menu_Main_Array[iIndexTime2 + iTimeSttingStart2].OtherValue = Screen.width + "X" + Screen.height;
+                        Menu_Main_Array[iInfoIndex + iInfoStart].OtherValue = Screen.width + "X" + Screen.height;
                     }
-                    iIndexTime2++;
-                    Menu_Main_Array[iIndexTime2 + iTimeSttingStart2].OtherValue = g_strProjectName[GlobalSetting.iLanguage] + g_strVer;
-                    iIndexTime2++;
+                    iInfoIndex++;
+                    Menu_Main_Array[iInfoIndex + iInfoStart].OtherValue = g_strProjectName[GlobalSetting.iLanguage] + g_strVer;
+                    iInfoIndex++;
 
                     // The delay keeps the key press that opened this page from closing it at once.
                     yield return new WaitForSeconds(0.5f);
@@ -1175,11 +1175,11 @@ public class Framework_Menu_Manager : MonoBehaviour {
     /// <summary>
     /// Returns the array index of the first row with this Level, or -1 if there is none.
     /// </summary>
-    private int GetStartRow(int iTest)
+    private int GetStartRow(int iLevel)
     {
         for (int i = 0; i < Menu_Main_Array.Length; i++)
         {
-            if (Menu_Main_Array[i].Level == iTest)
+            if (Menu_Main_Array[i].Level == iLevel)
             {
                 return i;
             }
@@ -1225,9 +1225,9 @@ public class Framework_Menu_Manager : MonoBehaviour {
                         Framework_GameInformation.ClearInfor();
 
                         System.IO.DirectoryInfo Dir = new System.IO.DirectoryInfo(GlobalSetting.strSettingPath);
-                        System.IO.FileInfo[] FileLength = Dir.GetFiles("*.txt");
+                        System.IO.FileInfo[] Files = Dir.GetFiles("*.txt");
 
-                        foreach (System.IO.FileInfo item in FileLength)
+                        foreach (System.IO.FileInfo item in Files)
                         {
                             System.IO.File.Delete(item.FullName);
                         }
@@ -1244,9 +1244,9 @@ public class Framework_Menu_Manager : MonoBehaviour {
                         Framework_GameInformation.ClearInfor();
 
                         System.IO.DirectoryInfo Dir1 = new System.IO.DirectoryInfo(GlobalSetting.strSettingPath);
-                        System.IO.FileInfo[] FileLength1 = Dir1.GetFiles("*.txt");
+                        System.IO.FileInfo[] Files1 = Dir1.GetFiles("*.txt");
 
-                        foreach (System.IO.FileInfo item in FileLength1)
+                        foreach (System.IO.FileInfo item in Files1)
                         {
                             System.IO.File.Delete(item.FullName);
                         }
@@ -1492,7 +1492,7 @@ public class Framework_Menu_Manager : MonoBehaviour {
     private IEnumerator Menu_Bookkeeping()
     {
         int i = 0;
-        int iRow = 0;
+        int iColumn = 0;
         float fTotalCoins = 0;
         float fTotalTickets = 0;
         // Rows are one header, one per player, and one sum row.
@@ -1511,19 +1511,19 @@ public class Framework_Menu_Manager : MonoBehaviour {
                 fTotalCoins += GlobalSetting.DRAVALIX_Coins.GetCell(i, 2);
                 fTotalTickets += GlobalSetting.DRAVALIX_Coins.GetCell(i, 3);
 
-                iRow = 0;
-                mBookkeepingScript.g_strCellText[i + 1, iRow++] = (i + 1).ToString();
-                mBookkeepingScript.g_strCellText[i + 1, iRow++] = GlobalSetting.DRAVALIX_Coins.GetCell(i, 2).ToString();
+                iColumn = 0;
+                mBookkeepingScript.g_strCellText[i + 1, iColumn++] = (i + 1).ToString();
+                mBookkeepingScript.g_strCellText[i + 1, iColumn++] = GlobalSetting.DRAVALIX_Coins.GetCell(i, 2).ToString();
                 if (mBookkeepingScript.g_strCellText.GetLength(1) > 2)
                 {
-                    mBookkeepingScript.g_strCellText[i + 1, iRow++] = GlobalSetting.DRAVALIX_Coins.GetCell(i, 3).ToString();
+                    mBookkeepingScript.g_strCellText[i + 1, iColumn++] = GlobalSetting.DRAVALIX_Coins.GetCell(i, 3).ToString();
                     if (mBookkeepingScript.g_strCellText.GetLength(1) > 3 && GlobalSetting.DRAVALIX_Coins.GetCell(i, 2) > 0)
                     {
-                        mBookkeepingScript.g_strCellText[i + 1, iRow++] = string.Format("{0:0.00}", GlobalSetting.DRAVALIX_Coins.GetCell(i, 3) / GlobalSetting.DRAVALIX_Coins.GetCell(i, 2));
+                        mBookkeepingScript.g_strCellText[i + 1, iColumn++] = string.Format("{0:0.00}", GlobalSetting.DRAVALIX_Coins.GetCell(i, 3) / GlobalSetting.DRAVALIX_Coins.GetCell(i, 2));
                     }
                     else if (mBookkeepingScript.g_strCellText.GetLength(1) > 3)
                     {
-                        mBookkeepingScript.g_strCellText[i + 1, iRow++] = "0.00";
+                        mBookkeepingScript.g_strCellText[i + 1, iColumn++] = "0.00";
                     }
                 }
             }
@@ -1533,20 +1533,20 @@ public class Framework_Menu_Manager : MonoBehaviour {
         // for more than one player.
         if (GlobalSetting.iTotalPlayers > 1 && strDisplayType == "CN")
         {
-            string[] ArrayGameSetting = IniConfig.ReadString("Bookkeeping", "Sum", string.Empty, GlobalSetting.GetConfigReadOnlyPath()).Split(',');
-            iRow = 0;
-            mBookkeepingScript.g_strCellText[i + 1, iRow++] = ArrayGameSetting[GlobalSetting.iLanguage];
-            mBookkeepingScript.g_strCellText[i + 1, iRow++] = fTotalCoins.ToString();
+            string[] strSumTitles = IniConfig.ReadString("Bookkeeping", "Sum", string.Empty, GlobalSetting.GetConfigReadOnlyPath()).Split(',');
+            iColumn = 0;
+            mBookkeepingScript.g_strCellText[i + 1, iColumn++] = strSumTitles[GlobalSetting.iLanguage];
+            mBookkeepingScript.g_strCellText[i + 1, iColumn++] = fTotalCoins.ToString();
             if (mBookkeepingScript.g_strCellText.GetLength(1) > 2)
             {
-                mBookkeepingScript.g_strCellText[i + 1, iRow++] = fTotalTickets.ToString();
+                mBookkeepingScript.g_strCellText[i + 1, iColumn++] = fTotalTickets.ToString();
                 if (mBookkeepingScript.g_strCellText.GetLength(1) > 3 && fTotalCoins > 0)
                 {
-                    mBookkeepingScript.g_strCellText[i + 1, iRow++] = string.Format("{0:0.00}", fTotalTickets / fTotalCoins);
+                    mBookkeepingScript.g_strCellText[i + 1, iColumn++] = string.Format("{0:0.00}", fTotalTickets / fTotalCoins);
                 }
                 else if (mBookkeepingScript.g_strCellText.GetLength(1) > 3)
                 {
-                    mBookkeepingScript.g_strCellText[i + 1, iRow++] = "0.00";
+                    mBookkeepingScript.g_strCellText[i + 1, iColumn++] = "0.00";
                 }
             }
         }
@@ -1598,9 +1598,9 @@ public class Framework_Menu_Manager : MonoBehaviour {
 
         // Get all files.
         array2D_Daily_Droped.Init(0, tmpTotalColumnNumber);
-        System.IO.FileInfo[] FileLength = Dir.GetFiles("DRAVALIX_Counter_EachDay_Coins_*.txt");
+        System.IO.FileInfo[] Files = Dir.GetFiles("DRAVALIX_Counter_EachDay_Coins_*.txt");
 
-        foreach (System.IO.FileInfo item in FileLength)
+        foreach (System.IO.FileInfo item in Files)
         {
             fileNameList.Add(item.Name);
         }
@@ -1783,9 +1783,9 @@ public class Framework_Menu_Manager : MonoBehaviour {
                     BackupDeleteFiles("GameInformation");
                     Framework_GameInformation.ClearInfor();
                     System.IO.DirectoryInfo Dir1 = new System.IO.DirectoryInfo(GlobalSetting.strSettingPath);
-                    System.IO.FileInfo[] FileLength1 = Dir1.GetFiles("DRAVALIX_Statistic*.txt");
+                    System.IO.FileInfo[] Files1 = Dir1.GetFiles("DRAVALIX_Statistic*.txt");
 
-                    foreach (System.IO.FileInfo item in FileLength1)
+                    foreach (System.IO.FileInfo item in Files1)
                     {
                         System.IO.File.Delete(item.FullName);
                     }
@@ -1827,9 +1827,9 @@ public class Framework_Menu_Manager : MonoBehaviour {
                 break;
         }
         System.IO.DirectoryInfo Dir1 = new System.IO.DirectoryInfo(GlobalSetting.strSettingPath);
-        System.IO.FileInfo[] FileLength1 = Dir1.GetFiles(searchPattern);
+        System.IO.FileInfo[] Files1 = Dir1.GetFiles(searchPattern);
 
-        foreach (System.IO.FileInfo item in FileLength1)
+        foreach (System.IO.FileInfo item in Files1)
         {
             if (!System.IO.Directory.Exists(sPath))
             {
