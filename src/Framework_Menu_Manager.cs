@@ -1023,7 +1023,6 @@ public class Framework_Menu_Manager : MonoBehaviour {
                     iMenueLevel = (int)Menu_Main_Array[iCurrentArrayRow].jump.x;
                     int iInfoStart = GetStartRow((int)Menu_Main_Array[iCurrentArrayRow].jump.x);
                     int iInfoIndex = 0;
-                    string strUTFFile = GlobalSetting.strSettingPath + "tools/HardwareInfo.ini";
                     Menu_Main_Array[iInfoIndex + iInfoStart].OtherValue = Framework_Call_JNI.getCpuName(); iInfoIndex++;
                     Menu_Main_Array[iInfoIndex + iInfoStart].OtherValue = Framework_Call_JNI.getOs(); iInfoIndex++;
                     Menu_Main_Array[iInfoIndex + iInfoStart].OtherValue = Framework_Call_JNI.getProuduct(); iInfoIndex++;
