@@ -304,8 +304,8 @@ public class Framework_Menu_Bookkeeping : MonoBehaviour
             // Each highlight branch splits the label into two lines and colours one of them with
             // NGUI's [FF9933]...[-] markup. The source text needs both lines or indexing [1]
             // fails.
-            string[] strTmep = Menu_entPreNextPage.GetComponent<TextMesh>().text.Split(new char[] { '\n' });
-            string strTmp2 = "[FF9933]" + strTmep[0] + "[-]" + "\n" + strTmep[1];
+            string[] strLines = Menu_entPreNextPage.GetComponent<TextMesh>().text.Split(new char[] { '\n' });
+            string strTmp2 = "[FF9933]" + strLines[0] + "[-]" + "\n" + strLines[1];
 
             Menu_entPreNextPage2.text = strTmp2;
             Menu_entResetBack2.text = Menu_entResetBack.GetComponent<TextMesh>().text;
@@ -313,8 +313,8 @@ public class Framework_Menu_Bookkeeping : MonoBehaviour
         }
         else if (g_iCurrentRow == 1)
         {
-            string[] strTmep = Menu_entPreNextPage.GetComponent<TextMesh>().text.Split(new char[] { '\n' });
-            string strTmp2 = strTmep[0] + "\n[FF9933]" + strTmep[1] + "[-]";
+            string[] strLines = Menu_entPreNextPage.GetComponent<TextMesh>().text.Split(new char[] { '\n' });
+            string strTmp2 = strLines[0] + "\n[FF9933]" + strLines[1] + "[-]";
 
             Menu_entPreNextPage2.text = strTmp2;
             Menu_entResetBack2.text = Menu_entResetBack.GetComponent<TextMesh>().text;
@@ -322,9 +322,9 @@ public class Framework_Menu_Bookkeeping : MonoBehaviour
         }
         else if (g_iCurrentRow == 2)
         {
-            string[] strTmep = Menu_entResetBack.GetComponent<TextMesh>().text.Split(new char[] { '\n' });
+            string[] strLines = Menu_entResetBack.GetComponent<TextMesh>().text.Split(new char[] { '\n' });
             string strTmp2=string.Empty;
-            strTmp2 =  "[FF9933]" + strTmep[0] + "[-]" + "\n" + strTmep[1];
+            strTmp2 =  "[FF9933]" + strLines[0] + "[-]" + "\n" + strLines[1];
 
             Menu_entResetBack2.text = strTmp2;
             Menu_entPreNextPage2.text = Menu_entPreNextPage.GetComponent<TextMesh>().text;
@@ -332,8 +332,8 @@ public class Framework_Menu_Bookkeeping : MonoBehaviour
         }
         else if (g_iCurrentRow == 3)
         {
-            string[] strTmep = Menu_entResetBack.GetComponent<TextMesh>().text.Split(new char[] { '\n' });
-            string strTmp2 = strTmep[0] + "\n[FF9933]" + strTmep[1] + "[-]";
+            string[] strLines = Menu_entResetBack.GetComponent<TextMesh>().text.Split(new char[] { '\n' });
+            string strTmp2 = strLines[0] + "\n[FF9933]" + strLines[1] + "[-]";
 
             Menu_entResetBack2.text = strTmp2;
             Menu_entPreNextPage2.text = Menu_entPreNextPage.GetComponent<TextMesh>().text;
@@ -449,20 +449,20 @@ public class Framework_Menu_Bookkeeping : MonoBehaviour
     void SetText()
     {
         int startPage = g_iCurPage - 1;
-        int endPage, pageCount;
+        int iLine, iLineCount;
 
         // This is a full page when at least g_iCurPage * g_iLinesPerPage data rows exist.
         // Otherwise the remainder fills it. Example: 25 data rows on page 3 gives 25 % 10 = 5
         // filled rows.
         if ((g_strCellText.GetLength(0) - 1) - (g_iCurPage) * g_iLinesPerPage >= 0)
         {
-            pageCount = this.g_iLinesPerPage;
+            iLineCount = this.g_iLinesPerPage;
         }
         else
         {
             // When the data row count is an exact multiple of the page size, every page passes the
             // test above, so a remainder of 0 is never reached here.
-            pageCount = (g_strCellText.GetLength(0) - 1) % g_iLinesPerPage;
+            iLineCount = (g_strCellText.GetLength(0) - 1) % g_iLinesPerPage;
         }
 
         for (int j = 0; j < g_iColumns; ++j)
@@ -470,24 +470,24 @@ public class Framework_Menu_Bookkeeping : MonoBehaviour
             g_CellEnt[0, j].GetComponent<TextMesh>().text = g_strCellText[0, j];
             g_CellEnt2[0, j].GetComponent<UILabel>().text = g_strCellText[0, j];
         }
-        for (endPage = 0; endPage < pageCount; ++endPage)
+        for (iLine = 0; iLine < iLineCount; ++iLine)
         {
             for (int j = 0; j < g_iColumns; ++j)
             {
                 // Data index = page offset + 1 to skip the header. Example: page 2, first line
                 // reads row 1 + 1*10 = 11.
-                g_CellEnt[endPage + 1, j].GetComponent<TextMesh>().text = g_strCellText[endPage + 1 + startPage * g_iLinesPerPage, j];
-                g_CellEnt2[endPage + 1, j].GetComponent<UILabel>().text = g_strCellText[endPage + 1 + startPage * g_iLinesPerPage, j];
+                g_CellEnt[iLine + 1, j].GetComponent<TextMesh>().text = g_strCellText[iLine + 1 + startPage * g_iLinesPerPage, j];
+                g_CellEnt2[iLine + 1, j].GetComponent<UILabel>().text = g_strCellText[iLine + 1 + startPage * g_iLinesPerPage, j];
             }
         }
         // Rows below the last data row are blanked so text from a longer previous page does not
         // stay on screen.
-        for (; endPage < g_iLinesPerPage; ++endPage)
+        for (; iLine < g_iLinesPerPage; ++iLine)
         {
             for (int j = 0; j < g_iColumns; ++j)
             {
-                g_CellEnt[endPage + 1, j].GetComponent<TextMesh>().text = "";
-                g_CellEnt2[endPage + 1, j].GetComponent<UILabel>().text = "";
+                g_CellEnt[iLine + 1, j].GetComponent<TextMesh>().text = "";
+                g_CellEnt2[iLine + 1, j].GetComponent<UILabel>().text = "";
             }
         }
     }
