@@ -8,7 +8,7 @@ public class Framework_Menu_YesNo : MonoBehaviour {
 	public GameObject Menu_entYesNoValue;
     public GameObject Menu_entYesNoHotBox;
 	public UILabel Menu_entYesNoValue2;
-    int iYesiCurrentRow = 0;
+    int iCurrentRow = 0;
 
 	static string[] mStrYesNo;
     public static string mStrYesNoSection;
@@ -56,7 +56,7 @@ public class Framework_Menu_YesNo : MonoBehaviour {
 
     void OnEnable()
     {
-        iYesiCurrentRow = 0;
+        iCurrentRow = 0;
         
         // A title of two characters or less for this section counts as missing, and MENUTIP is
         // used instead.
@@ -82,32 +82,32 @@ public class Framework_Menu_YesNo : MonoBehaviour {
         {
             // Touching the row that is already selected confirms it, through the same KeyLeftArrow
             // path the keys use.
-            if (iYesiCurrentRow == iTouchID)
+            if (iCurrentRow == iTouchID)
                 MessageManager.instance.SendMessage("KeyLeftArrow", null);
-            iYesiCurrentRow = iTouchID;
+            iCurrentRow = iTouchID;
         }
 
         if (MessageManager.instance.WaitMessage("KeyDownArrow") || MessageManager.instance.WaitMessage("KeyM"))
         {
-            iYesiCurrentRow++;
+            iCurrentRow++;
         }
         else if (MessageManager.instance.WaitMessage("KeyUpArrow"))
         {
-            iYesiCurrentRow--;
+            iCurrentRow--;
         }
 
         // The selection wraps, so moving down from row 1 returns to row 0.
-        if (iYesiCurrentRow >= 2)
-            iYesiCurrentRow = 0;
-        else if (iYesiCurrentRow < 0)
-            iYesiCurrentRow = 1;
+        if (iCurrentRow >= 2)
+            iCurrentRow = 0;
+        else if (iCurrentRow < 0)
+            iCurrentRow = 1;
 
         string text = Menu_entYesNoValue.GetComponent<TextMesh>().text;
         string[] words = text.Split('\n');
         // Line 0 is the title, so row n is text line n + 1; the check keeps the colour tag from
         // being added twice.
-        if (!(words[iYesiCurrentRow + 1].Contains("[FF9933]")))
-            words[iYesiCurrentRow + 1] = "[FF9933]" + words[iYesiCurrentRow + 1] + "[-]";
+        if (!(words[iCurrentRow + 1].Contains("[FF9933]")))
+            words[iCurrentRow + 1] = "[FF9933]" + words[iCurrentRow + 1] + "[-]";
         string szText = "";
         for (int i = 0; i < words.Length; i++)
         {
@@ -116,12 +116,12 @@ public class Framework_Menu_YesNo : MonoBehaviour {
         }
         
         Menu_entYesNoValue2.text = szText;
-        Menu_entYesNoHotBox.transform.localPosition = v3HotBoxPos[iYesiCurrentRow];
+        Menu_entYesNoHotBox.transform.localPosition = v3HotBoxPos[iCurrentRow];
 
         // Either horizontal key confirms the current row.
         if (MessageManager.instance.WaitMessage("KeyLeftArrow") || MessageManager.instance.WaitMessage("KeyRightArrow"))
         {
-            if (iYesiCurrentRow > 0)
+            if (iCurrentRow > 0)
             {
                 MessageManager.instance.SendMessage("Menu_Confirm_Yes");
             }
