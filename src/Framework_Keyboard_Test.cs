@@ -35,7 +35,7 @@ public class Framework_Keyboard_Test : MonoBehaviour {
 
 
 	private int bShowCoinIns = 0;
-	private float bShowCoinInsTime = 0;
+	private float fShowCoinInsTime = 0;
 	private int iEachTimeCoinIns = 1;
 
 	private float[] fPassTimeKeyPress;
@@ -100,7 +100,7 @@ public class Framework_Keyboard_Test : MonoBehaviour {
 			bShowCoinIns = 1;
 
 			// Shows the coins-per-press label for 2 seconds after each change.
-			bShowCoinInsTime = 2f;
+			fShowCoinInsTime = 2f;
 		}
 		else if(Input.GetKeyDown(KeyCode.KeypadPlus) == true){
 
@@ -108,12 +108,12 @@ public class Framework_Keyboard_Test : MonoBehaviour {
 
 			bShowCoinIns = 1;
 
-			bShowCoinInsTime = 2f;
+			fShowCoinInsTime = 2f;
 		}
 
-		if(bShowCoinInsTime > 0){
+		if(fShowCoinInsTime > 0){
 
-			bShowCoinInsTime -= Time.deltaTime;
+			fShowCoinInsTime -= Time.deltaTime;
 		}
 		else{
 
@@ -249,7 +249,7 @@ public class Framework_Keyboard_Test : MonoBehaviour {
 		}
 
 
-		int imodTemp = 0;
+		int iButtonsInRow = 0;
 
 		GUILayout.BeginHorizontal();
 
@@ -278,7 +278,7 @@ public class Framework_Keyboard_Test : MonoBehaviour {
 
 			// The first row starts at 2 because the mode and coin buttons already take two slots,
 			// giving 10 buttons per row.
-			imodTemp = 2;
+			iButtonsInRow = 2;
 			for(int i = 0; i < ManualTestKeys.Length; i++){
 
 				if(GUILayout.Button(ManualTestKeys[i].ToString().Replace("Arrow", string.Empty), GUILayout.Width(60), GUILayout.Height(60))){
@@ -286,9 +286,9 @@ public class Framework_Keyboard_Test : MonoBehaviour {
 					MessageManager.instance.SendMessage("Key" + ManualTestKeys[i].ToString());
 				}
 
-				imodTemp += 1;
+				iButtonsInRow += 1;
 
-				if(imodTemp >= 10){
+				if(iButtonsInRow >= 10){
 
 					GUILayout.EndHorizontal();
 
@@ -298,7 +298,7 @@ public class Framework_Keyboard_Test : MonoBehaviour {
 
 					GUILayout.BeginHorizontal();
 
-					imodTemp = 0;
+					iButtonsInRow = 0;
 				}
 			}
 
@@ -310,9 +310,9 @@ public class Framework_Keyboard_Test : MonoBehaviour {
 					MessageManager.instance.SendMessage("Key" + ManualTestGetKeys[i].ToString());								
 				}	
 
-				imodTemp += 1;
+				iButtonsInRow += 1;
 
-				if(imodTemp >= 10){
+				if(iButtonsInRow >= 10){
 					
 					GUILayout.EndHorizontal();
 					
@@ -320,7 +320,7 @@ public class Framework_Keyboard_Test : MonoBehaviour {
 					
 					GUILayout.BeginHorizontal();
 					
-					imodTemp = 0;
+					iButtonsInRow = 0;
 				}	
 			}	
 		}
