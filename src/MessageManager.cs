@@ -49,14 +49,14 @@ public class MessageManager : MonoBehaviour
     /// </summary>
     /// <param name="msg"></param>
     /// <param name="go"></param>
-    /// <param name="iValuex"></param>
-    public void SendMessage(string msg, GameObject go, int iValuex)
+    /// <param name="iValue"></param>
+    public void SendMessage(string msg, GameObject go, int iValue)
     {
         msgStruct msg_ = new msgStruct();
         msg_.mName  = msg;
         msg_.mFrame = iFrames;
         msg_.mObj   = go;
-        msg_.iValue = iValuex;
+        msg_.iValue = iValue;
         lock (msgList)
         {
             msgList.Add(msg_);
