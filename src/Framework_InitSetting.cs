@@ -42,12 +42,12 @@ public class Framework_InitSetting : MonoBehaviour {
 
 
 		for(int i = 0; i < strFileList.Length; i++){
-			int iTemp = strFileList[i].IndexOf("/");
+			int iSlashIndex = strFileList[i].IndexOf("/");
 			// Only the first folder level is created, so an entry nested two folders deep needs
 			// its parent listed earlier.
-			if(iTemp > 0){
+			if(iSlashIndex > 0){
 
-				string strTempFolder = strFileList[i].Substring(0, iTemp) + "/";
+				string strTempFolder = strFileList[i].Substring(0, iSlashIndex) + "/";
 
 				if(Directory.Exists(GlobalSetting.GetSettingPath() + strTempFolder) == false){
 

@@ -148,19 +148,19 @@ public class Framework_Main : MonoBehaviour {
 
         string[] strTmpLines = str.Split('\n');
 
-        int iTmp = 0;
+        int iMenuRows = 0;
 
         foreach (string sLine in strTmpLines) {
             // Only lines longer than 3 characters are counted, but the parsing loop below reads
-            // the first iTmp lines by position. Each menu line therefore needs at least 15
+            // the first iMenuRows lines by position. Each menu line therefore needs at least 15
             // tab-separated fields.
             if (sLine.Length > 3) {
-                iTmp++;
+                iMenuRows++;
             }
         }
         Framework_Menu_Manager UNIT_TmpMenuManager = entMenu.GetComponent<Framework_Menu_Manager>();
-        UNIT_TmpMenuManager.Menu_Main_Array = new Menu_Struct[iTmp];
-        for (int i = 0; i < iTmp; i++) {
+        UNIT_TmpMenuManager.Menu_Main_Array = new Menu_Struct[iMenuRows];
+        for (int i = 0; i < iMenuRows; i++) {
             strTmpLines[i] = strTmpLines[i].Trim('\r');
             string[] lines = strTmpLines[i].Split('\t');
             int iField = 0;
@@ -188,7 +188,7 @@ public class Framework_Main : MonoBehaviour {
         }
 
         int I;
-        int IndexTmp;
+        int iPlayerNumber;
         string strTmpSplitChar;
         for (I = 0; I < UNIT_TmpMenuManager.Menu_Main_Array.Length; I++) {
             if (UNIT_TmpMenuManager.Menu_Main_Array[I].Level == 2
@@ -200,8 +200,8 @@ public class Framework_Main : MonoBehaviour {
                     // "Coin". Level-3 items lose their ID entirely, so they are skipped when
                     // settings are loaded below.
                     strTmpSplitChar = UNIT_TmpMenuManager.Menu_Main_Array[I].strValueID.Substring(0, 1);
-                    IndexTmp = int.Parse(strTmpSplitChar);
-                    if (IndexTmp > GlobalSetting.iTotalPlayers)
+                    iPlayerNumber = int.Parse(strTmpSplitChar);
+                    if (iPlayerNumber > GlobalSetting.iTotalPlayers)
                         UNIT_TmpMenuManager.Menu_Main_Array[I].strItemState = "hideitem";
                     if (UNIT_TmpMenuManager.Menu_Main_Array[I].Level == 2) {
                         UNIT_TmpMenuManager.Menu_Main_Array[I].strValueID
@@ -219,17 +219,17 @@ public class Framework_Main : MonoBehaviour {
             // The number of columns is the number of '^'-separated parts in the first item's text.
             // A default with fewer parts than that throws an out-of-range error. A default without
             // '^' is copied into every column.
-            int iTmpX = strTmp.Length;
+            int iColumns = strTmp.Length;
 
-            UNIT_TmpMenuManager.Menu_DefaultValue = new float[iTmp, iTmpX];
-            for (I = 0; I < iTmp; I++) {
+            UNIT_TmpMenuManager.Menu_DefaultValue = new float[iMenuRows, iColumns];
+            for (I = 0; I < iMenuRows; I++) {
                 if (UNIT_TmpMenuManager.Menu_Main_Array[I].strDefaultValue.Contains("^")) {
                     strTmp = UNIT_TmpMenuManager.Menu_Main_Array[I].strDefaultValue.Split('^');
-                    for (iColumn = 0; iColumn < iTmpX; iColumn++) {
+                    for (iColumn = 0; iColumn < iColumns; iColumn++) {
                         UNIT_TmpMenuManager.Menu_DefaultValue[I, iColumn] = float.Parse(strTmp[iColumn]);
                     }
                 } else {
-                    for (iColumn = 0; iColumn < iTmpX; iColumn++) {
+                    for (iColumn = 0; iColumn < iColumns; iColumn++) {
                         UNIT_TmpMenuManager.Menu_DefaultValue[I, iColumn] = float.Parse(UNIT_TmpMenuManager.Menu_Main_Array[I].strDefaultValue);
                     }
                 }
@@ -241,7 +241,7 @@ public class Framework_Main : MonoBehaviour {
 
             string filePath = GlobalSetting.strSettingPath + "DRAVALIX_htGameSetting.ini";
             float fTmpValue = 0;
-            for (I = 0; I < iTmp; I++) {
+            for (I = 0; I < iMenuRows; I++) {
                 if (UNIT_TmpMenuManager.Menu_Main_Array[I].Level != 2
                     && UNIT_TmpMenuManager.Menu_Main_Array[I].strValueID.Length > 0) {//第三層
                     fTmpValue = IniConfig.ReadFloat("MenuSetting",
