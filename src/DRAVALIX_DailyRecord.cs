@@ -45,7 +45,7 @@ public class LOGFORMAT
         // Payout ratio is tickets / coins, e.g. 150 tickets for 60 coins gives 2.5, written as
         // "2.50"; zero or fewer coins give 0.
         if (coin > 0)
-            outTicketRate = (float)ticket / (float)coin;
+            outTicketRate = (float)ticket / coin;
         else
             outTicketRate = 0;
     }
@@ -55,7 +55,6 @@ public class LOGFORMAT
         this.hadUpdate = false;
         this.date = date;
         this.week = week;
-        this.runOfTimeHour = 0;
         this.runOfTimeHour = 0;
         this.coin = 0;
         this.serverCoin = 0;
@@ -94,7 +93,7 @@ public class LOGFORMAT
         hadUpdate = true;
         this.coin += i;
         if (coin > 0)
-            outTicketRate = (float)ticket / (float)coin;
+            outTicketRate = (float)ticket / coin;
         else
             outTicketRate = 0;
     }
@@ -110,7 +109,7 @@ public class LOGFORMAT
         hadUpdate = true;
         this.ticket += i;
         if (coin > 0)
-            outTicketRate = (float)ticket / (float)coin;
+            outTicketRate = (float)ticket / coin;
         else
             outTicketRate = 0;
     }
@@ -212,7 +211,7 @@ public class LOGFORMAT
 public class LOGFILE:IComparer<LOGFORMAT>
 {
     private string dirPath;
-    private string filePaht1;
+    private string filePath1;
     private string filePath2;
 
     private LOGFORMAT currentLog;//use for adjust value
@@ -222,7 +221,7 @@ public class LOGFILE:IComparer<LOGFORMAT>
     public LOGFILE(string dirPath, string dateYM)
     {
         this.dirPath = dirPath;
-        filePaht1 = dirPath + "DRAVALIX_Counter_EachDay_Coins_" + dateYM + ".txt";
+        filePath1 = dirPath + "DRAVALIX_Counter_EachDay_Coins_" + dateYM + ".txt";
         filePath2 = dirPath + "DRAVALIX_Counter_EachDay_Coins_" + dateYM + "Backup.txt";
     }
 
@@ -233,7 +232,7 @@ public class LOGFILE:IComparer<LOGFORMAT>
     {
         // The main file is used unless it is missing, empty, or contains no '-' or ':' at all;
         // then the backup is read instead.
-        string path = filePaht1;
+        string path = filePath1;
         string path2 =filePath2;
         FileStream fs = null;
         if (File.Exists(path))
@@ -297,7 +296,7 @@ public class LOGFILE:IComparer<LOGFORMAT>
     /// </summary>
     public void WriteFile(bool isBak)
     {
-        string path = isBak ?filePath2:filePaht1;
+        string path = isBak ?filePath2:filePath1;
 
         if (!Directory.Exists(dirPath))
             Directory.CreateDirectory(dirPath);
@@ -417,7 +416,7 @@ public class LOGFILE:IComparer<LOGFORMAT>
     public float timeUpdateBySeconds;
 
     public float timeUpdateByMinute;
-    private static DRAVALIX_DailyRecord instantiate;
+    private static DRAVALIX_DailyRecord instance;
     private static string GAMELOGPATH = null;
     private LOGFILE logFile;
 
@@ -427,7 +426,7 @@ public class LOGFILE:IComparer<LOGFORMAT>
     /// </summary>
     void Start()
     {
-        instantiate = this;
+        instance = this;
         GAMELOGPATH = GlobalSetting.strSettingPath;
 
         logFile = new LOGFILE(GAMELOGPATH, LOGFORMAT.GetYearAndMonthByNow());
@@ -486,7 +485,7 @@ public class LOGFILE:IComparer<LOGFORMAT>
     /// <summary>
     /// Only for UI_dailyrecord
     /// </summary>
-    public LOGFILE GetCurrnetLogFile()
+    public LOGFILE GetCurrentLogFile()
     {
         return logFile;
     }
@@ -498,33 +497,33 @@ public class LOGFILE:IComparer<LOGFORMAT>
     /// </summary>
     public static void SetCoin(int c)
     {
-        if (instantiate != null)
+        if (instance != null)
         {
-            instantiate.GetCurrnetLogFile().AdjModifyCurrentLogCoin(c);
+            instance.GetCurrentLogFile().AdjModifyCurrentLogCoin(c);
         }
     }
 
     public static void SetServerCoin(int c)
     {
-        if (instantiate != null)
+        if (instance != null)
         {
-            instantiate.GetCurrnetLogFile().AdjModifyCurrentLogServerCoin(c);
+            instance.GetCurrentLogFile().AdjModifyCurrentLogServerCoin(c);
         }
     }
 
     public static void SetTicket(int t)
     {
-        if (instantiate != null)
+        if (instance != null)
         {
-            instantiate.GetCurrnetLogFile().AdjModifyCurrentLogTicket(t);
+            instance.GetCurrentLogFile().AdjModifyCurrentLogTicket(t);
         }
     }
 
     public static void SetClearLog()
     {
-        if (instantiate != null)
+        if (instance != null)
         {
-            instantiate.GetCurrnetLogFile().ClearLog();
+            instance.GetCurrentLogFile().ClearLog();
         }
     }
 }

@@ -27,7 +27,7 @@ public class ZlbTests
 
     static int DailyCoins()
     {
-        LOGFILE log = Object.FindObjectOfType<DRAVALIX_DailyRecord>().GetCurrnetLogFile();
+        LOGFILE log = Object.FindObjectOfType<DRAVALIX_DailyRecord>().GetCurrentLogFile();
         return ((LOGFORMAT)typeof(LOGFILE).GetField("currentLog", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(log)).coin;
     }
 
