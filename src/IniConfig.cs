@@ -50,7 +50,7 @@ public class IniConfig
             else if (expArray != null)
             {
                 string key = GetKeyInExpressionArray(expArray);
-                string value = GetValueInExPressionArray(expArray);
+                string value = GetValueInExpressionArray(expArray);
                 Debug.Log(key + " = " + value);
             }
         }
@@ -107,7 +107,7 @@ public class IniConfig
         return null;
     }
 
-    private string GetValueInExPressionArray(string[] exp)
+    private string GetValueInExpressionArray(string[] exp)
     {
         if (exp != null && exp.Length >= 2)
         {
@@ -117,7 +117,7 @@ public class IniConfig
         return null;
     }
 
-    private string GetRemarkInExPressionArray(string[] exp)
+    private string GetRemarkInExpressionArray(string[] exp)
     {
         if (exp != null && exp.Length >= 3)
         {
@@ -160,7 +160,7 @@ public class IniConfig
             }
             else if (findSection != null && expArray != null && key == GetKeyInExpressionArray(expArray))
             {
-                returnValue = GetValueInExPressionArray(expArray);
+                returnValue = GetValueInExpressionArray(expArray);
                 break;
             }
         }
@@ -187,7 +187,7 @@ public class IniConfig
 
     public void SetString(string section, string key, string newValue)
     {
-        string content = ReadFile(filePath);
+        string content = null;
         if ((content = ReadFile(filePath)) == null)
         {
             content = string.Empty;
@@ -207,7 +207,7 @@ public class IniConfig
             string tmpSection = GetSection(line);
             string[] expArray = GetExpressionArray(line);
             string tmpKey = GetKeyInExpressionArray(expArray);
-            string remark = GetRemarkInExPressionArray(expArray);
+            string remark = GetRemarkInExpressionArray(expArray);
 
             // Blank lines are dropped. Section spacing is rebuilt by writing an empty line before
             // each header.
@@ -369,7 +369,7 @@ public class IniConfig
         str = str.Replace(")", string.Empty);
 
         float x, y;
-        Vector3 pos;
+        Vector2 pos;
 
         string[] strArray = str.Split(',');
 
