@@ -81,8 +81,8 @@ public class ObjectPool : MonoBehaviour {
         GameObject[] prefab = Resources.LoadAll<GameObject>(PrefabPath);
         foreach (GameObject Obj in prefab)
         {
-            int k = GetPrefabCount(Obj.name);
-            AddObjectInPool(Obj,k);
+            int count = GetPrefabCount(Obj.name);
+            AddObjectInPool(Obj,count);
         }
     }
 	/// <summary>
@@ -94,18 +94,18 @@ public class ObjectPool : MonoBehaviour {
     {
         // The default is 2 copies when no PrefabSetting matches; if several entries match, the
         // last one wins.
-        int index = 2;
+        int count = 2;
         if (PrefabSetting != null)
         {
             for (int i = 0; i < PrefabSetting.Length; i++)
             {
                 if (PrefabSetting[i].PrefabeName == ObjName)
                 {
-                    index = PrefabSetting[i].Count;
+                    count = PrefabSetting[i].Count;
                 }
             }
         }
-        return index;
+        return count;
     }
     /// <summary>
     /// 增加Pool中物件的数量
@@ -122,7 +122,7 @@ public class ObjectPool : MonoBehaviour {
             child = Pool[obj.name];
             for (int i = 0; i < count - 1; i++)
             {
-                GameObject duplicate = (GameObject)Instantiate(obj);
+                GameObject duplicate = Instantiate(obj);
                 child.AddObjectToList(duplicate);
             }
             child.AddObjectToList(obj);
@@ -135,7 +135,7 @@ public class ObjectPool : MonoBehaviour {
             Pool.Add(obj.name, child);
             for (int i = 0; i < count; i++)
             {
-                GameObject duplicate = (GameObject)Instantiate(obj);
+                GameObject duplicate = Instantiate(obj);
                 child.AddObjectToList(duplicate);
             }
         }

@@ -51,7 +51,7 @@ public class SingleObjectPool {
         {
             // An empty pool creates a new instance instead of returning null, so Count is not an
             // upper limit.
-            deleteObj = (GameObject)GameObject.Instantiate(Object);
+            deleteObj = GameObject.Instantiate(Object);
         }
         else
         {
@@ -60,7 +60,7 @@ public class SingleObjectPool {
         }
         deleteObj.name = deleteObj.name.Replace("(Clone)", string.Empty);
         // Handed-out objects are unparented; they stay inactive, so the caller must activate them.
-        deleteObj.transform.parent = (Transform)null;
+        deleteObj.transform.parent = null;
         ResetPoolName();
         return deleteObj;
     }
@@ -74,7 +74,7 @@ public class SingleObjectPool {
         {
             if (Count > Pool.Count)
             {
-                GameObject duplicate = (GameObject)GameObject.Instantiate(Object);
+                GameObject duplicate = GameObject.Instantiate(Object);
                 AddObjectToList(duplicate);
             }
             else
