@@ -39,7 +39,7 @@ public class ConsoleHelper : MonoBehaviour
 
 	private readonly Rect titleBarRect = new Rect(0f, 0f, 10000f, 20f);
 
-	private Rect windowRect = new Rect(20f, 20f, Screen.width - 40, Screen.height - 40);
+	private Rect windowRect = new Rect(margin, margin, Screen.width - 40, Screen.height - 40);
 
 	private static readonly GUIContent clearLabel;
 
@@ -111,8 +111,8 @@ public class ConsoleHelper : MonoBehaviour
 	private void Update()
 	{
 		bool keyDown = Input.GetKeyDown(KeyCode.BackQuote);
-		bool flag = Input.GetKey(KeyCode.RightShift) || Input.GetKey(KeyCode.LeftShift);
-		if (flag && keyDown)
+		bool shiftHeld = Input.GetKey(KeyCode.RightShift) || Input.GetKey(KeyCode.LeftShift);
+		if (shiftHeld && keyDown)
 		{
 			visible = !visible;
 		}
@@ -217,11 +217,11 @@ public class ConsoleHelper : MonoBehaviour
 	{
 		if (restrictLogCount)
 		{
-			int num = Mathf.Max(logs.Count - maxLogs, 0);
-			if (num != 0)
+			int excess = Mathf.Max(logs.Count - maxLogs, 0);
+			if (excess != 0)
 			{
-				logs.RemoveRange(0, num);
-				logsShowStackTrace.RemoveRange(0, num);
+				logs.RemoveRange(0, excess);
+				logsShowStackTrace.RemoveRange(0, excess);
 			}
 		}
 	}
@@ -257,13 +257,12 @@ public class ConsoleHelper : MonoBehaviour
 	/// </summary>
 	static ConsoleHelper()
 	{
-		Dictionary<LogType, Color> dictionary = new Dictionary<LogType, Color>();
-		dictionary.Add(LogType.Log, Color.white);
-		dictionary.Add(LogType.Error, Color.red);
-		dictionary.Add(LogType.Exception, Color.red);
-		dictionary.Add(LogType.Assert, Color.white);
-		dictionary.Add(LogType.Warning, Color.yellow);
-		logTypeColors = dictionary;
+		logTypeColors = new Dictionary<LogType, Color>();
+		logTypeColors.Add(LogType.Log, Color.white);
+		logTypeColors.Add(LogType.Error, Color.red);
+		logTypeColors.Add(LogType.Exception, Color.red);
+		logTypeColors.Add(LogType.Assert, Color.white);
+		logTypeColors.Add(LogType.Warning, Color.yellow);
 		clearLabel = new GUIContent("Clear", "Clear the contents of the console.");
 		collapseLabel = new GUIContent("Collapse", "Hide repeated messages.");
 		instance = null;
