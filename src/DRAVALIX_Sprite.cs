@@ -74,8 +74,8 @@ public class DRAVALIX_Sprite : MonoBehaviour
         // Awake swaps the shared material's texture and the frame data for the language folder
         // chosen by GlobalSetting.iLanguage, then builds the quad and loads frames; Init needs the
         // mesh to exist.
-        MeshRenderer mr = GetComponent<MeshRenderer>() as MeshRenderer;
-        MeshFilter mf = GetComponent<MeshFilter>() as MeshFilter;
+        MeshRenderer mr = GetComponent<MeshRenderer>();
+        MeshFilter mf = GetComponent<MeshFilter>();
         if (mr != null && mf != null)
         {
             if (gameObject.GetComponent<Renderer>().sharedMaterial != null)

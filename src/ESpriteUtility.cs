@@ -118,7 +118,7 @@ public class ESpriteUtility
 		int fHeight = int.Parse( texsize["h"].ToString() );
 
 
-		return new Vector2((float)fWidth, (float)fHeight);
+		return new Vector2(fWidth, fHeight);
 	}
 
 }
