@@ -10,14 +10,14 @@ public class BombEff : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        int iPalyerIndex = 0;
+        int iPlayerIndex = 0;
         if (transform.position.x > 0)
-            iPalyerIndex = 1;
+            iPlayerIndex = 1;
         else
-            iPalyerIndex = 0;
-        if (Mathf.Abs(Vector3.Distance(transform.position, sceneAllcs.playerBlockcs[iPalyerIndex].transform.position)) < 3)
+            iPlayerIndex = 0;
+        if (Mathf.Abs(Vector3.Distance(transform.position, sceneAllcs.playerBlockcs[iPlayerIndex].transform.position)) < 3)
         {
-            sceneAllcs.bloodAllcs[iPalyerIndex].ReduceBlood(5);
+            sceneAllcs.bloodAllcs[iPlayerIndex].ReduceBlood(5);
         }
     }
 }

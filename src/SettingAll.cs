@@ -25,7 +25,7 @@ public class SettingAll : MonoBehaviour
 
 	private int fightTimesTmp;
 
-	private int aiLevellTmp;
+	private int aiLevelTmp;
 
 	public GameSetting[] gameSettingcs = new GameSetting[2];
 
@@ -48,7 +48,7 @@ public class SettingAll : MonoBehaviour
 		// Snapshots taken at open let exit skip writing values that did not change.
 		soundValueTmp = GameManager.soundValue;
 		fightTimesTmp = GameManager.fightTimes;
-		aiLevellTmp = GameManager.aiLevel;
+		aiLevelTmp = GameManager.aiLevel;
 		// Keeps the screen awake while the menu is open; OnDisable restores the system setting.
 		Screen.sleepTimeout = -1;
 	}
@@ -201,7 +201,7 @@ public class SettingAll : MonoBehaviour
 			{
 				IniConfig.Write("Setting", "FightTimes", GameManager.fightTimes, GlobalSetting.strSettingPath + "PlayerSetting.ini");
 			}
-			if (aiLevellTmp != GameManager.aiLevel)
+			if (aiLevelTmp != GameManager.aiLevel)
 			{
 				IniConfig.Write("Setting", "AILevel", GameManager.aiLevel, GlobalSetting.strSettingPath + "PlayerSetting.ini");
 			}

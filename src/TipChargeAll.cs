@@ -22,7 +22,7 @@ public class TipChargeAll : MonoBehaviour {
 	/// <summary>
 	/// Read once per loop; a line containing "0" is taken to mean no battery is present.
 	/// </summary>
-	string batteryExitPath = "/sys/class/power_supply/battery/batexist";
+	string batteryExistPath = "/sys/class/power_supply/battery/batexist";
 	string readLine = string.Empty;
 	
 	void OnEnable()
@@ -81,7 +81,7 @@ public class TipChargeAll : MonoBehaviour {
 			// empty string.
 			try //读取电池路径
 			{
-				using (System.IO.StreamReader streamRead = new System.IO.StreamReader(batteryExitPath))
+				using (System.IO.StreamReader streamRead = new System.IO.StreamReader(batteryExistPath))
 				{
 					readLine = streamRead.ReadLine();
 				}

@@ -7,7 +7,7 @@ public class UISmallBigChange : MonoBehaviour
     public bool change;
     Vector3 scaleBefore;
     public float timer = 0.5f;
-    public float biggerMulriple = 1.2f;
+    public float biggerMultiple = 1.2f;
     void Awake()
     {
         scaleBefore = transform.localScale;
@@ -26,8 +26,8 @@ public class UISmallBigChange : MonoBehaviour
         {
             if (change)
             { 
-            // One cycle is 2 * timer: grow by biggerMulriple, then shrink back.
-            transform.DOScale(scaleBefore*biggerMulriple, timer);
+            // One cycle is 2 * timer: grow by biggerMultiple, then shrink back.
+            transform.DOScale(scaleBefore*biggerMultiple, timer);
             yield return new WaitForSeconds(timer);
             transform.DOScale(scaleBefore*1, timer);
             yield return new WaitForSeconds(timer);
