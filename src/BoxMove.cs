@@ -27,7 +27,7 @@ public class BoxMove : MonoBehaviour
 
     #region speed up
     public float xFullSpeed = 7.6f, yFullSpeed = 6.9f;
-    public float followSpeedMulit = 1.1f, followSpeedMulitBackUp = 1.1f;
+    public float followSpeedMulti = 1.1f, followSpeedMultiBackUp = 1.1f;
     #endregion
 
     #region box change tex
@@ -36,7 +36,7 @@ public class BoxMove : MonoBehaviour
     #endregion
 
     #region game 2
-    public bool isSpeedUp, isPowerBall, isFrezon, isPalsy;
+    public bool isSpeedUp, isPowerBall, isFrozen, isPalsy;
     public GameObject[] trails;
     private int speedUpMulti = 2;
     #endregion
@@ -111,7 +111,7 @@ public class BoxMove : MonoBehaviour
         if (_clearAll)
         {
             isSpeedUp = false;
-            isFrezon = false;
+            isFrozen = false;
             isPalsy = false;
             isPowerBall = false;
         }
@@ -169,7 +169,7 @@ public class BoxMove : MonoBehaviour
             }
             if (MessageManager.instance.WaitMessage("PlayerFrozen"))
             {
-                isFrezon = true;
+                isFrozen = true;
                 trails[0].SetActive(false);
                 trails[1].SetActive(true);
             }
@@ -231,7 +231,7 @@ public class BoxMove : MonoBehaviour
             myCollider.enabled = false;
             transform.position = Vector3.MoveTowards(transform.position,
                 new Vector3(transform.position.x, sceneAllcs.playerBlockcs[0].transform.position.y, transform.position.z),
-                Time.deltaTime * (sceneAllcs.playerBlockcs[0].playerMoveSpeedBackUp * followSpeedMulit)
+                Time.deltaTime * (sceneAllcs.playerBlockcs[0].playerMoveSpeedBackUp * followSpeedMulti)
                );
         }
         else if (GameManager.gameState == GameState.rightServe)
@@ -239,7 +239,7 @@ public class BoxMove : MonoBehaviour
             myCollider.enabled = false;
             transform.position = Vector3.MoveTowards(transform.position,
                 new Vector3(transform.position.x, sceneAllcs.playerBlockcs[1].transform.position.y, transform.position.z),
-                Time.deltaTime * (sceneAllcs.playerBlockcs[1].playerMoveSpeedBackUp * followSpeedMulit)
+                Time.deltaTime * (sceneAllcs.playerBlockcs[1].playerMoveSpeedBackUp * followSpeedMulti)
                 );
         }
         #endregion /////////////////////////////////////////////

@@ -44,7 +44,7 @@ public class Item:MonoBehaviour
                 case ItemStyle.PlayerPalsy: {
                         // Paddle-control and ball-speed effects never stack: if any of them is
                         // already active on the box, the item is neither used nor moved.
-                        if (otherBoxMove.isPalsy||otherBoxMove.isFrezon||otherBoxMove.isPowerBall||otherBoxMove.isSpeedUp) {
+                        if (otherBoxMove.isPalsy||otherBoxMove.isFrozen||otherBoxMove.isPowerBall||otherBoxMove.isSpeedUp) {
                             return;
                         }
                         pauseTime = 20;
@@ -52,7 +52,7 @@ public class Item:MonoBehaviour
                     }
                     break;
                 case ItemStyle.PowerBall: {
-                        if (otherBoxMove.isPalsy || otherBoxMove.isFrezon || otherBoxMove.isPowerBall || otherBoxMove.isSpeedUp) {
+                        if (otherBoxMove.isPalsy || otherBoxMove.isFrozen || otherBoxMove.isPowerBall || otherBoxMove.isSpeedUp) {
                             return;
                         }
                         boxSpeedUpMulti = 10;
@@ -62,14 +62,14 @@ public class Item:MonoBehaviour
                         MessageManager.instance.SendMessage("Bomb",reduceBloodValue);
                     } break;
                 case ItemStyle.BoxSpeedUp: {
-                        if (otherBoxMove.isPalsy || otherBoxMove.isFrezon || otherBoxMove.isPowerBall || otherBoxMove.isSpeedUp) {
+                        if (otherBoxMove.isPalsy || otherBoxMove.isFrozen || otherBoxMove.isPowerBall || otherBoxMove.isSpeedUp) {
                             return;
                         }
                         boxSpeedUpMulti = 20;
                         MessageManager.instance.SendMessage("BoxSpeedUp",boxSpeedUpMulti);
                     } break;
                 case ItemStyle.PlayerFrozen: {
-                        if (otherBoxMove.isPalsy || otherBoxMove.isFrezon || otherBoxMove.isPowerBall || otherBoxMove.isSpeedUp) {
+                        if (otherBoxMove.isPalsy || otherBoxMove.isFrozen || otherBoxMove.isPowerBall || otherBoxMove.isSpeedUp) {
                             return;
                         }
                         pauseTime = 20;

@@ -202,7 +202,7 @@ public class PlayerBlock:MonoBehaviour
 		yield return new WaitForSeconds(0.1f);
 		// A larger swing slows how fast the box follows. For example, offY 3 gives a multiplier of
 		// 0.54 and a 0.36 second swing.
-		boxMovecs.followSpeedMulit = offY * 0.18f;//飞来速度比较生硬,衰减的速度
+		boxMovecs.followSpeedMulti = offY * 0.18f;//飞来速度比较生硬,衰减的速度
 		var timer = offY * 0.12f;
 		for (int i = 0;i < times;i++) {
 			transform.DOMoveY(tmp,timer).SetEase(Ease.Linear);
@@ -214,12 +214,12 @@ public class PlayerBlock:MonoBehaviour
 					MessageManager.instance.SendMessage("AutoServe");
 					// The follow multiplier must be put back right after AutoServe, or the slower
 					// follow speed stays for the whole rally.
-					boxMovecs.followSpeedMulit = boxMovecs.followSpeedMulitBackUp;
+					boxMovecs.followSpeedMulti = boxMovecs.followSpeedMultiBackUp;
 					StopCoroutine("AIServeBall");
 				}
 				else {
 					MessageManager.instance.SendMessage("AutoServe");
-					boxMovecs.followSpeedMulit = boxMovecs.followSpeedMulitBackUp;
+					boxMovecs.followSpeedMulti = boxMovecs.followSpeedMultiBackUp;
 					StopCoroutine("AIServeBall");
 				}
 			}

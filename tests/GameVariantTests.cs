@@ -122,7 +122,7 @@ public class GameVariantTests
             Assert.True(ball.isSpeedUp && ball.trails[2].activeSelf);
             Assert.Equal(x * 2, ball.xSpeed, 3);
             Hit(Item.ItemStyle.PlayerFrozen);
-            Assert.False(ball.isFrezon);
+            Assert.False(ball.isFrozen);
             ball.ResetTrail(true);
             Hit(Item.ItemStyle.PlayerPalsy);
             Assert.True(ball.isPalsy && ball.trails[3].activeSelf);
