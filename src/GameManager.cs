@@ -14,7 +14,7 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	public static float[] playerTurnLeftSpeed=new float[2],playerTurnRightSpeed=new float[2];
 	public static int[] turnLeftSpeed=new int[2],turnRightSpeed=new int[2];
-	public static bool[] playerMenuBtn=new bool[2],playeStartBtn=new bool[2];
+	public static bool[] playerMenuBtn=new bool[2],playerStartBtn=new bool[2];
     public static bool[] whichToStartGame = new bool[2];
     public static int[] scoreCount=new int[2];
 	public static bool gameHadStart=false;
@@ -195,14 +195,14 @@ public class GameManager : MonoBehaviour {
     private void PCTest0()
     {
         playerMenuBtn[0] = Input.GetKeyDown(KeyCode.W);
-        playeStartBtn[0] = Input.GetKeyDown(KeyCode.S);
+        playerStartBtn[0] = Input.GetKeyDown(KeyCode.S);
 
         playerTurnLeft[0] = Input.GetKey(KeyCode.A);
         playerTurnRight[0] = Input.GetKey(KeyCode.D);
     }
     private void PCTest1()
     {
-        playeStartBtn[1] = Input.GetKeyDown(KeyCode.Keypad5);
+        playerStartBtn[1] = Input.GetKeyDown(KeyCode.Keypad5);
 
         playerTurnLeft[1] = Input.GetKey(KeyCode.Keypad4);
         playerTurnRight[1] = Input.GetKey(KeyCode.Keypad6);
@@ -226,15 +226,15 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     public static bool GetStartBtn0()
     {
-        playeStartBtn[0] = Input.GetKeyDown(KeyCode.S) || Input.GetKeyDown(KeyCode.Return) || Input.GetAxis("StartBtn0") == 1 || 
+        playerStartBtn[0] = Input.GetKeyDown(KeyCode.S) || Input.GetKeyDown(KeyCode.Return) || Input.GetAxis("StartBtn0") == 1 || 
             MessageManager.instance.WaitMessage("Start0BtnDown");
-        return playeStartBtn[0];
+        return playerStartBtn[0];
     }
 
     public static bool GetStartBtn1()
     {
-        playeStartBtn[1] = Input.GetKeyDown(KeyCode.Keypad5) || Input.GetKeyDown(KeyCode.Escape);
-        return playeStartBtn[1];
+        playerStartBtn[1] = Input.GetKeyDown(KeyCode.Keypad5) || Input.GetKeyDown(KeyCode.Escape);
+        return playerStartBtn[1];
     }
 
 	private void TipChargeAndChanging()
