@@ -7,8 +7,8 @@ public class UIBigSmall : MonoBehaviour
     private Vector3 scaleBefore;
     public float blowSize = 1.05f;
     public float betweenTime = 0.1f; //拉伸时间
-    public Ease myEast = Ease.Flash;
-    public bool isOnece = false;
+    public Ease myEase = Ease.Flash;
+    public bool isOnce = false;
     /// <summary>
     /// Unused field.
     /// </summary>
@@ -41,14 +41,14 @@ public class UIBigSmall : MonoBehaviour
         {
 
             // One pulse lasts 2 * betweenTime: grow to blowSize, then return to the base scale.
-            transform.DOScale(scaleBefore * blowSize, betweenTime).SetEase(myEast); //从左到右
+            transform.DOScale(scaleBefore * blowSize, betweenTime).SetEase(myEase); //从左到右
             yield return new WaitForSeconds(betweenTime);
-            transform.DOScale(scaleBefore, betweenTime).SetEase(myEast); //从左到右
+            transform.DOScale(scaleBefore, betweenTime).SetEase(myEase); //从左到右
             yield return new WaitForSeconds(betweenTime);
             //判定是否只播放一次
-            if (isOnece)
+            if (isOnce)
             {
-                // With isOnece set, the component disables itself after one pulse.
+                // With isOnce set, the component disables itself after one pulse.
                 StopAllCoroutines();
                 this.enabled = false;
                 yield return 1;
