@@ -113,40 +113,40 @@ public class PlayerBlock:MonoBehaviour
 				yield return 1;
 				yield return 1;
 				var _y = transform.position.y;
-				float tmp = 0;
+				float targetY = 0;
 				if (_y > 0) {
-					tmp = -1.2f - UnityEngine.Random.Range(-0.5f,1.8f);
+					targetY = -1.2f - UnityEngine.Random.Range(-0.5f,1.8f);
 				}
 				else {
-					tmp = 1.2f + UnityEngine.Random.Range(-0.5f,1.8f);
+					targetY = 1.2f + UnityEngine.Random.Range(-0.5f,1.8f);
 				}
 				// Keeps the jitter target inside ±3.8, the same limit that applies to player
 				// movement.
-				if (tmp > 3.8f) {
-					tmp = 3.8f;
+				if (targetY > 3.8f) {
+					targetY = 3.8f;
 				}
-				else if (tmp < -3.8f) {
-					tmp = -3.8f;
+				else if (targetY < -3.8f) {
+					targetY = -3.8f;
 				}
-				transform.DOMoveY(tmp,btwTime).SetEase(Ease.Linear);
+				transform.DOMoveY(targetY,btwTime).SetEase(Ease.Linear);
 				yield return new WaitForSeconds(btwTime);
 				_y = transform.position.y;
-				float tmp2 = 0;
+				float shakeOffset = 0;
 				if (UnityEngine.Random.value > 0.5f) {
-					tmp2 = UnityEngine.Random.Range(0.3f,0.6f);
+					shakeOffset = UnityEngine.Random.Range(0.3f,0.6f);
 				}
 				else {
 					// Random.Range with min greater than max still gives a value between them, so
 					// this is -0.6 to -0.3.
-					tmp2 = UnityEngine.Random.Range(-0.3f,-0.6f);
+					shakeOffset = UnityEngine.Random.Range(-0.3f,-0.6f);
 				}
 				var timer = 0.15f;
 				if (UnityEngine.Random.value > 0.5f) {
-					transform.DOMoveY(_y + tmp2,timer).SetEase(Ease.Linear);
+					transform.DOMoveY(_y + shakeOffset,timer).SetEase(Ease.Linear);
 					yield return new WaitForSeconds(timer);
 					transform.DOMoveY(_y,0.2f).SetEase(Ease.Linear);
 					yield return new WaitForSeconds(timer);
-					transform.DOMoveY(_y - tmp2,timer).SetEase(Ease.Linear);
+					transform.DOMoveY(_y - shakeOffset,timer).SetEase(Ease.Linear);
 					yield return new WaitForSeconds(timer);
 					transform.DOMoveY(_y,0.2f).SetEase(Ease.Linear);
 					yield return new WaitForSeconds(timer);
@@ -181,22 +181,22 @@ public class PlayerBlock:MonoBehaviour
 		}
 		transform.DOMoveY(posY,0.5f).SetEase(Ease.OutCirc);
 		yield return new WaitForSeconds(0.51f);
-		float tmp = 0;
+		float swingY = 0;
 		var posYBefore = transform.position.y;
 		// With an int upper bound of 4, the paddle swings 2 or 3 times.
 		int times = UnityEngine.Random.Range(2,4);
 		var offY = UnityEngine.Random.Range(2.01f,4.05f);
 		if (posYBefore > 0) {
-			tmp = posYBefore - offY;
+			swingY = posYBefore - offY;
 		}
 		else {
-			tmp = posYBefore + offY;
+			swingY = posYBefore + offY;
 		}
-		if (tmp > 3.8f) {
-			tmp = 3.8f;
+		if (swingY > 3.8f) {
+			swingY = 3.8f;
 		}
-		else if (tmp < -3.8f) {
-			tmp = -3.8f;
+		else if (swingY < -3.8f) {
+			swingY = -3.8f;
 		}
 		print("offY" + offY);
 		yield return new WaitForSeconds(0.1f);
@@ -205,7 +205,7 @@ public class PlayerBlock:MonoBehaviour
 		boxMovecs.followSpeedMulti = offY * 0.18f;//飞来速度比较生硬,衰减的速度
 		var timer = offY * 0.12f;
 		for (int i = 0;i < times;i++) {
-			transform.DOMoveY(tmp,timer).SetEase(Ease.Linear);
+			transform.DOMoveY(swingY,timer).SetEase(Ease.Linear);
 			yield return new WaitForSeconds(timer);
 			if (i == times - 1) {
 				if (UnityEngine.Random.value > 0.5f) {
@@ -237,12 +237,12 @@ public class PlayerBlock:MonoBehaviour
 
 				// The spread shrinks as aiLevel rises. Level 1 gives ±0.9 and level 10 gives
 				// ±0.09. When the AI is behind, it misses by 0.09 to 1 on a random side.
-				float tmp = 0.09f * (11 - GameManager.aiLevel);
+				float spread = 0.09f * (11 - GameManager.aiLevel);
 				if (GameManager.scoreCount[playerIndex] >= GameManager.scoreCount[otherPlayerIndex]) {
-					aiMoveToBlockOffSet = UnityEngine.Random.Range(-tmp,tmp);
+					aiMoveToBlockOffSet = UnityEngine.Random.Range(-spread,spread);
 				}
 				else {//变菜一点
-					aiMoveToBlockOffSet = UnityEngine.Random.Range(-1 * 1f,-1 * tmp);
+					aiMoveToBlockOffSet = UnityEngine.Random.Range(-1 * 1f,-1 * spread);
 					if (UnityEngine.Random.value > 0.5f) {
 						aiMoveToBlockOffSet = -aiMoveToBlockOffSet;
 					}
@@ -268,13 +268,13 @@ public class PlayerBlock:MonoBehaviour
 		if (GameManager.gameState == GameState.playing) {	//点光源
 			CloneHitBoxEff();
 		}
-		var tmpVal = boxMovecs.transform.position.y - transform.position.y;
+		var hitOffset = boxMovecs.transform.position.y - transform.position.y;
 		// After more than 3 hits, a dead-centre hit gets a small random tilt so the rally cannot
 		// lock into a perfectly flat loop.
-		if (boxMovecs.moveTimes > 3 && tmpVal < 0.002) {
+		if (boxMovecs.moveTimes > 3 && hitOffset < 0.002) {
 			if (Mathf.Abs(boxMovecs.transform.position.y) < 0.002f) {
 				if (Mathf.Abs(transform.position.y) < 0.002f) {
-					tmpVal = UnityEngine.Random.Range(-0.04f,0.04f);
+					hitOffset = UnityEngine.Random.Range(-0.04f,0.04f);
 				}
 			}
 		}
@@ -291,16 +291,16 @@ public class PlayerBlock:MonoBehaviour
 			boxMovecs.toLeft = true;
 			boxMovecs.toRight = false;
 		}
-		if (Mathf.Abs(tmpVal) <= maxDis) {
+		if (Mathf.Abs(hitOffset) <= maxDis) {
 			boxMovecs.toDown = false;
 			boxMovecs.toUp = false;
 		}
-		else if (tmpVal < -maxDis) {
+		else if (hitOffset < -maxDis) {
 			boxMoveTo = 3;
 			boxMovecs.toDown = true;
 			boxMovecs.toUp = false;
 		}
-		else if (tmpVal > maxDis) {
+		else if (hitOffset > maxDis) {
 			boxMoveTo = 1;
 			boxMovecs.toDown = false;
 			boxMovecs.toUp = true;
@@ -308,17 +308,17 @@ public class PlayerBlock:MonoBehaviour
 		boxMovecs.boxToWhere = boxMoveTo;
 		boxMovecs.xSpeed = boxMovecs.xFullSpeed;//根据角度算速度
 		boxMovecs.ySpeed = boxMovecs.yFullSpeed;//根据角度算速度
-		if (Mathf.Abs(tmpVal) > maxDis) {
+		if (Mathf.Abs(hitOffset) > maxDis) {
 			// The vertical speed grows with the hit offset from the paddle centre. For example, an
 			// offset of 0.5 gives 0.575 × yFullSpeed.
-			boxMovecs.ySpeed = boxMovecs.yFullSpeed * Mathf.Abs(tmpVal) * 1.15f;
+			boxMovecs.ySpeed = boxMovecs.yFullSpeed * Mathf.Abs(hitOffset) * 1.15f;
 		}
 		if (boxMovecs.moveTimes > 6) {
 			// After 6 hits, each further hit adds speed. At hit 9 that is +1 on x and +0.612 on y.
 			boxMovecs.xSpeed += (boxMovecs.moveTimes - 5) * 0.25f;
 			boxMovecs.ySpeed += (boxMovecs.moveTimes - 5) * 0.153f;
 		}
-		if (Mathf.Abs(tmpVal) > maxDis) {
+		if (Mathf.Abs(hitOffset) > maxDis) {
 			// On angled hits, x is reduced by part of y so the change of angle is easy to see.
 			boxMovecs.xSpeed = boxMovecs.xSpeed - boxMovecs.ySpeed * 0.15f;//然后修改为速度差多一点不然会没有这个效果
 		}
@@ -347,11 +347,11 @@ public class PlayerBlock:MonoBehaviour
 			boxMoveTo = UnityEngine.Random.Range(1,4);
 		}
 		else if (playerIndex == 1) {
-			var tmp = UnityEngine.Random.Range(0,10);//块的移动角度
-			if (tmp < 3) {
+			var roll = UnityEngine.Random.Range(0,10);//块的移动角度
+			if (roll < 3) {
 				boxMoveTo = 0;
 			}
-			else if (tmp < 6) {
+			else if (roll < 6) {
 				boxMoveTo = 2;
 			}
 			else {
@@ -360,9 +360,9 @@ public class PlayerBlock:MonoBehaviour
 		}
 	}
 	void CloneHitBoxEff() {
-		var tmp = ObjectPool.PullObjectFromPool("BlockHitBox");
-		tmp.transform.position = transform.position + new Vector3(0,0,-1);
-		tmp.SetActive(true);
+		var hitEff = ObjectPool.PullObjectFromPool("BlockHitBox");
+		hitEff.transform.position = transform.position + new Vector3(0,0,-1);
+		hitEff.SetActive(true);
 	}
 	///玩家操作
 	void PlayerControlMove() {
