@@ -28,7 +28,7 @@ public class ChoseAll : MonoBehaviour {
         // Input is blocked for 0.5 s after enabling, so the press that opened this screen does not
         // also select.
         StartCoroutine("DelayToTrue");
-        Screen.sleepTimeout = -2;
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
     }
 
     IEnumerator DelayToTrue()

@@ -64,8 +64,8 @@ public class GameManager : MonoBehaviour {
 
     void OnEnable()
     {
-        // -1 is SleepTimeout.NeverSleep, which keeps the cabinet screen awake.
-        Screen.sleepTimeout = -1;
+        // Keeps the cabinet screen awake.
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
     }
 
 	void Start () {

@@ -50,7 +50,7 @@ public class SettingAll : MonoBehaviour
 		fightTimesTmp = GameManager.fightTimes;
 		aiLevelTmp = GameManager.aiLevel;
 		// Keeps the screen awake while the menu is open; OnDisable restores the system setting.
-		Screen.sleepTimeout = -1;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 	}
 
 	private IEnumerator DelayToTrue()
@@ -61,7 +61,7 @@ public class SettingAll : MonoBehaviour
 
 	private void OnDisable()
 	{
-		Screen.sleepTimeout = -2;
+		Screen.sleepTimeout = SleepTimeout.SystemSetting;
 		// Also stops any pending re-enable delays, so canChose stays false until the next
 		// OnEnable's delay sets it.
 		StopAllCoroutines();
