@@ -161,7 +161,7 @@ public class GameManager : MonoBehaviour {
 		backStateClone = GameObject.Find("DRAVALIX_Framework_Root");
 		if (backStateClone == null)
 		{
-		    backStateClone = Instantiate(backState) as GameObject;
+		    backStateClone = Instantiate(backState);
 		    backStateClone.name = backState.name;
 		}	
 	}

@@ -325,7 +325,6 @@ public class PlayerBlock:MonoBehaviour
 	}
 	void OnTriggerEnter(Collider _other) {
 		if (_other.tag.Contains("Box")) {
-			BoxMove otherBoxMoveCs = _other.GetComponent<BoxMove>();
 			if (GameManager.gameState == GameState.over
 				|| GameManager.gameState == GameState.leftGetScore
 				|| GameManager.gameState == GameState.rightGetScore
