@@ -51,7 +51,7 @@ public class TipChargeAll : MonoBehaviour {
 	{
 		// Warning shows 5 seconds, then a 2 minute cooldown before hadTip allows another warning.
 		yield return 1;
-		if(SystemInfo.batteryLevel < 0.25f){
+		if(SystemInfo.batteryLevel < GameManager.tipLevel){
 			batteryLowWord.SetActive(true);
 		}
 		yield return new WaitForSeconds(5f);
@@ -159,7 +159,7 @@ public class TipChargeAll : MonoBehaviour {
 					case BatteryStatus.Discharging:
 						// hadTip keeps one warning coroutine running at a time while discharging
 						// below 25%.
-						if(SystemInfo.batteryLevel < 0.25f && !hadTip) //低电量判断充电提醒 有充电符号显示 有底部充电提示能量字符
+						if(SystemInfo.batteryLevel < GameManager.tipLevel && !hadTip) //低电量判断充电提醒 有充电符号显示 有底部充电提示能量字符
 						{
 							hadTip = true;
 							StartCoroutine("TipCharging");
