@@ -28,19 +28,19 @@ public class BufButton : MonoBehaviour {
 
     void Update()
     {
-        bool a;
+        bool axisPressed;
         // A positive aXisValue triggers above it, a negative one below it, so one class covers
         // both axis directions.
         if (aXisValue > 0)
         {
-            a = (strAxis == string.Empty)? false: UnityEngine.Input.GetAxis(strAxis) > aXisValue;
+            axisPressed = (strAxis == string.Empty)? false: UnityEngine.Input.GetAxis(strAxis) > aXisValue;
         }
         else
-            a = (strAxis == string.Empty) ? false : UnityEngine.Input.GetAxis(strAxis) < aXisValue;
+            axisPressed = (strAxis == string.Empty) ? false : UnityEngine.Input.GetAxis(strAxis) < aXisValue;
 
-        bool b = (a) || UnityEngine.Input.GetKey(eKey0)  || UnityEngine.Input.GetKey(eKey1);
+        bool pressed = (axisPressed) || UnityEngine.Input.GetKey(eKey0)  || UnityEngine.Input.GetKey(eKey1);
 
-        if (b)
+        if (pressed)
         {
             iKeyUp = 0;
             iKeyDown++;
