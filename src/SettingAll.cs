@@ -25,7 +25,7 @@ public class SettingAll : MonoBehaviour
 
 	private int fightTimesTmp;
 
-	private int aiLevellTmp;
+	private int aiLevelTmp;
 
 	public GameSetting[] gameSettingcs = new GameSetting[2];
 
@@ -48,9 +48,9 @@ public class SettingAll : MonoBehaviour
 		// Snapshots taken at open let exit skip writing values that did not change.
 		soundValueTmp = GameManager.soundValue;
 		fightTimesTmp = GameManager.fightTimes;
-		aiLevellTmp = GameManager.aiLevel;
+		aiLevelTmp = GameManager.aiLevel;
 		// Keeps the screen awake while the menu is open; OnDisable restores the system setting.
-		Screen.sleepTimeout = -1;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 	}
 
 	private IEnumerator DelayToTrue()
@@ -61,7 +61,7 @@ public class SettingAll : MonoBehaviour
 
 	private void OnDisable()
 	{
-		Screen.sleepTimeout = -2;
+		Screen.sleepTimeout = SleepTimeout.SystemSetting;
 		// Also stops any pending re-enable delays, so canChose stays false until the next
 		// OnEnable's delay sets it.
 		StopAllCoroutines();
@@ -201,7 +201,7 @@ public class SettingAll : MonoBehaviour
 			{
 				IniConfig.Write("Setting", "FightTimes", GameManager.fightTimes, GlobalSetting.strSettingPath + "PlayerSetting.ini");
 			}
-			if (aiLevellTmp != GameManager.aiLevel)
+			if (aiLevelTmp != GameManager.aiLevel)
 			{
 				IniConfig.Write("Setting", "AILevel", GameManager.aiLevel, GlobalSetting.strSettingPath + "PlayerSetting.ini");
 			}

@@ -22,7 +22,7 @@ public class TipChargeAll : MonoBehaviour {
 	/// <summary>
 	/// Read once per loop; a line containing "0" is taken to mean no battery is present.
 	/// </summary>
-	string batteryExitPath = "/sys/class/power_supply/battery/batexist";
+	string batteryExistPath = "/sys/class/power_supply/battery/batexist";
 	string readLine = string.Empty;
 	
 	void OnEnable()
@@ -51,7 +51,7 @@ public class TipChargeAll : MonoBehaviour {
 	{
 		// Warning shows 5 seconds, then a 2 minute cooldown before hadTip allows another warning.
 		yield return 1;
-		if(SystemInfo.batteryLevel < 0.25f){
+		if(SystemInfo.batteryLevel < GameManager.tipLevel){
 			batteryLowWord.SetActive(true);
 		}
 		yield return new WaitForSeconds(5f);
@@ -81,7 +81,7 @@ public class TipChargeAll : MonoBehaviour {
 			// empty string.
 			try //读取电池路径
 			{
-				using (System.IO.StreamReader streamRead = new System.IO.StreamReader(batteryExitPath))
+				using (System.IO.StreamReader streamRead = new System.IO.StreamReader(batteryExistPath))
 				{
 					readLine = streamRead.ReadLine();
 				}
@@ -159,7 +159,7 @@ public class TipChargeAll : MonoBehaviour {
 					case BatteryStatus.Discharging:
 						// hadTip keeps one warning coroutine running at a time while discharging
 						// below 25%.
-						if(SystemInfo.batteryLevel < 0.25f && !hadTip) //低电量判断充电提醒 有充电符号显示 有底部充电提示能量字符
+						if(SystemInfo.batteryLevel < GameManager.tipLevel && !hadTip) //低电量判断充电提醒 有充电符号显示 有底部充电提示能量字符
 						{
 							hadTip = true;
 							StartCoroutine("TipCharging");
